@@ -1,0 +1,7 @@
+namespace MELNOLIA.SDK.LightMeasureMgr
+{
+    public delegate void DGShowWidth(string msg);
+    public delegate void DGShowHigh(string msg);
+
+    public delegate void DGShowMsg(string msg);
+}

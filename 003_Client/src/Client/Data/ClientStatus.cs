@@ -1,0 +1,31 @@
+using Common;
+using Common.Models;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Client.Data
+{
+    public class ClientStatus : CollectionMarkupExtension<IntEntry>
+    {
+        public override IList<IntEntry> ProvideValue()
+        {
+            IntEntry[] entryArray =
+            {
+                new IntEntry()
+                {
+                    Value = 0,
+                    Name = Language.Get("Lang.Status.Client.0"),
+                },
+                new IntEntry()
+                {
+                    Value = 2,
+                    Name = Language.Get("Lang.Status.Client.2"),
+                }
+            };
+            List<IntEntry> list = entryArray.ToList();
+            if (this.Optional)
+                list.Insert(0, new IntEntry() { Name = Language.Get("Lang.None") });
+            return list;
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using Common;
+using Common.Models;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Client.Data
+{
+    public class InvoiceType : CollectionMarkupExtension<IntEntry>
+    {
+        public override IList<IntEntry> ProvideValue()
+        {
+            IntEntry[] entryArray =
+            {
+                new IntEntry()
+                {
+                    Value = 1,
+                    Name = Language.Get("Lang.Enum.InvoiceType.1"),
+                },
+                new IntEntry()
+                {
+                    Value = 2,
+                    Name = Language.Get("Lang.Enum.InvoiceType.2"),
+                },
+                new IntEntry()
+                {
+                    Value = 3,
+                    Name = Language.Get("Lang.Enum.InvoiceType.3"),
+                }
+            };
+            List<IntEntry> list = entryArray.ToList();
+            if (this.Optional)
+                list.Insert(0, new IntEntry() { Name = Language.Get("Lang.None") });
+            return list;
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using Common;
+using Common.Controls;
+using Common.Model;
+using Common.Utils;
+using Common.ValueConverter;
+using Newtonsoft.Json;
+using System.Windows;
+using System.Windows.Controls;
+using WELRINO.Base.Common;
+
+namespace WELRINO.Base.Views.WarehouseManage
+{
+    /// <summary>
+    /// 运单批量添加弹窗
+    /// </summary>
+    public partial class OrderTrackBulkAddWindow
+    {
+        #region 构造函数
+        public OrderTrackBulkAddWindow()
+        {
+            InitializeComponent();
+        }
+        #endregion
+    }
+}

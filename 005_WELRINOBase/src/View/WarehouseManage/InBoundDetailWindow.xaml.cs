@@ -1,0 +1,16 @@
+using System.Windows.Controls;
+using WELRINO.Base.Data;
+
+namespace WELRINO.Base.Views.WarehouseManage
+{
+    /// <summary>
+    /// InBoundDetailWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class InBoundDetailWindow : System.Windows.Window
+    {
+        public InBoundDetailWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

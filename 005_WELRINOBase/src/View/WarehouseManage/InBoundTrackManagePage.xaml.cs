@@ -1,0 +1,21 @@
+using System.Windows.Controls;
+using WELRINO.Base.Include.Helpers;
+using WELRINO.Base.Views;
+using WELRINO.Base.Views.MenumanageWindow;
+
+namespace WELRINO.Base.Views.WarehouseManage
+{
+    /// <summary>
+    /// InBoundTrackManagePage.xaml 的交互逻辑
+    /// </summary>
+
+    public partial class InBoundTrackManagePage : Page
+    {
+        public InBoundTrackManagePage()
+        {
+            InitializeComponent();
+        }
+
+    }
+    
+}

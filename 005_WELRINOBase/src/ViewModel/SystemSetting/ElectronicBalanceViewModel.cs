@@ -1,0 +1,13 @@
+using Microsoft.Practices.Prism.ViewModel;
+
+namespace WELRINO.Base.ViewModels.SystemSetting
+{
+    public class ElectronicBalanceViewModel : NotificationObject
+    {
+        public ElectronicBalanceViewModel()
+        {
+           
+        }
+        
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace WpfApp1
+{
+    public class App : Application
+    {
+    }
+}

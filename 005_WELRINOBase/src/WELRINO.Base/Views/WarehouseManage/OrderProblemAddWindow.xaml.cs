@@ -1,0 +1,19 @@
+using Microsoft.Practices.Prism.Commands;
+using System.Windows;
+using System.Windows.Controls;
+using WELRINO.Base.Views.WIN;
+
+namespace WELRINO.Base.Views
+{
+    /// <summary>
+    /// OrderProblemAddWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class OrderProblemAddWindow : Window
+    {
+        public OrderProblemAddWindow()
+        {
+            InitializeComponent();
+        }
+    }
+
+}

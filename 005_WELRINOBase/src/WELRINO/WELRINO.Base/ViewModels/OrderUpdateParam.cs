@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.ExceptionServices;
+using WELRINO.Base.Models;
+
+namespace WELRINO.Base.ViewModels
+{
+    public class OrderUpdateParam
+    {
+        public int? id;
+        public int? clientId;
+        public string expressModelCode;
+        public int? cargoType;
+        public int? serviceProviderId;
+        public decimal? weight;
+        public decimal? scaleWeight;
+        public decimal? volumetricWeight;
+        public decimal? volumetricWeightRatio;
+        public decimal? volumetricWeightType;
+        public int? volumetricWeightMode;
+        public string volumetricWeightDescription;
+        public decimal? length;
+        public decimal? width;
+        public decimal? height;
+        public decimal? volume;
+        public decimal? totalAmount;
+        public decimal? baseFee;
+        public decimal? fuelFee;
+        public decimal? customsFee;
+        public decimal? pickFee;
+        public decimal? shipFee;
+        public decimal? packFee;
+        public decimal? checkFee;
+        public decimal? remoteFee;
+        public decimal? otherFee;
+        public decimal? insuranceFee;
+        public decimal? tariffFee;
+        public decimal? nonStandardFee;
+        public decimal? discount;
+        public string des;
+        public string receiverName;
+        public string receiverUnit;
+        public string receiverAddr;
+        public string receiverCity;
+        public string receiverPostcode;
+        public string receiverProvince;
+        public string receiverCountry;
+        public string receiverPhone;
+        public string receiverSms;
+        public string receiverEmail;
+        public string receiverIdNumber;
+        public string receiverTaxNumber;
+        public string waybillNum;
+        public string referNum;
+        public string transferNum;
+        public string customsNum;
+        public int? pieces;
+        public DateTime? outDate;
+        public DateTime? signDate;
+        public string source;
+        public string operMemo;
+        public int? status;
+        public string memo;
+        public string memo1;
+        public string memo2;
+        public string memo3;
+        public string memo4;
+        public string memo5;
+        public string managerName;
+        public string trackingNetwork;
+        public string senderName;
+        public int? serviceTypeId;
+        public string senderUnit;
+        public string senderAddr;
+        public string senderCity;
+        public string senderPostcode;
+        public string senderProvince;
+        public string senderCountry;
+        public string senderPhone;
+        public string senderSms;
+        public string senderEmail;
+        public string checkinSite;
+        public List<Cargo> cargoList;
+        public List<OrderPieces> orderPiecesList;
+    }
+}

@@ -1,0 +1,19 @@
+using Common;
+using Common.Controls;
+using Common.Helper;
+using Common.ValueConverter;
+using System.Windows.Controls;
+
+namespace WELRINO.Base.Views.WarehouseManage
+{
+    /// <summary>
+    /// 运单管理 Interaction logic for TrackManagePage.xaml
+    /// </summary>
+    public partial class TrackManagePage : Page
+    {
+        public TrackManagePage()
+        {
+            InitializeComponent();
+        }
+    }
+}
