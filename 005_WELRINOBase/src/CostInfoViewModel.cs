@@ -10,6 +10,7 @@ using System.Text;
 using System.Windows;
 using WELRINO.Base.Data;
 using WELRINO.Base.Include;
+using DataAccess = WELRINO.Base.Include.DataAccess;
 using WELRINO.Base.Models;
 
 namespace WELRINO.Base.ViewModels.FM

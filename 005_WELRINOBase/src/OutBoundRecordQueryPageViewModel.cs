@@ -26,7 +26,6 @@ using WELRINO.Base.ViewModels.OrderManagementFor8Exp;
 using WELRINO.Base.Views;
 using WELRINO.Base.Views.OrderManagementFor8Exp;
 using WELRINO.Base.Views.WarehouseManage;
-using WELRINO.Base.Views.WarehouseManage.OutOld;
 using WELRINO.Base.Views.WIN;
 
 

@@ -13,7 +13,6 @@ using WELRINO.Base.Utils;
 using WELRINO.Base.Data;
 using WELRINO.Base.Views.WarehouseManage;
 using Common.Utils;
-using Common.ExcelOrder;
 using WELRINO.Base.Views.WIN;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;

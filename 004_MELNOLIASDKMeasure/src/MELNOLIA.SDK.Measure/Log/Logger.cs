@@ -2,7 +2,7 @@ using log4net;
 using System.IO;
 using System.Reflection;
 
-namespace MELNOLIA.SDK.Measure.Log
+namespace MELNOLIA.SDK.Log
 {
     public class Logger
     {

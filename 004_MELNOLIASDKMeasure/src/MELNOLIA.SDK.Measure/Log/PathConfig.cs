@@ -1,6 +1,6 @@
 using System;
 
-namespace MELNOLIA.SDK.Measure.Log
+namespace MELNOLIA.SDK.Log
 {
     public class PathConfig
     {

@@ -116,7 +116,7 @@ namespace WELRINO.Base.ViewModels
 
         private void Log(LoadingEvent e)
         {
-            if (e.Type == LoadingEvent.LoadingEventType.StartLoading)
+            if (e.Type == LoadingEvent.LoadingEventType.Start)
             {
                 Application.Current.Dispatcher.Invoke(
                         new System.Action(() =>

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using WELRINO.Base.Include.Helpers;
 using WELRINO.Base.Views;
 using WELRINO.Base.Views.WarehouseManage;
 using WELRINO.Base.Views.WIN;

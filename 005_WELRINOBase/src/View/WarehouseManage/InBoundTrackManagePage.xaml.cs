@@ -1,7 +1,5 @@
 using System.Windows.Controls;
-using WELRINO.Base.Include.Helpers;
 using WELRINO.Base.Views;
-using WELRINO.Base.Views.MenumanageWindow;
 
 namespace WELRINO.Base.Views.WarehouseManage
 {

@@ -1,5 +1,4 @@
 using Common;
-using Common.Setting;
 using Common.Utils;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;

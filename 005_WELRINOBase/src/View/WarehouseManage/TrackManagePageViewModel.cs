@@ -13,8 +13,6 @@ using System.Windows;
 using System.Windows.Forms;
 using WELRINO.Base.Data;
 using WELRINO.Base.Include.DataAccess;
-using WELRINO.Base.Include.Helpers;
-using WELRINO.Base.Resources.Images;
 using WELRINO.Base.Views.WIN;
 using MessageBox = System.Windows.MessageBox;
 

@@ -8,13 +8,9 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using WELRINO.Base.Data;
 using WELRINO.Base.Include.DataAccess;
-using WELRINO.Base.Include.Utils;
-using WELRINO.Base.Views.BillManage;
 using WELRINO.Base.Views.FinanceManage;
 using Common.Utils;
-using WELRINO.Base.Views.PayManage;
 using System.Data;
-using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Newtonsoft.Json;
 using System.Windows.Controls;
 

@@ -1,16 +1,10 @@
 using Common;
-using Common.DataRights;
-using Common.PermitionTree;
-using Common.RPC;
 using Common.Services;
-using Common.UI;
 using Common.Utils;
-using Common.Win;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using WELRINO.Base.Data;
-using WELRINO.Base.Exceptions;
 using WELRINO.Base.Include.DataAccess;
 using WELRINO.Base.Views.WIN;
 

@@ -1,8 +1,5 @@
 using Common;
-using Common.DatabaseUpdate;
 using Common.Export;
-using Common.Log;
-using Common.RPC;
 using Common.Utils;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
@@ -21,20 +18,12 @@ using System.Windows.Controls;
 using System.Dynamic;
 using WELRINO.Base.Data;
 using WELRINO.Base.Include.DataAccess;
-using WELRINO.Base.Include.UI.Models;
 using System.Windows.Documents;
-using WELRINO.Base.Include.Common;
 using WELRINO.Base.Utils;
-using Common.Utils.ExMessageBox;
-using WELRINO.Base.Include.SmartExport;
 using Newtonsoft.Json.Linq;
-using WELRINO.Base.Include.DataGate.Processor;
-using WELRINO.Base.Include.DataGate;
 using System.Windows.Media.TextFormatting;
 using System.Windows.Threading;
-using WELRINO.Base.Model;
 using WELRINO.Base.Models;
-using WELRINO.Base.Properties;
 
 namespace WELRINO.Base.Views.WarehouseManage
 {

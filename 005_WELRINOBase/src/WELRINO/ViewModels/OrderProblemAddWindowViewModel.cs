@@ -99,8 +99,8 @@ namespace WELRINO.Base.ViewModels
                 MessageBox.Show(Language.Get("Lang.PleaseCheckTheData"));
                 return;
             }
-            MessageBoxResult result = MessageBox.Show(Language.Get("Lang.Alert.AreYouSure", "Lang.Save"), Language.Get("Lang.Title.Alert"), MessageBoxButton.OKCancel, MessageBoxImage.Question);
-            if (result == MessageBoxResult.OK)
+            MessageBoxResult answer = MessageBox.Show(Language.Get("Lang.Alert.AreYouSure", "Lang.Save"), Language.Get("Lang.Title.Alert"), MessageBoxButton.OKCancel, MessageBoxImage.Question);
+            if (answer == MessageBoxResult.OK)
             {
 
 

@@ -29,7 +29,7 @@ namespace WELRINO.Base
         {
             /*生成权限授权菜单start*/
             SetPermissions();
-            WELRINO.Base.Include.DataAccess.DataRequest = new Common.DataRequest();
+            WELRINO.Base.Include.DataAccess.DataRequest.Client = new Common.DataClient();
             WELRINO.Base.Include.DataAccess.DataRequest.Key = Application.Current.Properties["Account"].ToString();
             WELRINO.Base.Include.DataAccess.DataRequest.Secret = Application.Current.Properties["Password"].ToString();
             var ResourceHelper = new LocalResource("");

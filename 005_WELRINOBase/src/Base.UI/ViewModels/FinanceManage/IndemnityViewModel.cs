@@ -9,15 +9,11 @@ namespace WELRINO.Base.ViewModels.FinanceManage
     using Common;
     using Common.Utils;
     using Include.DataAccess;
-    using Include.Localization;
-    using Include.Security;
-    using Include.UserControls;
     using Microsoft.Practices.Prism.Commands;
     using Microsoft.Practices.Prism.ViewModel;
     using Views.FinanceManage;
     using Data;
     using System.ComponentModel;
-    using Base.Include;
     using Views.WIN;
 
     internal class IndemnityViewModel : NotificationObject

@@ -7,7 +7,6 @@ namespace WELRINO.Base.ViewModels.FinanceManage
     using Common.Utils;
     using Data;
     using Include.DataAccess;
-    using Include.Localization;
     using Microsoft.Practices.Prism.Commands;
     using Microsoft.Practices.Prism.ViewModel;
     using Microsoft.Win32;

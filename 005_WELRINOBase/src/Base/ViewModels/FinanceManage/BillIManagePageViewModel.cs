@@ -12,7 +12,6 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using WELRINO.Base.Data;
 using WELRINO.Base.Include.DataAccess;
-using WELRINO.Base.Include.Helper;
 using WELRINO.Base.Utils;
 using WELRINO.Base.Views.FinanceManage;
 using WELRINO.Base.Views.WIN;
@@ -26,8 +25,6 @@ using System.Text;
 using System.Net.Mime;
 using System.Diagnostics;
 using System.IO;
-using WELRINO.Base.Model;
-using WELRINO.Base.Include.SqlHelper;
 using Common.Ext;
 
 

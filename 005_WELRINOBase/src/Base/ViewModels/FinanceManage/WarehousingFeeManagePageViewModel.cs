@@ -18,7 +18,6 @@ using System.Windows.Shapes;
 using WELRINO.Base.Data;
 using WELRINO.Base.Include;
 using WELRINO.Base.Include.DataAccess;
-using WELRINO.Base.ViewModels.ReceiptManage;
 using WELRINO.Base.Views.FinanceManage;
 using WELRINO.Base.Views.WIN;
 

@@ -1,11 +1,5 @@
-using Base.Models;
-using Base.Models.DestroyOrder;
-using Base.ViewModels;
-using Base.Views.WIN;
 using Common;
 using Common.Controls;
-using Common.Enums;
-using Common.Langs;
 using WELRINO.Base.Models;
 using NPOI.HSSF.Util;
 using NPOI.SS.Formula.Functions;
@@ -13,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Common.Services;
 using Newtonsoft.Json;
-using Base.Services;
 
 namespace WELRINO.Base.Views.DestroyOrder
 {

@@ -1,15 +1,9 @@
-using Base.Models;
 using Common;
-using Common.Enums;
-using Common.Langs;
 using WELRINO.Base.Models;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using Common.Services;
-using Base.Services;
-using WELRINO.Base.Services;
-using WELRINO.Base.BaseServices;
 using System.Windows.Forms;
 using TextBox = System.Windows.Controls.TextBox;
 

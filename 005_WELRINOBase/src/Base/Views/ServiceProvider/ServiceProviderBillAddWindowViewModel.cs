@@ -420,7 +420,7 @@ namespace WELRINO.Base.Views.ServiceProvider
 
 
                 string json = JsonConvert.SerializeObject(data);
-                WELRINO.Base.Include.DataAccess.Result result = DataRequest.Post<int?>("/serviceProviderBill/add", json, 300000);
+                Common.Result<int?> result = DataRequest.Post<int?>("/serviceProviderBill/add", json, 300000);
 
                 if (result.Status == "success")
                 {

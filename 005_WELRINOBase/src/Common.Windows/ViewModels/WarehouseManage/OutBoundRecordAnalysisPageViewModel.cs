@@ -16,16 +16,12 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
 using WELRINO.Base.Data;
-using WELRINO.Base.FinanceManage;
-using WELRINO.Base.IdentityServer;
 using WELRINO.Base.Include;
 using WELRINO.Base.Include.DataAccess;
-using WELRINO.Base.Include.Lib.OverSea.ThreeEightsCredited;
 using WELRINO.Base.ViewModels.FinanceManage;
 using WELRINO.Base.Views.WarehouseManage;
 using WELRINO.Base.Views.WIN;
 using WELRINO.Base.Utils;
-using WELRINO.Base.Include.SelfCalculateFees;
 using Newtonsoft.Json;
 
 namespace WELRINO.Base.ViewModels.WarehouseManage

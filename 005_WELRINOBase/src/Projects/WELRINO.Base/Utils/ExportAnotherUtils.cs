@@ -10,7 +10,6 @@ using Common.Ext.Models;
 using Common.Utils;
 using Microsoft.Win32;
 using WELRINO.Base.Data;
-using WELRINO.Base.Include.Comparer;
 
 namespace WELRINO.Base.Utils
 {

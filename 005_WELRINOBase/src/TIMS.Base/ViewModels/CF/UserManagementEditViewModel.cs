@@ -9,7 +9,6 @@ using WELRINO.Base.Data;
 using WELRINO.Base.Include.DataAccess;
 using WELRINO.Base.Utils;
 using WELRINO.Base.Views.CF;
-using WELRINO.Base.Views.RPT;
 
 namespace WELRINO.Base.ViewModels.CF
 {

@@ -35,12 +35,12 @@ namespace WELRINO.Base.ViewModels.LineChinel
                 var param = new {modelCode=Converter.Convert<string>(ExpressModelCode), waybillNum = Converter.Convert<string>(WaybillNum) };
                 if (string.IsNullOrWhiteSpace(param.modelCode))
                 {
-                    MessageBox.Show(Language.Get("Lang.ExpressModel","Lang.Alert.Required"));
+                    MessageBox.Show(Language.Get("Lang.Alert.Required","Lang.ExpressModel"));
                     return;
                 }
                 if (string.IsNullOrWhiteSpace(param.waybillNum))
                 {
-                    MessageBox.Show(Language.Get("Lang.WaybillNumber", "Lang.Alert.Required"));
+                    MessageBox.Show(Language.Get("Lang.Alert.Required", "Lang.WaybillNumber"));
                     return;
                 }
                 string waybillnummodel = JsonConvert.SerializeObject(param);

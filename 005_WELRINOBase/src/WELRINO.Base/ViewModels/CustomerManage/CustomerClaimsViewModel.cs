@@ -16,6 +16,7 @@ using System.Text;
 using System.Windows;
 using WELRINO.Base.Data;
 using WELRINO.Base.Include;
+using DataAccess = WELRINO.Base.Include.DataAccess;
 using WELRINO.Base.Models;
 using System.ComponentModel;
 using Common.Views;

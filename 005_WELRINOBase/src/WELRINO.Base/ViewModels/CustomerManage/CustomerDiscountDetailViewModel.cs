@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows;
 using System.Linq;
-using Data = WELRINO.Base.Models.Data;
 using WELRINO.Base.Views.WIN;
 
 namespace WELRINO.Base.ViewModels.CustomerManage

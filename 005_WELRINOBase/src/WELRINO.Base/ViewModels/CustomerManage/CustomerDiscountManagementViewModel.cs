@@ -2,7 +2,6 @@ using Common;
 using Common.Utils;
 using WELRINO.Base.Data;
 using WELRINO.Base.Include.DataAccess;
-using WELRINO.Base.Include.Plugin;
 using WELRINO.Base.Models;
 using WELRINO.Base.Views.CustomerManage;
 using Microsoft.Practices.Prism.Commands;
@@ -15,7 +14,6 @@ using System.Reflection;
 using System.Windows;
 using System.Diagnostics;
 using System.Linq;
-using Data = WELRINO.Base.Models.Data;
 using WELRINO.Base.Views.WIN;
 
 

@@ -10,7 +10,6 @@ using System.Text;
 using System.Windows;
 using WELRINO.Base.Data;
 using WELRINO.Base.Include.DataAccess;
-using WELRINO.Base.Model.Base;
 using WELRINO.Base.Utils;
 
 namespace WELRINO.Base.ViewModels.LineChinel

@@ -20,10 +20,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using WELRINO.Base.Data;
 using WELRINO.Base.Include.DataAccess;
-using WELRINO.Base.Include.Files;
-using WELRINO.Base.Include.Helpers;
-using WELRINO.Base.Include.Logger;
-using WELRINO.Base.Include.SimQuery;
 using WELRINO.Base.Views.ServiceProvider;
 
 namespace WELRINO.Base.ViewModels.ServiceProvider

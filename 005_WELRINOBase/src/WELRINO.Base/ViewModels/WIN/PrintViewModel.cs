@@ -4,9 +4,7 @@ using Microsoft.Practices.Prism.ViewModel;
 using System;
 using System.Data;
 using System.Windows;
-using WELRINO.Base.Enums;
 using WELRINO.Base.Include.DataAccess;
-using WELRINO.Base.Include.Utils;
 
 namespace WELRINO.Base.ViewModels
 {

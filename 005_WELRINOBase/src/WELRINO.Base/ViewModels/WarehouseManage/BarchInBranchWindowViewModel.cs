@@ -1,12 +1,6 @@
 using Common;
 using Common.Ext.Models;
 using Common.Ext;
-using Common.Ext.Visitor;
-using Common.Ext.Visitor.Excel;
-using Common.Ext.Visitor.Model;
-using Common.Ext.Visitor.Select;
-using Common.Include;
-using Common.Include.DataAccess;
 using Common.Models;
 using Common.Utils;
 using Microsoft.Practices.Prism.Commands;

@@ -5,13 +5,9 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using Common.Services;
 using WELRINO.Base.Models;
-using Base.ViewModels;
-using WELRINO.Base.Services;
 using System.Windows;
 using Common;
-using Base.Views.WIN;
 using Plugins;
-using WELRINO.Base.BaseServices;
 
 namespace WELRINO.Base.Views.FinanceManage
 {

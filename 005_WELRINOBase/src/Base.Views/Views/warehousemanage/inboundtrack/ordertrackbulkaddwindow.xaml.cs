@@ -2,11 +2,9 @@ using Common;
 using Common.Controls;
 using Common.Model;
 using Common.Utils;
-using Common.ValueConverter;
 using Newtonsoft.Json;
 using System.Windows;
 using System.Windows.Controls;
-using WELRINO.Base.Common;
 
 namespace WELRINO.Base.Views.WarehouseManage
 {

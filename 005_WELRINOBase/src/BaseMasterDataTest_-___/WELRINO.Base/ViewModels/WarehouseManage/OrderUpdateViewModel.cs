@@ -15,7 +15,6 @@ using System.Windows.Controls;
 using WELRINO.Base.Data;
 using WELRINO.Base.Include.DataAccess;
 using WELRINO.Base.Utils;
-using WELRINO.Base.Views.ViewCommon;
 
 namespace WELRINO.Base.ViewModels.WarehouseManage
 {

@@ -1,10 +1,7 @@
 using Common;
-using Common.Drag;
-using Common.DragDrop;
 using Common.Export;
 using Common.Utils;
 using Common.Views;
-using Common.Views.DialogWindow;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using Newtonsoft.Json;
@@ -15,7 +12,6 @@ using System.Linq;
 using WELRINO.Base.Data;
 using WELRINO.Base.Include.DataAccess;
 using WELRINO.Base.Models;
-using WELRINO.Base.Views.Shared;
 
 namespace WELRINO.Base.ViewModels.ServiceProvider
 {

@@ -1,9 +1,7 @@
 using Common.Export;
 using Common.Utils;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.ViewModel;
-using Microsoft.Practices.Prism.Regions;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

@@ -11,7 +11,6 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using System.Collections.Generic;
 using WELRINO.Base.Include.DataAccess;
-using WELRINO.Base.Button;
 using Newtonsoft.Json;
 using WELRINO.Base.Views.CF;
 using WELRINO.Base.Data;

@@ -4,6 +4,7 @@ using System.Text;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Prism.Commands;
 using System.Windows;
+using Common;
 using Common.Utils;
 using Newtonsoft.Json;
 using WELRINO.Base.Utils;

@@ -1,6 +1,5 @@
 using Common.Utils;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.Prism.ViewModel;
 using Newtonsoft.Json;
 using NPOI.SS.Formula.Functions;

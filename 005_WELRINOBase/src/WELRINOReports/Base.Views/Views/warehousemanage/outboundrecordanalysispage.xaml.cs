@@ -1,6 +1,5 @@
 using Common;
 using Common.Controls;
-using Common.Helper;
 using Common.Model;
 using Common.Utils;
 using System.Windows.Controls;

@@ -1,7 +1,5 @@
 using Common;
 using Common.Controls;
-using Common.Helper;
-using Common.ValueConverter;
 using System.Windows.Controls;
 
 namespace WELRINO.Base.Views.WarehouseManage

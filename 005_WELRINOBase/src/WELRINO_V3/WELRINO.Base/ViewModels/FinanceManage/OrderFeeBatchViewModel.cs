@@ -1,5 +1,4 @@
 using Common;
-using Common.Models.Universal;
 using Common.Utils;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
@@ -15,6 +14,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using WELRINO.Base.Data;
 using WELRINO.Base.Include;
+using DataAccess = WELRINO.Base.Include.DataAccess;
 using WELRINO.Base.Include.DataAccess;
 
 namespace WELRINO.Base.ViewModels.FinanceManage

@@ -15,11 +15,8 @@ using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Win32;
 using NPOI.SS.Formula.Functions;
 using Smith.WPF.HtmlEditor;
-using WELRINO.Base.Action;
 using WELRINO.Base.Data;
 using WELRINO.Base.Include.DataAccess;
-using WELRINO.Base.View.Warehouse;
-using static WELRINO.Base.Include.Dictionaries.DictionaryManagement.ChineseZipCode;
 
 namespace WELRINO.Base.ViewModels.FinanceManage
 {

@@ -2,14 +2,11 @@ using System;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using System.ComponentModel.Composition;
-using WELRINO.Base.Include.Event;
 using WELRINO.Base.Views.BulkyFreightException;
-using WELRINO.Base.Include.Log;
 using Common.Utils;
 using WELRINO.Base.Include;
 using WELRINO.Base.Data;
 using System.Windows;
-using WELRINO.Base.Events;
 using WELRINO.Base.Views.WarehouseManage;
 
 namespace WELRINO.Base.ViewModels.WarehouseManage

@@ -1,9 +1,8 @@
-using Common.Langs;
 using ICSharpCode.AvalonEdit.Highlighting;
 using System;
 using System.Windows;
 
-namespace WELRINO.Base.Views.WIN
+namespace Common.Views
 {
     /// <summary>
     /// 通用文本查看窗口
