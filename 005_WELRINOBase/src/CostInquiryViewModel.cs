@@ -12,6 +12,7 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using WELRINO.Base.Data;
 using WELRINO.Base.Include;
+using DataAccess = WELRINO.Base.Include.DataAccess;
 using WELRINO.Base.Models;
 using WELRINO.Base.Views.FM;
 using WELRINO.Base.Views.WIN;

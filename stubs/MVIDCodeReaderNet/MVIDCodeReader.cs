@@ -29,7 +29,6 @@ namespace MVIDCodeReaderNet
         [StructLayout(LayoutKind.Sequential)]
         public struct MVID_CAMERA_INFO
         {
-            public uint nCamType;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
             public string chModelName;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
@@ -47,20 +46,12 @@ namespace MVIDCodeReaderNet
         [StructLayout(LayoutKind.Sequential)]
         public struct MVID_PROC_PARAM
         {
-            public IntPtr pImageBuf;
-            public uint nImageLen;
-            public MVID_IMAGE_TYPE enImageType;
-            public ushort nWidth;
-            public ushort nHeight;
         }
 
         [StructLayout(LayoutKind.Sequential)]
         public struct MVID_CAM_INTVALUE_EX
         {
             public long nCurValue;
-            public long nMax;
-            public long nMin;
-            public long nInc;
         }
 
         [StructLayout(LayoutKind.Sequential)]
@@ -117,7 +108,7 @@ namespace MVIDCodeReaderNet
             {
                 if (cameraInfo == IntPtr.Zero)
                 {
-                    var info = new MVID_CAMERA_INFO { nCamType = 1, chModelName = "ID-StandIn", chSerialNumber = "SIM00001" };
+                    var info = new MVID_CAMERA_INFO { chModelName = "ID-StandIn", chSerialNumber = "SIM00001" };
                     cameraInfo = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(MVID_CAMERA_INFO)));
                     Marshal.StructureToPtr(info, cameraInfo, false);
                 }
@@ -157,8 +148,6 @@ namespace MVIDCodeReaderNet
                 case "PayloadSize": pstIntValue.nCurValue = Width * Height; break;
                 default: return MVID_CR_E_NOT_FOUND;
             }
-            pstIntValue.nMin = pstIntValue.nMax = pstIntValue.nCurValue;
-            pstIntValue.nInc = 1;
             return MVID_CR_OK;
         }
 

@@ -16,6 +16,7 @@ using Xunit;
 namespace Enterprise.Tests.Devices
 {
     /// <summary>The GalviLor ScanWeight plug-in, imported through MEF as a host would, fed by a loopback client playing the volume measurer.</summary>
+    [Collection("WinForms")] // one WinForms user at a time: Mono crashes when two threads start it together
     public class GalviLorTests : IDisposable
     {
         private readonly ScanWeight plugin;

@@ -26,10 +26,11 @@ namespace Enterprise.Tests.Devices
             plc.Dispose();
         }
 
-        /// <summary>The PLC handles frames in order, so once a later read is answered an earlier write has landed.</summary>
-        private int AfterWrite(int register)
+        /// <summary>Gives a written frame time to cross the line (the manager does not wait for the PLC's ACK), then reads the register.</summary>
+        private int AfterWrite(int register, int expected)
         {
-            manager.GetPLCStatus(port);
+            for (int i = 0; i < 20 && plc[register] != expected; i++)
+                Thread.Sleep(50);
             return plc[register];
         }
 
@@ -54,24 +55,24 @@ namespace Enterprise.Tests.Devices
         public void SortingGoodsWritesTheExitToD150()
         {
             manager.SortingGoods(port, "3");
-            Assert.Equal(3, AfterWrite(150));
+            Assert.Equal(3, AfterWrite(150, 3));
             manager.SortingGoods(port, "88");
-            Assert.Equal(0x88, AfterWrite(150));
+            Assert.Equal(0x88, AfterWrite(150, 0x88));
             manager.SortingGoods(port, "no such exit"); // anything else goes to exit 5
-            Assert.Equal(5, AfterWrite(150));
+            Assert.Equal(5, AfterWrite(150, 5));
         }
 
         [Fact]
         public void SortHeightAndResetWriteTheirRegisters()
         {
             Assert.True(manager.Sort(port, 18));
-            Assert.Equal(18, AfterWrite(150));
+            Assert.Equal(18, AfterWrite(150, 18));
             Assert.True(manager.SetHeight(port, 200));
-            Assert.Equal(200, AfterWrite(152));
+            Assert.Equal(200, AfterWrite(152, 200));
             manager.Reset(port, true);
-            Assert.Equal(3, AfterWrite(160));
+            Assert.Equal(3, AfterWrite(160, 3));
             manager.Reset(port, false);
-            Assert.Equal(2, AfterWrite(160));
+            Assert.Equal(2, AfterWrite(160, 2));
         }
 
         [Fact]

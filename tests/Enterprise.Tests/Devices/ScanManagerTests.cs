@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Forms;
 using MELNOLIA.SDK.ScanMgr;
 using MVIDCodeReaderNet;
@@ -6,6 +7,7 @@ using Xunit;
 namespace Enterprise.Tests.Devices
 {
     /// <summary>ScanManager1 against the code-reader stand-in. Needs an X display: the tests run under xvfb-run.</summary>
+    [Collection("WinForms")] // one WinForms user at a time: Mono crashes when two threads start it together
     public class ScanManagerTests
     {
         [Fact]
@@ -14,8 +16,8 @@ namespace Enterprise.Tests.Devices
             using (var form = new Form())
             using (var picture = new PictureBox { Parent = form, Width = 320, Height = 240 })
             {
-                form.CreateControl();
-                picture.CreateControl();
+                Assert.NotEqual(IntPtr.Zero, form.Handle);   // the manager shows frames through the window's thread
+                Assert.NotEqual(IntPtr.Zero, picture.Handle);
                 var scanner = new ScanManager1();
                 Assert.Equal("Open Success", scanner.OpenDevice(picture, true));
                 try

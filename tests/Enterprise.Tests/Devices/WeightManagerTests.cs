@@ -59,7 +59,6 @@ namespace Enterprise.Tests.Devices
             using (var port = Open(scale))
             {
                 scale.Place(1234);
-                System.Threading.Thread.Sleep(100);
                 Assert.Equal(1234, new WeightManager().GetWeightDataByBH(port));
             }
         }

@@ -1,6 +1,5 @@
 using Common;
 using Common.Models;
-using Microsoft.Practices.Prism.Regions;
 using System.Collections.Generic;
 using System.Linq;
 

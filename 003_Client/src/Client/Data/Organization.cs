@@ -3,8 +3,8 @@ using System.Linq;
 using Common;
 using Common.Models;
 using Common.Utils;
-using Client.Models;
-using Client;
+using WELRINO.Base.Models;
+using WELRINO.Base;
 
 namespace Client.Data {
     public class Organization:CollectionMarkupExtension<OrganizationModel> {

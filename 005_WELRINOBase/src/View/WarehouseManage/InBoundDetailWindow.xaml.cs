@@ -11,6 +11,7 @@ namespace WELRINO.Base.Views.WarehouseManage
         public InBoundDetailWindow()
         {
             InitializeComponent();
+            Loaded += (s, e) => (DataContext as WELRINO.Base.ViewModels.WarehouseManage.InBoundDetailViewModel).LoadedCommand.Execute();
         }
     }
 }

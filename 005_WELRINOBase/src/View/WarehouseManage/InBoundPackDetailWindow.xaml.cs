@@ -11,6 +11,7 @@ namespace WELRINO.Base.Views.WarehouseManage
         public InBoundPackDetailWindow()
         {
             InitializeComponent();
+            Loaded += (s, e) => (DataContext as WELRINO.Base.ViewModels.WarehouseManage.InBoundPackDetailWindowViewModel).LoadedCommand.Execute();
         }
     }
 }

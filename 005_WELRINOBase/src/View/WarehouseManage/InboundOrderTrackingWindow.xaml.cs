@@ -10,6 +10,7 @@ namespace WELRINO.Base.Views.WarehouseManage
         public InboundOrderTrackingWindow()
         {
             InitializeComponent();
+            Loaded += (s, e) => (DataContext as WELRINO.Base.ViewModels.WarehouseManage.InboundOrderTrackingViewModel).QueryCommand.Execute();
         }
     }
 }

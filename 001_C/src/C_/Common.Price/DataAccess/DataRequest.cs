@@ -15,9 +15,7 @@ namespace DataAccess
 
         public static DataTable Query(string sql, object[] parameters, DataColumn addCheckBox = null, bool loading = true) => Client.Query(sql, parameters, addCheckBox);
 
-        public static Dictionary<string, object> QueryDictionary(string sql, object[] parameters, bool isFirstRow) => Client.QueryDictionary(sql, parameters);
-
-        public static List<T> QueryList<T>(string sql, params object[] parameters) => Client.QueryList<T>(sql, parameters);
+        public static Dictionary<string, object> QueryDictionary(string sql, object[] parameters, bool isFirstRow) => Client.QueryDictionary(sql, parameters, isFirstRow);
 
         public static Result<T> Post<T>(string url, string data = "", int timeout = 0) => Client.Post<T>(url, data, timeout);
     }

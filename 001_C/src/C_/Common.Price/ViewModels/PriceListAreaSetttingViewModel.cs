@@ -7,7 +7,7 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using DataAccess;
 using Newtonsoft.Json;
-using Common.Price.Models;
+using WELRINO.Base.Models;
 using Common.Price.Data;
 using Common.Utils;
 using Common.Export;
@@ -154,8 +154,8 @@ namespace Common.Price.ViewModels
         //-------------------------------------------------------
         public PriceListAreaSettingViewModel()
         {
-            SaveDataDes = new Data.Destination().ProvideValue();
-            DataDes = new Data.Destination().ProvideValue();
+            SaveDataDes = new WELRINO.Base.Data.Destination().ProvideValue();
+            DataDes = new WELRINO.Base.Data.Destination().ProvideValue();
             QueryCommand = new DelegateCommand(this.Query);
             AddCommand = new DelegateCommand(this.Add);
             SaveCommand = new DelegateCommand(this.Save);

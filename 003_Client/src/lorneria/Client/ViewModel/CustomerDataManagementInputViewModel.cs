@@ -12,7 +12,7 @@ using System.Net;
 using System.Windows;
 using Client.Views;
 using Newtonsoft.Json;
-using Client.Properties;
+using Common;
 using Microsoft.Win32;
 using System.ComponentModel;
 using System.IO;

@@ -4,7 +4,7 @@ using Common.Utils;
 using WELRINO.Base.Data;
 using WELRINO.Base.Include.DataAccess;
 using WELRINO.Base.Views.WIN;
-using WELRINO.Base.ViewModels.WIN;
+using WELRINO.Base.ViewModels.CustomerManage;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using Newtonsoft.Json;

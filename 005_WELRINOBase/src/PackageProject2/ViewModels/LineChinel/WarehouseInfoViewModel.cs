@@ -87,6 +87,7 @@ namespace WELRINO.Base.ViewModels.LineChinel
             DeleteCommand = new DelegateCommand(Delete);
             UpdateCommand = new DelegateCommand(update);
             DataTable = new DataTable();
+            DataTable.Columns.Add("ID");
             DataTable.Columns.Add("CODE");
             DataTable.Columns.Add("NAME");
             DataTable.Columns.Add("STATUS");
@@ -108,6 +109,7 @@ namespace WELRINO.Base.ViewModels.LineChinel
             {
                 DataRow row = null;
                 row = DataTable.NewRow();
+                row["ID"] = item["id"]?.ToString();
                 row["CODE"] = item["code"].ToString();
                 row["NAME"] = item["name"].ToString();
                 row["STATUS"] = item["status"].ToString();

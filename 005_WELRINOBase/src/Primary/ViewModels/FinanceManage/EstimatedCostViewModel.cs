@@ -155,7 +155,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                         foreach (var row in selection)
                         {
                             var
-                               s = new sendoutOrder<string>(Converter.Convert<string>(row["WAYBILL_NUM"]));
+                               s = new { waybillNum = Converter.Convert<string>(row["WAYBILL_NUM"]) };
                             string ss = (JsonConvert.SerializeObject(s));
                             var result = DataRequest
                                 .Post<Dictionary<string,object>>(

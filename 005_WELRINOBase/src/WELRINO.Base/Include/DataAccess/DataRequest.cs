@@ -27,9 +27,9 @@ namespace WELRINO.Base.Include.DataAccess
 
         public static DataTable Query(string sql, object[] parameters, DataColumn addCheckBox = null, bool loading = true) => Client.Query(sql, parameters, addCheckBox);
 
-        public static Dictionary<string, object> QueryDictionary(string sql, bool isFirstRow = true) => Client.QueryDictionary(sql, null);
+        public static Dictionary<string, object> QueryDictionary(string sql, bool isFirstRow = false) => Client.QueryDictionary(sql, null, isFirstRow);
 
-        public static Dictionary<string, object> QueryDictionary(string sql, object[] parameters, bool isFirstRow) => Client.QueryDictionary(sql, parameters);
+        public static Dictionary<string, object> QueryDictionary(string sql, object[] parameters, bool isFirstRow) => Client.QueryDictionary(sql, parameters, isFirstRow);
 
         public static Dictionary<string, object> QueryDictionary(string sql, params object[] parameters) => Client.QueryDictionary(sql, parameters);
 

@@ -201,7 +201,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                     return;
                 }
                 List<Object> list = new List<Object>();
-                d<int> objDeleteReceivable = new d<int>(BillId);
+                var objDeleteReceivable = new { id = BillId };
                 list.Add(objDeleteReceivable);
                 string jsonStr = JsonConvert.SerializeObject(list);
                 var result = DataRequest.Post<int?>("/fm/clientBill/generateReceivable", jsonStr, 300000);
@@ -436,7 +436,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                             MessageBox.Show(Language.Get("Lang.BillPaid"));
                             return;
                         }
-                        bk<int,int?,decimal?,string> objAddReceivable = new bk<int, int?, decimal?,string>(BillId, PayMethod, Converter.Convert<decimal?>(Money),Instructions);
+                        var objAddReceivable = new { billId = BillId, payType = PayMethod, amount = Converter.Convert<decimal?>(Money), instructions = Instructions };
                         if (BillType == "ZZ-EUB")
                         {
                             if (objAddReceivable.payType == 1)
@@ -488,7 +488,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                         }
                         try
                         {
-                            bl<int?, int, int?, decimal?, string> objModReceivable = new bl<int?, int, int?, decimal?, string>(Converter.Convert<int?>(Row["ID"]), BillId, PayMethod, Converter.Convert<decimal?>(Money), Instructions);
+                            var objModReceivable = new { id = Converter.Convert<int?>(Row["ID"]), billId = BillId, payType = PayMethod, amount = Converter.Convert<decimal?>(Money), instructions = Instructions };
                             if (BillType == "ZZ-EUB")
                             {
                                 if (objModReceivable.payType == 1)
@@ -564,9 +564,9 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                             List<Object> list = new List<Object>();
                             foreach (var item in row)
                             {
-                                d<int?> objDeleteReceivable = new d<int?>(
-                                    Converter.Convert<int?>(item["ID"])
-                                    );
+                                var objDeleteReceivable = new {
+                                    id = Converter.Convert<int?>(item["ID"])
+                                    };
 
                                 if (!objDeleteReceivable.id.HasValue)
                                 {

@@ -107,7 +107,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
         }
         private void Save(Window win)
         {
-            bm<int?,int?,string, double?, string, string, string,int> arg = new bm<int?,int?,string, double?, string, string, string,int>(Id,ClientId,WaybillNum, Amount, Type, ManagerName, Description,1);
+            var arg = new { Id, clientId = ClientId, waybillNum = WaybillNum, amount = Amount, type = Type, managerName = ManagerName, description = Description, source = 1 };
             if (!arg.clientId.HasValue && string.IsNullOrEmpty(arg.waybillNum))
             {
                 MessageBox.Show(Language.Get("Lang.NeedClientorWaybillNum"));

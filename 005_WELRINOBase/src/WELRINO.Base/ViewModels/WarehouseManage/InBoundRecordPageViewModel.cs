@@ -687,7 +687,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
             }
             foreach (string id in selectdata)
             {
-                var pars = JsonConvert.SerializeObject(new d<string>(id));
+                var pars = JsonConvert.SerializeObject(new { id = id });
                 Result<object> retA = DataRequest.Post<object>(@"/welrino/sendin/export", pars, 300000);
                 if (retA.Status == "success")
                 {
@@ -1006,7 +1006,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                             IsLoading = true;
                             foreach (var item in OrderList)
                             {
-                                object s = new bg<string>(item.ToString());
+                                object s = new { shippingNum = item.ToString() };
                                 pars.Add(s);
                             }
                             string YandOrder = JsonConvert.SerializeObject(pars);
@@ -1052,7 +1052,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                             IsLoading = true;
                             foreach (var item in OrderList)
                             {
-                                object s = new bg<string>(item.ToString());
+                                object s = new { shippingNum = item.ToString() };
                                 pars.Add(s);
                             }
                             string YandOrder = JsonConvert.SerializeObject(pars);

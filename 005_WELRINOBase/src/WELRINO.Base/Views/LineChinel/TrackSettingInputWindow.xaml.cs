@@ -13,6 +13,7 @@ namespace WELRINO.Base.Views
         public TrackSettingInputWindow()
         {
             InitializeComponent();
+            Loaded += (s, e) => (DataContext as ViewModels.TrackSettingInputViewModel).QueryCommand.Execute();
         }
     }
 }

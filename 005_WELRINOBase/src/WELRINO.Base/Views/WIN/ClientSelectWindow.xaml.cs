@@ -33,6 +33,7 @@ namespace WELRINO.Base.Views.WIN
         public ClientSelectWindow()
         {
             InitializeComponent();
+            Loaded += (s, e) => (DataContext as WELRINO.Base.ViewModels.ClientSelectWindowViewModel)?.LoadedCommand.Execute();
         }
     }
 }

@@ -13,6 +13,7 @@ namespace WELRINO.Base.Views
         public OrderProblemAddWindow()
         {
             InitializeComponent();
+            Loaded += (s, e) => (DataContext as WELRINO.Base.ViewModels.OrderProblemAddWindowViewModel).InitCommand.Execute();
         }
     }
 

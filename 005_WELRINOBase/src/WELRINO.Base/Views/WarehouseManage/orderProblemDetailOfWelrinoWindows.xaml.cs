@@ -11,6 +11,7 @@ namespace WELRINO.Views
         public OrderProblemDetailOfWelrinoWindows()
         {
             InitializeComponent();
+            Loaded += (s, e) => (DataContext as OrderProblemDetailOfWelrinoViewModel).QueryCommand.Execute();
         }
 
         private void ImageClick(object sender, MouseButtonEventArgs e)

@@ -12,6 +12,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows;
+using WELRINO.Base.ViewModels.LineChinel;
 
 namespace Common.Price.ViewModels
 {

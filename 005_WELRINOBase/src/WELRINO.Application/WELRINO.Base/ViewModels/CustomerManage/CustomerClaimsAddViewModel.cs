@@ -302,7 +302,7 @@ namespace WELRINO.Base.ViewModels.CustomerManage
                 SaveData = DiscountData;
                 for (int i = 0; i < DiscountData.Rows.Count; i++)
                 {
-                    v<string, string> v = new v<string, string>(DiscountData.Rows[i]["EXPRESS_MODEL_CODE"].ToString(), DiscountData.Rows[i]["DISCOUNT"].ToString());
+                    var v = new { expressModelCode = DiscountData.Rows[i]["EXPRESS_MODEL_CODE"].ToString(), discount = DiscountData.Rows[i]["DISCOUNT"].ToString() };
                     for (int m = i + 1; m < SaveData.Rows.Count; m++)
                     {
                         if (SaveData.Rows[m]["EXPRESS_MODEL_CODE"].ToString() == v.expressModelCode)
@@ -316,7 +316,7 @@ namespace WELRINO.Base.ViewModels.CustomerManage
             }
             if (Id == null)
             {
-                var add = new w<int?, decimal?, decimal?, decimal?, decimal?, DateTime?, DateTime?, string, int, decimal?, int?, List<object>>(ClientId, TotalMoney, Damages, Compensation, DeductibleAmount, Converter.Convert<DateTime?>(StartTime), Converter.Convert<DateTime?>(EndTime), Memo, 1, ArrearsAmount, IsCanShip, list);
+                var add = new { clientid = ClientId, totalAmount = TotalMoney, pcAmount = Damages, bcAmount = Compensation, deductionAmount = DeductibleAmount, deductionBeginDate = Converter.Convert<DateTime?>(StartTime), deductionEndDate = Converter.Convert<DateTime?>(EndTime), memo = Memo, cl = 1, arrearsAmount = ArrearsAmount, isCanShip = IsCanShip, discountList = list };
                 if (string.IsNullOrWhiteSpace(Converter.Convert<string>(ClientId)))
                 {
                     MessageBox.Show(Language.Get("Lang.Alert.Required", "Lang.ClientName"));
@@ -337,7 +337,7 @@ namespace WELRINO.Base.ViewModels.CustomerManage
             }
             else
             {
-                var update = new w<int?, decimal?, decimal?, decimal?, decimal?, DateTime?, DateTime?, string, int?, decimal?, int?, List<object>>(Id, TotalMoney, Damages, Compensation, DeductibleAmount, StartTime, EndTime, Memo, Status, ArrearsAmount, IsCanShip, list);
+                var update = new { clientid = Id, totalAmount = TotalMoney, pcAmount = Damages, bcAmount = Compensation, deductionAmount = DeductibleAmount, deductionBeginDate = StartTime, deductionEndDate = EndTime, memo = Memo, cl = Status, arrearsAmount = ArrearsAmount, isCanShip = IsCanShip, discountList = list };
                 if (string.IsNullOrWhiteSpace(Converter.Convert<string>(Id)))
                 {
                     MessageBox.Show(Language.Get("Lang.Alert.Required", "Lang.ClientName"));

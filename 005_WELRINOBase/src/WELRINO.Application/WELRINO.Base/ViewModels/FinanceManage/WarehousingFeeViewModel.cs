@@ -237,7 +237,7 @@ i.depot_code depot_name,
                         ids += i["ID"].ToString() + ",";
                         Id = long.Parse(i["CLIENT_ID"].ToString());
                     }
-                    bu<string, long?> b = new bu<string, long?>(ids,Id);
+                    var b = new { fees = ids, clientId = Id };
                     try
                     {
                         string content = JsonConvert.SerializeObject(b);

@@ -15,6 +15,7 @@ public partial class PermitionInfoMaintainWindow : Window
     {
         this.InitializeComponent();
         treeElement.AddHandler(MouseWheelEvent, new MouseWheelEventHandler(treeview_MouseWheel), true);//添加子树滚动事件
+        Loaded += (s, e) => (DataContext as WELRINO.Base.ViewModels.CF.PermitionInfoMaintainViewmodel).LoadedCommand.Execute();
     }
 
     private T GetVisualChild<T>(DependencyObject parent) where T : Visual

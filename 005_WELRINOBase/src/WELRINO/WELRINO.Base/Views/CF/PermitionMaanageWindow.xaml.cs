@@ -11,5 +11,6 @@ public partial class PermitionMaanageWindow : Window
     public PermitionMaanageWindow()
     {
         InitializeComponent();
+        Loaded += (s, e) => (DataContext as WELRINO.Base.ViewModels.CF.PermitionMaanageWindowViewModel).LoadedCommand.Execute();
     }
 }

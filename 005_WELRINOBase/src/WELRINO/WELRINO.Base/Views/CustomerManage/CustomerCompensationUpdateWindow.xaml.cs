@@ -12,5 +12,6 @@ public partial class CustomerCompensationUpdateWindow : Window
     public CustomerCompensationUpdateWindow()
     {
         InitializeComponent();
+        Loaded += (s, e) => (DataContext as WELRINO.Base.ViewModels.CustomerManage.CustomerCompensationUpdateViewModel)?.QueryCommand.Execute(editor);
     }
 }

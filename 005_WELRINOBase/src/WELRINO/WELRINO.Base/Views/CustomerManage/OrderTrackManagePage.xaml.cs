@@ -10,5 +10,6 @@ public partial class OrderTrackManagePage : Page
     public OrderTrackManagePage()
     {
         InitializeComponent();
+        Loaded += (s, e) => (DataContext as WELRINO.Base.ViewModels.CustomerManage.OrderTrackManagePageViewModel).LoadedCommand.Execute();
     }
 }

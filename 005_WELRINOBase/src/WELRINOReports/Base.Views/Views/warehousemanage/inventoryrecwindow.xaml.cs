@@ -12,6 +12,7 @@ namespace WELRINO.Base.Views.WarehouseManage
         public InventoryRecWindow()
         {
             InitializeComponent();
+            Loaded += (s, e) => (DataContext as WELRINO.Base.ViewModels.WarehouseManage.InventoryRecWindowViewModel).QueryCommand.Execute();
         }
     }
 }

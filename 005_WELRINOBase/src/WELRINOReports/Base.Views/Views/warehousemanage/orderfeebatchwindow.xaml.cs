@@ -12,6 +12,7 @@ namespace WELRINO.Base.Views.WarehouseManage
         public OrderFeeBatchWindow()
         {
             InitializeComponent();
+            Loaded += (s, e) => (DataContext as WELRINO.Base.ViewModels.FinanceManage.OrderFeeBatchViewModel).RefreshCommand.Execute();
         }
     }
 }

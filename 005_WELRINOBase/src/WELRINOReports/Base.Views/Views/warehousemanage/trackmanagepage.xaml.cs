@@ -12,6 +12,7 @@ namespace WELRINO.Base.Views.WarehouseManage
         public TrackManagePage()
         {
             InitializeComponent();
+            Loaded += (s, e) => (DataContext as TrackManagePageViewModel).LoadedCommand.Execute();
         }
     }
 }

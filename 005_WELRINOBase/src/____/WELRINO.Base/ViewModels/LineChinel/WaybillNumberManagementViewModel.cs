@@ -70,7 +70,7 @@ namespace WELRINO.Base.ViewModels.LineChinel
             }
         }
 
-        public string Visible { get { return _visible; } set { _visible = value; this.RaisePropertyChanged("visible"); } }
+        public string Visible { get { return _visible; } set { _visible = value; this.RaisePropertyChanged("Visible"); } }
         private DataTable _saveData;
 
         public DataTable SaveData

@@ -10,7 +10,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Collections.Generic;
 
-namespace WELRINO.Base.ViewModels.WIN
+namespace WELRINO.Base.ViewModels.CustomerManage
 {
     public class TrackSelectedViewModel : NotificationObject
     {

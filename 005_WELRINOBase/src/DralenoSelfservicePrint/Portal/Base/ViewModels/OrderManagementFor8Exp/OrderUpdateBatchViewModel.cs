@@ -138,8 +138,8 @@ namespace WELRINO.Base.ViewModels.OrderManagementFor8Exp
             List<object> inputList = new List<object>();
             foreach (var item in DataRow)
             {
-                br<int, string> input = new br<int, string>(
-                    int.Parse(item["ID"].ToString()), Memo);
+                var input = new {
+                    id = int.Parse(item["ID"].ToString()), memo = Memo };
                 inputList.Add(input);
             }
 

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using System.ComponentModel.Composition;
-using WELRINO.Base.Views.BulkyFreightException;
 using Common.Utils;
 using WELRINO.Base.Include;
 using WELRINO.Base.Data;
