@@ -605,12 +605,13 @@ create table t_inventory_change (
   `inventory_id` bigint,
   `quantity` decimal(20,4),
   `sys_date` datetime,
-  `type` decimal(20,4)
+  `type` varchar(50)
 );
 create table t_inventory_down_detail (
   id bigint not null auto_increment primary key,
   `down_id` bigint,
-  `from_id` bigint
+  `from_id` bigint,
+  `from_quantity` decimal(20,4)
 );
 create table t_inventory_freeze (
   id bigint not null auto_increment primary key,
@@ -622,7 +623,12 @@ create table t_inventory_freeze (
 );
 create table t_inventory_history (
   id bigint not null auto_increment primary key,
-  `inventory_id` bigint
+  `inventory_id` bigint,
+  `depot_code` varchar(100),
+  `goods_id` bigint,
+  `quantity` decimal(20,4),
+  `waybill_num` varchar(100),
+  `create_date` datetime
 );
 create table t_label (
   id bigint not null auto_increment primary key,

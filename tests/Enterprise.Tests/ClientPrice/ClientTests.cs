@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Client.Data;
 using Client.Utils;
+using WELRINO.Base.Include;
 using Xunit;
 
 namespace Enterprise.Tests.ClientPrice

@@ -1,5 +1,6 @@
 using Client.Data;
 using Client.Utils;
+using WELRINO.Base.Include;
 using Client.View;
 using Common;
 using Common.Export;

@@ -7,18 +7,58 @@ namespace WELRINO.Base.Include
     public class SqlUtils
     {
         /// <summary>
-        /// SQL拼接: field in ('a','b') or field in (...), 每段最多1000项 (Oracle 的 IN 上限)
+        /// SQL拼接
         /// </summary>
-        /// <param name="list">需要拼接的list集合</param>
+        /// <param name="ids">需要拼接的list集合</param>
         /// <param name="field">拼接的字段</param>
+        public static string getOracleSQLIn(List<int> ids, string field)
+        {
+            int spage = 1000;                        // sql片段数
+            int maxsize = ids.Count;                 // 集合总数
+            int page = maxsize % spage;
+            if (0 == page)
+            {
+                page = maxsize / spage;              // 计算循环次数
+            }
+            else
+            {
+                page = maxsize / spage + 1;          // 计算循环次数
+            }
+            string str = "";
+            for (int j = 0; j < page; j++)
+            {
+                int sindex = j * spage;
+                int eindex = Math.Min((sindex + spage), maxsize);
+                String sids = string.Join(",", ids.GetRange(sindex, eindex - sindex).ToArray());
+                if (j != 0) str += " or ";
+                str += field + " in (" + sids + ") ";
+            }
+            return str;
+        }
+        /// <summary>
+        /// SQL拼接
+        /// </summary>
         public static string getOracleSQLIn(List<string> list, string field)
         {
             int spage = 1000;                        // sql片段数
-            string str = "";
-            for (int sindex = 0; sindex < list.Count; sindex += spage)
+            int maxsize = list.Count;                 // 集合总数
+            int page = maxsize % spage;
+            if (0 == page)
             {
-                if (sindex != 0) str += " or ";
-                str += field + " in " + getOracleSQLIn(list.GetRange(sindex, Math.Min(spage, list.Count - sindex))) + " ";
+                page = maxsize / spage;              // 计算循环次数
+            }
+            else
+            {
+                page = maxsize / spage + 1;          // 计算循环次数
+            }
+            string str = "";
+            for (int j = 0; j < page; j++)
+            {
+                int sindex = j * spage;
+                int eindex = Math.Min((sindex + spage), maxsize);
+                String sids = string.Join("','", list.GetRange(sindex, eindex - sindex).Select(s => s == null ? s : s.Replace("'", "''")).ToArray());
+                if (j != 0) str += " or ";
+                str += field + " in ('" + sids + "') ";
             }
             return str;
         }
@@ -31,9 +71,6 @@ namespace WELRINO.Base.Include
             return "('" + string.Join("','", list.Select(s => s == null ? s : s.Replace("'", "''"))) + "')";
         }
 
-        /// <summary>
-        /// 分页: 取第 rowsEnd+1 行到第 rowsStart 行
-        /// </summary>
         public static string ConvertSql(String sql, int rowsStart, int rowsEnd)
         {
             String s = String.Format("select * from (select i.*, rownum rn from ({0}) i where rownum <= {1}) where RN >{2}", sql, rowsStart, rowsEnd);

@@ -584,7 +584,7 @@ namespace MELNOLIA.Measure.Tools
                 gdata.exit = false;
                 while (!gdata.exit)
                 {
-                    String key = null; // 原为 Console.ReadLine()（演示遗留）：宿主程序的线程上没有控制台输入，等它会让 destroyPM 挂住
+                    String key = Console.ReadLine();
                     switch (key)
                     {
                         case "c":
