@@ -20,14 +20,15 @@ namespace Enterprise.Tests.ClientPrice
         [Fact]
         public void OrganizationListReadsActiveRowsAfterItsEmptyEntry()
         {
-            DataRequest.Post<int?>("/organization/add", JsonConvert.SerializeObject(new { name = "Shenzhen Hub T1", type = 2, status = 1 }));
-            DataRequest.Post<int?>("/organization/add", JsonConvert.SerializeObject(new { name = "Closed Hub T1", type = 2, status = 0 }));
+            string open = "Shenzhen Hub " + System.Guid.NewGuid(), closed = "Closed Hub " + System.Guid.NewGuid();
+            DataRequest.Post<int?>("/organization/add", JsonConvert.SerializeObject(new { name = open, type = 2, status = 1 }));
+            DataRequest.Post<int?>("/organization/add", JsonConvert.SerializeObject(new { name = closed, type = 2, status = 0 }));
 
             var list = new global::Client.Data.Organization { Optional = true }.ProvideValue();
 
             Assert.Equal("(None)", list[0].Name);
-            Assert.Equal((short)2, list.Single(o => o.Name == "Shenzhen Hub T1").Type);
-            Assert.DoesNotContain(list, o => o.Name == "Closed Hub T1");
+            Assert.Equal((short)2, list.Single(o => o.Name == open).Type);
+            Assert.DoesNotContain(list, o => o.Name == closed);
         }
     }
 }

@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using System;
 using System.Linq;
 using WELRINO.Base;
 using WELRINO.Base.Data;
@@ -21,21 +22,23 @@ namespace Enterprise.Tests.Server
         [Fact]
         public void AddedDepotIsListed()
         {
-            var added = DataRequest.Post<int?>("/depot/add", JsonConvert.SerializeObject(new { code = "LAX-T1", name = "Los Angeles T1" }));
+            string code = "LAX-" + Guid.NewGuid();
+            var added = DataRequest.Post<int?>("/depot/add", JsonConvert.SerializeObject(new { code, name = "Los Angeles" }));
 
             Assert.Equal("success", added.Status);
-            Assert.Contains(DataProvider.LoadDepot(), d => d.code == "LAX-T1" && d.name == "Los Angeles T1");
+            Assert.Contains(DataProvider.LoadDepot(), d => d.code == code && d.name == "Los Angeles");
         }
 
         [Fact]
         public void ServiceProviderListReadsRowsAfterItsEmptyEntry()
         {
-            DataRequest.Post<int?>("serviceProvider/add", JsonConvert.SerializeObject(new { name = "UPS Ground T1", contact = "Lee", status = 1 }));
+            string name = "UPS Ground " + Guid.NewGuid();
+            DataRequest.Post<int?>("serviceProvider/add", JsonConvert.SerializeObject(new { name, contact = "Lee", status = 1 }));
 
             var list = new ServiceProviderData { Optional = true }.ProvideValue();
 
             Assert.Null(list[0].Id);
-            var provider = list.Single(p => p.Name == "UPS Ground T1");
+            var provider = list.Single(p => p.Name == name);
             Assert.NotNull(provider.Id);
             Assert.Equal("Lee", provider.Contact);
             Assert.Equal((short?)1, provider.Status);
