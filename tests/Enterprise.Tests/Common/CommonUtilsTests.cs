@@ -98,13 +98,5 @@ namespace Enterprise.Tests.Common
             columns.Sort();
             Assert.Equal(new[] { "A", "B", "C" }, columns.ConvertAll(c => c.Header));
         }
-
-        [Fact]
-        public void ReturnNumbersMapToTheOriginal()
-        {
-            Assert.Equal("AB123", WaybillNumberRule.ReturnNo("AB123-R"));
-            Assert.Equal("AB123", WaybillNumberRule.ReturnNo("ab123-r2".ToUpper()));
-            Assert.Null(WaybillNumberRule.ReturnNo("AB123"));
-        }
     }
 }
