@@ -1,5 +1,6 @@
 using System.Threading;
 using MELNOLIA.Measure.Tools;
+using MELNOLIA.SDK.Measure.Percipio;
 using Xunit;
 
 namespace Enterprise.Tests.Measure

@@ -1,3 +1,4 @@
+using MELNOLIA.SDK.Measure.Percipio;
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;

@@ -1,5 +1,6 @@
 // The types of the Percipio package-measuring SDK (PercipioPackageMeasure-Singlemt.dll) that PMLoader and FrmSetting use, whose C# header is not in the tree:
 // shapes as the callers read them, device values where the tree gives them (DRPMEASUREC_.cs, FrmSetting.cs), layout as stubs/Percipio/percipio.c writes them.
+using MELNOLIA.SDK.Measure.Percipio;
 using System;
 using System.Runtime.InteropServices;
 
@@ -57,21 +58,6 @@ namespace MELNOLIA.Measure.Tools
         I_CMD_RESET_BG_IMAGE = 0x30040001
     }
 
-    [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public struct vec3i_box_size
-    {
-        public int sizeX;
-        public int sizeY;
-        public int sizeZ;
-    }
-
-    [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public struct pmPoint
-    {
-        public int x;
-        public int y;
-    }
-
     //回调间共享的测量数据
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct AllData
@@ -94,15 +80,6 @@ namespace MELNOLIA.Measure.Tools
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public struct CvRect
-    {
-        public int x;
-        public int y;
-        public int w;
-        public int h;
-    }
-
-    [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct CvResolution
     {
         public int width;
@@ -116,57 +93,5 @@ namespace MELNOLIA.Measure.Tools
         public float xDirection;
         public float yDirection;
         public float zDirection;
-    }
-
-    //图像数据段信息头
-    [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public struct BlockHeader
-    {
-        public Int32 timestamp;
-        public Int16 err;
-        public Int16 dataType;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6)]
-        public Int32[] __rsvd;
-    }
-
-    //图像数据头，图像数据紧随其后
-    [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public struct ImageHeader
-    {
-        public BlockHeader blk;
-        public Int32 format;
-        public Int32 width;
-        public Int32 height;
-        public Int32 size;
-    }
-
-    //包裹测量结果：距检测区四边的距离（负数为超出），长宽高（mm），深度图与彩色图上的四个角点
-    [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public struct PackageInfo
-    {
-        public BlockHeader blk;
-        public Int32 type;
-        public float distanceLeft;
-        public float distanceTop;
-        public float distanceRight;
-        public float distanceBottom;
-        public float sizeX;
-        public float sizeY;
-        public float sizeZ;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
-        public float[] pixelPoints;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
-        public float[] pixelPointsRGB;
-    }
-
-    //事件头
-    [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public struct XData
-    {
-        public Int32 error_id;
-        public Int32 action_id;
-        public Int32 target_id;
-        public Int32 uid;
-        public Int32 length;
     }
 }
