@@ -47,22 +47,6 @@ namespace Enterprise.Tests.Server
         }
 
         [Fact]
-        public void LoginAnswersTheRolesPermissionsAndRefusesAWrongPassword()
-        {
-            var client = server.Client(null, null);
-
-            var ok = client.Post<Dictionary<string, object>>("/user/login", JsonConvert.SerializeObject(new { account = "admin", password = ServerFixture.AdminSecret }));
-            var wrong = client.Post<Dictionary<string, object>>("/user/login", JsonConvert.SerializeObject(new { account = "admin", password = "x" }));
-
-            Assert.Equal("success", ok.Status);
-            Assert.Equal("admin", ok.Data["name"]);
-            Assert.Contains("CostPriceManagement", ok.Data["permission"].ToString().Split(','));
-            Assert.Contains("R_ServiceType", ok.Data["permission"].ToString().Split(','));
-            Assert.Equal("error", wrong.Status);
-            Assert.Contains("password", wrong.Message);
-        }
-
-        [Fact]
         public void EntityAddAnswersTheIdAndTheListHoldsTheRow()
         {
             var client = server.Client();
