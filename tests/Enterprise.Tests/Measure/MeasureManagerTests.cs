@@ -15,6 +15,17 @@ namespace Enterprise.Tests.Measure
             Assert.True(thread.Join(5000)); // the init thread stops and deinits the device
         }
 
+        private static MeasureData TriggerUntilMeasured(MeasureManager manager)
+        {
+            return PercipioStandIn.WaitFor(() =>
+            {
+                manager.TriggerOnce();
+                Thread.Sleep(100);
+                MeasureData d = manager.GetData();
+                return d != null && d.SizeX > 0 ? d : null;
+            });
+        }
+
         [Fact]
         public void OpenTriggerOnceAndGetDataGiveTheBoxSizeRoundedUp()
         {
@@ -24,13 +35,7 @@ namespace Enterprise.Tests.Measure
             manager.OpenDevice();
             try
             {
-                MeasureData data = PercipioStandIn.WaitFor(() =>
-                {
-                    manager.TriggerOnce();
-                    Thread.Sleep(100);
-                    MeasureData d = manager.GetData();
-                    return d != null && d.SizeX > 0 ? d : null;
-                });
+                MeasureData data = TriggerUntilMeasured(manager);
                 Assert.NotNull(data);
                 Assert.Equal(new[] { 413.0, 301.0, 151.0 }, new[] { data.SizeX, data.SizeY, data.SizeZ });
                 Assert.Equal(new[] { 20f, 30f, 432.3f, 30f }, new[] { data.PixelPoints[0], data.PixelPoints[1], data.PixelPoints[2], data.PixelPoints[3] });
@@ -74,13 +79,7 @@ namespace Enterprise.Tests.Measure
             manager.OpenDevice();
             try
             {
-                MeasureData data = PercipioStandIn.WaitFor(() =>
-                {
-                    manager.TriggerOnce();
-                    Thread.Sleep(100);
-                    MeasureData d = manager.GetData();
-                    return d != null && d.SizeX > 0 ? d : null;
-                });
+                MeasureData data = TriggerUntilMeasured(manager);
                 Assert.NotNull(data);
                 Assert.Equal(250, data.SizeX);
             }
