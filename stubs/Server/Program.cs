@@ -17,8 +17,32 @@ namespace Server
     /// POST /query runs SQL with ? parameters; /user/login checks t_user and its roles;
     /// /&lt;entity&gt; lists a table and /&lt;entity&gt;/add|addBatch|update|delete change it; anything else is not served.
     /// </summary>
-    public class Program
+    public partial class Program
     {
+        /// <summary>
+        /// The paths served by a handler of their own, filled by the files beside this one; the rest go to Entity.
+        /// </summary>
+        private static readonly Dictionary<string, Func<Request, object>> Handlers = new Dictionary<string, Func<Request, object>>(StringComparer.OrdinalIgnoreCase);
+
+        static Program()
+        {
+            ServeCrud();
+            ServeStates();
+            ServeComputed();
+            ServeWork();
+            ServeFiles();
+        }
+
+        static partial void ServeCrud();
+
+        static partial void ServeStates();
+
+        static partial void ServeComputed();
+
+        static partial void ServeWork();
+
+        static partial void ServeFiles();
+
         /// <summary>
         /// The entity paths the client posts to, and the table each one works on.
         /// </summary>
@@ -65,6 +89,11 @@ namespace Server
         private static void Handle(HttpListenerContext context)
         {
             object answer;
+            if (context.Request.HttpMethod == "GET")
+            {
+                ServeFile(context);
+                return;
+            }
             try
             {
                 string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
@@ -77,6 +106,8 @@ namespace Server
                         answer = Error("Key/Secret do not match a user: log in first");
                     else if (path.Equals("query", StringComparison.OrdinalIgnoreCase))
                         answer = Query(connection, JObject.Parse(body));
+                    else if (Handlers.TryGetValue(path, out var handler))
+                        answer = handler(new Request(connection, path, body, context.Request.Headers["Key"]));
                     else
                         answer = Entity(connection, path, body);
                 }
@@ -105,6 +136,40 @@ namespace Server
             connection.Open();
             Command(connection, "set sql_mode = 'ORACLE'").ExecuteNonQuery();
             return connection;
+        }
+
+        /// <summary>
+        /// GET /file/&lt;id&gt; (server.file.url + "/" + id) answers a file stored by StoreFile; the client's WebClient sends no Key.
+        /// </summary>
+        private static void ServeFile(HttpListenerContext context)
+        {
+            string id = context.Request.Url.AbsolutePath.Trim('/').Split('/').Last();
+            Dictionary<string, object> file = null;
+            try
+            {
+                using (var connection = Open())
+                    file = Rows(Command(connection, "select name, content from t_file where id = ?", new object[] { id })).FirstOrDefault();
+            }
+            catch (Exception e) when (e is MySqlException || e is InvalidOperationException) { }
+            context.Response.StatusCode = file == null ? 404 : 200;
+            if (file != null)
+            {
+                byte[] content = (byte[])file["content"];
+                context.Response.AddHeader("Content-Disposition", "attachment; filename=\"" + file["name"] + "\"");
+                context.Response.ContentLength64 = content.Length;
+                context.Response.OutputStream.Write(content, 0, content.Length);
+            }
+            context.Response.Close();
+        }
+
+        /// <summary>
+        /// Keeps an uploaded file and answers the id that GET /file/&lt;id&gt; serves it under.
+        /// </summary>
+        private static string StoreFile(MySqlConnection connection, string name, byte[] content)
+        {
+            string id = Guid.NewGuid().ToString("N");
+            Command(connection, "insert into t_file (id, name, content, create_date) values (?, ?, ?, sysdate)", new object[] { id, name, content }).ExecuteNonQuery();
+            return id;
         }
 
         private static MySqlCommand Command(MySqlConnection connection, string sql, IEnumerable<object> parameters = null)
@@ -172,6 +237,10 @@ namespace Server
             if (type == "System.Decimal") return Convert.ToDecimal(value) / 1.000000000000000000000000000000000m;
             return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
         }
+
+        private static int Execute(MySqlConnection connection, string sql, params object[] parameters) => Command(connection, sql, parameters).ExecuteNonQuery();
+
+        private static List<Dictionary<string, object>> Rows(MySqlConnection connection, string sql, params object[] parameters) => Rows(Command(connection, sql, parameters));
 
         private static List<Dictionary<string, object>> Rows(MySqlCommand command)
         {
@@ -264,5 +333,27 @@ namespace Server
             }
             return data.Children().SelectMany(Ids);
         }
+    }
+
+    /// <summary>
+    /// One request to a handled path: the open connection, the path, the body as the client sent it, and the account in its Key header.
+    /// </summary>
+    public class Request
+    {
+        public Request(MySqlConnection connection, string path, string body, string user)
+        {
+            Connection = connection;
+            Path = path;
+            Body = string.IsNullOrWhiteSpace(body) ? new JObject() : JToken.Parse(body);
+            User = user;
+        }
+
+        public MySqlConnection Connection { get; }
+
+        public string Path { get; }
+
+        public JToken Body { get; }
+
+        public string User { get; }
     }
 }

@@ -479,6 +479,13 @@ create table t_express_model (
   `tracking_network` varchar(100),
   `type` decimal(20,4)
 );
+-- the stand-in's own file storage: uploads, served back at server.file.url + "/" + id
+create table t_file (
+  id varchar(32) not null primary key,
+  `name` varchar(200),
+  `content` longblob,
+  `create_date` datetime
+);
 create table t_fund_account (
   id bigint not null auto_increment primary key,
   `account` varchar(100),
