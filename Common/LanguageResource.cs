@@ -36,14 +36,14 @@ namespace Common
         }
 
         /// <summary>
-        /// The text of a key, the key itself when it is missing; arguments that are keys are translated first.
+        /// The text of a key, else the App.config setting of that name (server.file.url), else the key itself; arguments that are keys are translated first.
         /// </summary>
         public string this[string key, params string[] args]
         {
             get
             {
                 if (key == null) return null;
-                string text = strings.TryGetValue(key, out var value) ? value : key;
+                string text = strings.TryGetValue(key, out var value) ? value : ConfigurationManager.AppSettings[key] ?? key;
                 if (args == null || args.Length == 0) return text;
                 var values = args.Select(a => a != null && a.StartsWith("Lang.") ? this[a] : a).ToArray();
                 try

@@ -36,5 +36,12 @@ namespace Enterprise.Tests.Lang
             Assert.Equal("Name is required.", Language.Get("Lang.Alert.Required", "Lang.Name"));
             Assert.Equal("Are you sure you want to save?", Language.Get("Lang.Alert.AreYouSure", "Lang.Save"));
         }
+
+        [Fact]
+        public void FileServerUrlIsReadFromAppConfig()
+        {
+            Assert.Equal("http://127.0.0.1:8080/file/", Language.Get("server.file.url"));
+            Assert.Equal("http://127.0.0.1:8080/file/", Client.Data.Language.Get("server.file.url"));
+        }
     }
 }

@@ -15,6 +15,8 @@ namespace WELRINO.Base.Views.WarehouseManage
         public SKUManagePage()
         {
             InitializeComponent();
+            Loaded += (s, e) => (DataContext as WELRINO.Base.ViewModels.WarehouseManage.SKUQueryWindowViewModel).LoadedCommand.Execute(this);
+            Unloaded += (s, e) => (DataContext as WELRINO.Base.ViewModels.WarehouseManage.SKUQueryWindowViewModel).UnLoadedCommand.Execute();
         }
         #endregion
     }
