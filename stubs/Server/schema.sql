@@ -766,7 +766,7 @@ create table t_order_problem_att (
   `description` text,
   `fee` decimal(20,4),
   `feedback` varchar(100),
-  `file_id` bigint,
+  `file_id` varchar(32),
   `file_name` varchar(100),
   `height` decimal(20,4),
   `length` decimal(20,4),
