@@ -633,6 +633,8 @@ create table t_inventory_history (
   `inventory_id` bigint,
   `depot_code` varchar(100),
   `goods_id` bigint,
+  `in_qty` decimal(20,4),
+  `out_qty` decimal(20,4),
   `quantity` decimal(20,4),
   `waybill_num` varchar(100),
   `create_date` datetime
@@ -711,13 +713,14 @@ create table t_order_forward (
   `receiver_sms` varchar(100),
   `receiver_taxnumber` varchar(100),
   `refer_no` varchar(100),
+  `request` text,
   `request_time` datetime,
   `send_order_id` bigint,
   `ship_fee` decimal(20,4),
   `sign_date` datetime,
   `sku` varchar(100),
   `source` varchar(100),
-  `status` decimal(20,4),
+  `status` varchar(100),
   `status_fail` varchar(100),
   `status_payment` varchar(100),
   `status_ship` varchar(100),
@@ -918,6 +921,13 @@ create table t_product_channel (
   id bigint not null auto_increment primary key,
   `code` varchar(100),
   `name` varchar(100)
+);
+create table t_provider_api (
+  id bigint not null auto_increment primary key,
+  `code` varchar(100),
+  `name` varchar(100),
+  `type` varchar(100),
+  `properties` text
 );
 create table t_receipt (
   id bigint not null auto_increment primary key,
@@ -1250,7 +1260,7 @@ create table t_service_provider_transaction (
 create table t_service_type (
   id bigint not null auto_increment primary key,
   `api_code` varchar(100),
-  `api_config` varchar(100),
+  `api_config` text,
   `cost_price_path` varchar(100),
   `create_date` datetime,
   `create_user` varchar(100),
@@ -1379,6 +1389,11 @@ create table t_tracking_map (
   `tracking_network` varchar(100),
   `tracking_status` varchar(100),
   `variable_expression` text
+);
+create table t_tracking_network (
+  id bigint not null auto_increment primary key,
+  `name` varchar(100),
+  `website` varchar(200)
 );
 create table t_transfer_record (
   id bigint not null auto_increment primary key,
@@ -1524,3 +1539,16 @@ set sql_mode = 'ORACLE';
 insert into t_role (id, name, description, permission, status, create_user, create_date) values (1, 'admin', 'every permission', 'AccountEdit,AccountReceivable,Area,AreaAdd,AreaDelete,Bill,BillData,BillDelete,BillDetail,BillPay,BillRelease,BillSendout,BillSendoutAdd,BillWarehouse,BillWarehouseAdd,Charge,ChargeAdd,ChargeDelete,ChargeUpdate,CheckDifference,CheckPrice,ClassificationSet,ClientFunds,Collection,Compensation,CompensationAdd,CostInquiry,CostPriceListManagement,CostPriceManagement,CurstorInfoManagementData,CustomerBalanceInquiry,CustomerClaimsManage,CustomerDataManagementData,CustomerOrderStatemenAnalysis,CustomerSpecialDiscountManagement,CustomerSpecialPriceManagement,Deadline,Depot,Des,DesAdd,DesDelete,DesUpdate,Download,Expressmodel,ExpressmodelAdd,ExpressmodelDelete,ExpressmodelUpdate,Goods,GoodsAdd,GoodsBatchPrintSku,GoodsDelete,GoodsInventoryRec,GoodsManuallySync,GoodsMod,HandSync,InBoundOrderTrack,Indemnity,Inventory,InventoryData,InventoryDataCompensationList,InventorySync,MarketingActivityManagement,OrganizationManagementAdd,OrganizationManagementDelete,OrganizationManagementUpdate,OutOrderTrackManage,OutOrderTrackManageDate,OutOrderTrackManageMod,PreliminaryCost,Q_Client,R_AutoTrackingConfig,R_Deduction,R_ExchangeRate,R_ServiceProvider,R_ServiceType,R_TrackingConfig,R_TrackingStatusConfig,Replenishment,SKUQueryData,SQL,SendInTrackData,Sendin,SendinData,SendinEdit,SendinSend,Sendout,SendoutCancel,SendoutData,SendoutEdit,SendoutMod,SendoutOld,SendoutReCal,SendoutSend,ServiceBill,ServicePManage,ServiceProviderManage,ServiceProviderPayment,ServiceProviderRefund,ServiceTypeManage,SynchronizedSKU,TrackManage,TrackMap,TransactionHistoryQuery,UpdateSkuWeight,UserManagementAdd,UserManagementDelete,UserManagementUpdate,UserManagementUpdatePassword,W_Billing,W_ClientBalance,W_ClientBill,W_Cost,W_ServiceProvider,W_ServiceType,W_SupplierCost,W_SystemTool,W_TrackingConfig,W_TrackingMap,WayBillNumber,WayBillNumberAdd,WayBillNumberDel,WayBillNumberImport,Withhold', 1, 'admin', sysdate);
 insert into t_user (id, account, password, name, status) values (1, 'admin', md5('admin'), 'admin', 1);
 insert into t_user_role (user_id, role_id) values (1, 1);
+-- The config lists the real server keeps: the carrier APIs a service type can connect to (properties: setting name → what it holds)
+-- and the tracking networks (name → tracking website)
+insert into t_provider_api (code, name, type, properties) values ('UPS', 'UPS', 'express', '{"accountNumber":"UPS account number","clientId":"OAuth client id","clientSecret":"OAuth client secret"}');
+insert into t_provider_api (code, name, type, properties) values ('FEDEX', 'FedEx', 'express', '{"accountNumber":"FedEx account number","apiKey":"API key","secretKey":"Secret key"}');
+insert into t_provider_api (code, name, type, properties) values ('USPS', 'USPS', 'express', '{"userId":"Web Tools user id","password":"Password"}');
+insert into t_provider_api (code, name, type, properties) values ('DHL', 'DHL Express', 'express', '{"accountNumber":"DHL account number","apiKey":"API key","apiSecret":"API secret"}');
+insert into t_provider_api (code, name, type, properties) values ('ROYALMAIL', 'Royal Mail', 'express', '{"clientId":"Click & Drop client id","apiKey":"API key"}');
+insert into t_tracking_network (name, website) values ('UPS', 'https://www.ups.com/track');
+insert into t_tracking_network (name, website) values ('FedEx', 'https://www.fedex.com/fedextrack/');
+insert into t_tracking_network (name, website) values ('USPS', 'https://tools.usps.com/go/TrackConfirmAction');
+insert into t_tracking_network (name, website) values ('DHL', 'https://www.dhl.com/global-en/home/tracking.html');
+insert into t_tracking_network (name, website) values ('Royal Mail', 'https://www.royalmail.com/track-your-item');
+insert into t_tracking_network (name, website) values ('Australia Post', 'https://auspost.com.au/mypost/track');
