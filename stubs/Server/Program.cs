@@ -134,7 +134,7 @@ namespace Server
         {
             var connection = new MySqlConnection(ConnectionString);
             connection.Open();
-            Command(connection, "set sql_mode = 'ORACLE'").ExecuteNonQuery();
+            Command(connection, "set sql_mode = 'ORACLE,EMPTY_STRING_IS_NULL', group_concat_max_len = 4294967295").ExecuteNonQuery();
             return connection;
         }
 
@@ -209,7 +209,7 @@ namespace Server
         private static object Query(MySqlConnection connection, JObject body)
         {
             var parameters = ((JArray)body["parameters"] ?? new JArray()).Select(Value);
-            using (var reader = Command(connection, (string)body["sql"], parameters).ExecuteReader())
+            using (var reader = Command(connection, OracleSql.Rewrite(connection, (string)body["sql"]), parameters).ExecuteReader())
             {
                 var columns = Enumerable.Range(0, reader.FieldCount)
                     .Select(i => new { name = reader.GetName(i).ToUpperInvariant(), type = TypeName(reader.GetFieldType(i)) }).ToList();

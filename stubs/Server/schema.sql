@@ -6,12 +6,18 @@ create table ixderex.t_order (
   `client_id` bigint,
   `create_date` datetime,
   `des` varchar(100),
+  `distribute_number` varchar(100),
+  `distribute_provider` varchar(100),
   `express_model_code` varchar(100),
   `order_id` bigint,
+  `outbound_time` datetime,
+  `refer_no` varchar(100),
   `sign_date` datetime,
+  `source` varchar(100),
   `status` decimal(20,4),
   `total_amount` decimal(20,4),
   `tracking_num` varchar(100),
+  `tracking_number` varchar(100),
   `transfer_num` varchar(100),
   `waybill_num` varchar(100),
   `weight` decimal(20,4)
@@ -339,6 +345,7 @@ create table t_client_discount (
 );
 create table t_client_payment (
   id bigint not null auto_increment primary key,
+  `amount` decimal(20,4),
   `auto_pay` decimal(20,4),
   `bill_type` varchar(100),
   `client_id` bigint,
@@ -372,7 +379,7 @@ create table t_compensation (
 create table t_config (
   id bigint not null auto_increment primary key,
   `key` varchar(100),
-  `value` decimal(20,4)
+  `value` text
 );
 create table t_contract (
   id bigint not null auto_increment primary key,
@@ -427,7 +434,6 @@ create table t_des (
   `code` varchar(100),
   `create_date` datetime,
   `create_user` varchar(100),
-  `des_id` bigint,
   `memo` text,
   `modify_date` datetime,
   `modify_user` varchar(100),
@@ -539,6 +545,8 @@ create table t_group_activity (
   `end_time` datetime,
   `group_buying_name` varchar(100),
   `group_buying_price` decimal(20,4),
+  `group_name` varchar(100),
+  `group_price` decimal(20,4),
   `memo` text,
   `name` varchar(100),
   `status` decimal(20,4),
@@ -634,6 +642,8 @@ create table t_inventory_history (
   `depot_code` varchar(100),
   `goods_id` bigint,
   `quantity` decimal(20,4),
+  `in_qty` decimal(20,4),
+  `out_qty` decimal(20,4),
   `waybill_num` varchar(100),
   `create_date` datetime
 );
@@ -711,6 +721,7 @@ create table t_order_forward (
   `receiver_sms` varchar(100),
   `receiver_taxnumber` varchar(100),
   `refer_no` varchar(100),
+  `request` text,
   `request_time` datetime,
   `send_order_id` bigint,
   `ship_fee` decimal(20,4),
@@ -921,6 +932,7 @@ create table t_product_channel (
 );
 create table t_receipt (
   id bigint not null auto_increment primary key,
+  `amount` decimal(20,4),
   `client_id` bigint,
   `status` decimal(20,4)
 );
@@ -957,6 +969,7 @@ create table t_sendin_order (
   `shipping_num` varchar(100),
   `source` varchar(100),
   `status` decimal(20,4),
+  `transfer_num` varchar(100),
   `transport_mode` varchar(100),
   `transport_num` varchar(100),
   `transport_param` text,
@@ -1010,7 +1023,8 @@ create table t_sendin_scan_detail (
 create table t_sendin_scan_list (
   id bigint not null auto_increment primary key,
   `box_no` varchar(100),
-  `sendin_order_id` bigint
+  `sendin_order_id` bigint,
+  `status` decimal(20,4)
 );
 create table t_sendout_item (
   id bigint not null auto_increment primary key,
@@ -1478,6 +1492,7 @@ create table tt_goods_compensation (
   `category` varchar(100),
   `client_id` bigint,
   `declare_value` decimal(20,4),
+  `good_pic` varchar(100),
   `goods_id` bigint,
   `is_agree` decimal(20,4),
   `memo` text,
@@ -1524,3 +1539,4 @@ set sql_mode = 'ORACLE';
 insert into t_role (id, name, description, permission, status, create_user, create_date) values (1, 'admin', 'every permission', 'AccountEdit,AccountReceivable,Area,AreaAdd,AreaDelete,Bill,BillData,BillDelete,BillDetail,BillPay,BillRelease,BillSendout,BillSendoutAdd,BillWarehouse,BillWarehouseAdd,Charge,ChargeAdd,ChargeDelete,ChargeUpdate,CheckDifference,CheckPrice,ClassificationSet,ClientFunds,Collection,Compensation,CompensationAdd,CostInquiry,CostPriceListManagement,CostPriceManagement,CurstorInfoManagementData,CustomerBalanceInquiry,CustomerClaimsManage,CustomerDataManagementData,CustomerOrderStatemenAnalysis,CustomerSpecialDiscountManagement,CustomerSpecialPriceManagement,Deadline,Depot,Des,DesAdd,DesDelete,DesUpdate,Download,Expressmodel,ExpressmodelAdd,ExpressmodelDelete,ExpressmodelUpdate,Goods,GoodsAdd,GoodsBatchPrintSku,GoodsDelete,GoodsInventoryRec,GoodsManuallySync,GoodsMod,HandSync,InBoundOrderTrack,Indemnity,Inventory,InventoryData,InventoryDataCompensationList,InventorySync,MarketingActivityManagement,OrganizationManagementAdd,OrganizationManagementDelete,OrganizationManagementUpdate,OutOrderTrackManage,OutOrderTrackManageDate,OutOrderTrackManageMod,PreliminaryCost,Q_Client,R_AutoTrackingConfig,R_Deduction,R_ExchangeRate,R_ServiceProvider,R_ServiceType,R_TrackingConfig,R_TrackingStatusConfig,Replenishment,SKUQueryData,SQL,SendInTrackData,Sendin,SendinData,SendinEdit,SendinSend,Sendout,SendoutCancel,SendoutData,SendoutEdit,SendoutMod,SendoutOld,SendoutReCal,SendoutSend,ServiceBill,ServicePManage,ServiceProviderManage,ServiceProviderPayment,ServiceProviderRefund,ServiceTypeManage,SynchronizedSKU,TrackManage,TrackMap,TransactionHistoryQuery,UpdateSkuWeight,UserManagementAdd,UserManagementDelete,UserManagementUpdate,UserManagementUpdatePassword,W_Billing,W_ClientBalance,W_ClientBill,W_Cost,W_ServiceProvider,W_ServiceType,W_SupplierCost,W_SystemTool,W_TrackingConfig,W_TrackingMap,WayBillNumber,WayBillNumberAdd,WayBillNumberDel,WayBillNumberImport,Withhold', 1, 'admin', sysdate);
 insert into t_user (id, account, password, name, status) values (1, 'admin', md5('admin'), 'admin', 1);
 insert into t_user_role (user_id, role_id) values (1, 1);
+insert into t_config (`key`, value) values ('cost.type', '运费,保险费,基础费,拣货费,包装费,验货费,偏远费,关税,非标费,燃油费,其他费用');

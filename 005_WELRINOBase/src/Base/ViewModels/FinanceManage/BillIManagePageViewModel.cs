@@ -757,7 +757,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                 if (!string.IsNullOrEmpty(ClientMemo))
                 {
                     parameters.Add(ClientMemo.ToUpper());
-                    parameter += " and c.climemo like '%'||?||'%'";
+                    parameter += " and c.memo like '%'||?||'%'";
                 }
                 if (!string.IsNullOrEmpty(Settler))
                 {

@@ -258,7 +258,7 @@ t.waybill_num,
                t.source,
                t.TRANSFER_NUM,
                t.depot_code,
-               t.STATUS_PAYMENT,
+               t.STATUS_PAYMENT,t.sku,
                decode(t.billing_check, null, 0, t.billing_check) billing_check,
                decode(t.billing_check, null, 0, 10, 1, 5, 3, 2) status_bill
           from T_SENDOUT_ORDER t) t,

@@ -156,12 +156,12 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                                  on ca1.parent_id=ca2.category_id
                                  left join T_CATEGORY ca3
                                  on ca2.parent_id=ca3.category_id
-                                 ) g,(SELECT NVL (SUM(SD. QUANTITY)， 0) AS THEWAY, sd.GOODS_ID
+                                 ) g,(SELECT NVL (SUM(SD. QUANTITY), 0) AS THEWAY, sd.GOODS_ID
                            FROM T_SENDIN_SCAN_LIST SI, T_SENDIN_ORDER SIO, t_Sendin_Scan_Detail sd
                            WHERE SI.SENDIN_ORDER_ID = SIO.ID
                            and sd. sendin_scan_id = si.id
                            AND SI. STATUS = 1
-                           AND SIO. STATUS IN (2，3，5，6)
+                           AND SIO. STATUS IN (2,3,5,6)
                            GROUP BY SD. GOODS_ID) th
                          where i.goods_id = ss.goods_id(+)
                            and i.depot_code = ss.depot_code(+)
