@@ -6,12 +6,18 @@ create table ixderex.t_order (
   `client_id` bigint,
   `create_date` datetime,
   `des` varchar(100),
+  `distribute_number` varchar(100),
+  `distribute_provider` varchar(100),
   `express_model_code` varchar(100),
   `order_id` bigint,
+  `outbound_time` datetime,
+  `refer_no` varchar(100),
   `sign_date` datetime,
+  `source` varchar(100),
   `status` decimal(20,4),
   `total_amount` decimal(20,4),
   `tracking_num` varchar(100),
+  `tracking_number` varchar(100),
   `transfer_num` varchar(100),
   `waybill_num` varchar(100),
   `weight` decimal(20,4)
@@ -339,6 +345,7 @@ create table t_client_discount (
 );
 create table t_client_payment (
   id bigint not null auto_increment primary key,
+  `amount` decimal(20,4),
   `auto_pay` decimal(20,4),
   `bill_type` varchar(100),
   `client_id` bigint,
@@ -372,7 +379,7 @@ create table t_compensation (
 create table t_config (
   id bigint not null auto_increment primary key,
   `key` varchar(100),
-  `value` decimal(20,4)
+  `value` text
 );
 create table t_contract (
   id bigint not null auto_increment primary key,
@@ -427,7 +434,6 @@ create table t_des (
   `code` varchar(100),
   `create_date` datetime,
   `create_user` varchar(100),
-  `des_id` bigint,
   `memo` text,
   `modify_date` datetime,
   `modify_user` varchar(100),
@@ -539,6 +545,8 @@ create table t_group_activity (
   `end_time` datetime,
   `group_buying_name` varchar(100),
   `group_buying_price` decimal(20,4),
+  `group_name` varchar(100),
+  `group_price` decimal(20,4),
   `memo` text,
   `name` varchar(100),
   `status` decimal(20,4),
@@ -931,6 +939,7 @@ create table t_provider_api (
 );
 create table t_receipt (
   id bigint not null auto_increment primary key,
+  `amount` decimal(20,4),
   `client_id` bigint,
   `status` decimal(20,4)
 );
@@ -967,6 +976,7 @@ create table t_sendin_order (
   `shipping_num` varchar(100),
   `source` varchar(100),
   `status` decimal(20,4),
+  `transfer_num` varchar(100),
   `transport_mode` varchar(100),
   `transport_num` varchar(100),
   `transport_param` text,
@@ -1020,7 +1030,8 @@ create table t_sendin_scan_detail (
 create table t_sendin_scan_list (
   id bigint not null auto_increment primary key,
   `box_no` varchar(100),
-  `sendin_order_id` bigint
+  `sendin_order_id` bigint,
+  `status` decimal(20,4)
 );
 create table t_sendout_item (
   id bigint not null auto_increment primary key,
@@ -1493,6 +1504,7 @@ create table tt_goods_compensation (
   `category` varchar(100),
   `client_id` bigint,
   `declare_value` decimal(20,4),
+  `good_pic` varchar(100),
   `goods_id` bigint,
   `is_agree` decimal(20,4),
   `memo` text,
@@ -1552,3 +1564,4 @@ insert into t_tracking_network (name, website) values ('USPS', 'https://tools.us
 insert into t_tracking_network (name, website) values ('DHL', 'https://www.dhl.com/global-en/home/tracking.html');
 insert into t_tracking_network (name, website) values ('Royal Mail', 'https://www.royalmail.com/track-your-item');
 insert into t_tracking_network (name, website) values ('Australia Post', 'https://auspost.com.au/mypost/track');
+insert into t_config (`key`, value) values ('cost.type', '运费,保险费,基础费,拣货费,包装费,验货费,偏远费,关税,非标费,燃油费,其他费用');
