@@ -15,7 +15,8 @@ namespace Server
 {
     /// <summary>
     /// POST /query runs SQL with ? parameters; /user/login checks t_user and its roles;
-    /// /&lt;entity&gt; lists a table and /&lt;entity&gt;/add|addBatch|update|delete change it; anything else is not served.
+    /// /&lt;entity&gt; lists a table (or saves the body posted to it) and /&lt;entity&gt;/add|addBatch|update|delete change it,
+    /// as do the Paths of other names and the Handlers; anything else is not served.
     /// </summary>
     public partial class Program
     {
@@ -61,6 +62,114 @@ namespace Server
         };
 
         private static readonly string[] Operations = { "add", "addBatch", "update", "delete" };
+
+        /// <summary>
+        /// Paths whose name does not give their table and operation: path → "table operation".
+        /// </summary>
+        private static readonly Dictionary<string, string> Paths = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["client/price"] = "t_client add", ["cost/addConfig"] = "t_cost_config add", ["cost/updateConfig"] = "t_cost_config update",
+            ["cost/deleteConfig"] = "t_cost_config delete", ["expressOrder/update"] = "ixderex.t_order update",
+            ["fm/clientBill/addBillItem"] = "t_client_bill_item add", ["fm/clientBill/updateBillItem"] = "t_client_bill_item update",
+            ["fm/clientBill/deleteBillItem"] = "t_client_bill_item delete", ["fm/clientBill/addBillProcessing"] = "t_client_bill_processing add",
+            ["fm/clientBill/updateBillDate"] = "t_client_bill update", ["fm/clientBill/addReceivable"] = "t_client_bill_receivable add",
+            ["fm/clientBill/updateReceivable"] = "t_client_bill_receivable update", ["fm/clientBill/deleteReceivable"] = "t_client_bill_receivable delete",
+            ["fm/clientBill/updateWarehousingBill"] = "t_client_bill_warehousing_fee update",
+            ["fm/clientBill/deleteWarehousingBill"] = "t_client_bill_warehousing_fee delete",
+            ["fm/clientBill/updateWarehousingFee"] = "t_bill_warehousing_fee_item update",
+            ["fm/clientBill/deleteWarehousingFee"] = "t_bill_warehousing_fee_item delete", ["fm/compensation"] = "t_compensation add",
+            ["fm/cost/deleteMergedCost"] = "t_fund_account delete", ["generateBills/delete"] = "t_transfer_record delete",
+            ["order/deleteImage"] = "t_order_image delete", ["price/addItem"] = "t_price_item add", ["price/addBatchItem"] = "t_price_item addBatch",
+            ["price/updateItem"] = "t_price_item update", ["price/deleteItem"] = "t_price_item delete",
+            ["Primary/sendin/package/detail"] = "t_package_detail update", ["serviceProvider/addType"] = "t_service_type add",
+            ["serviceProvider/updateType"] = "t_service_type update", ["serviceProvider/deleteType"] = "t_service_type delete",
+            ["serviceProvider/transaction"] = "t_service_provider_transaction add", ["tracking/addTrackingConfig"] = "t_tracking_config add",
+            ["tracking/updateTrackingConfig"] = "t_tracking_config update", ["tracking/deleteTrackingConfig"] = "t_tracking_config delete",
+            ["tracking/addTrackingMap"] = "t_tracking_map add", ["tracking/updateTrackingMap"] = "t_tracking_map update",
+            ["tracking/deleteTrackingMap"] = "t_tracking_map delete", ["warehouse/input"] = "t_warehouse add",
+            ["welrino/sendin/edit"] = "t_sendin_order update", ["welrino/sendout/edit"] = "t_sendout_order update",
+            ["welrino/sendout/update/fee/batch"] = "t_sendout_order update",
+        };
+
+        /// <summary>
+        /// Body keys that name no column of their own ("key=column"; "key=" drops the key), per table and per path (the path's win).
+        /// </summary>
+        private static readonly Dictionary<string, Dictionary<string, string>> Aliases = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["t_charge"] = Map("manager=manager_name instructions=description"), ["t_client"] = Map("customerId=id"), ["t_client_bill"] = Map("billid=id"),
+            ["t_client_bill_item"] = Map("billItemType=type description=memo"), ["t_client_bill_receivable"] = Map("instructions=description"),
+            ["t_client_bill_warehousing_fee"] = Map("agerange=sku_age_range"), ["t_client_contract"] = Map("standardAmount=qualified_amount"),
+            ["t_client_price"] = Map("priceListId=price_id"), ["t_compensation"] = Map("WaybillNumber=waybill_num IndemnityAmount=amount IndemnityType=type"),
+            ["t_cost_config"] = Map("serveTypeId=service_type_id costId=price_id"), ["t_des"] = Map("expression=postcode_expression"),
+            ["t_group_activity_item"] = Map("goodsId=id goodsname=category_name img=image"), ["t_inventory"] = Map("Inventory=quantity"),
+            ["t_order_image"] = Map("image=image_id"), ["t_order_problem"] = Map("waybillNumber=waybill_num"),
+            ["t_sendin_order"] = Map("transportparam=transport_param"), ["t_sendout_order"] = Map("status_bill=billing_check"),
+            ["t_service_provider_bill_item"] = Map("FEE=amount SERVICEPROVIDER_WEIGHT=service_provider_weight "
+                + "SERVICEPROVIDER_COST=service_provider_amount SERVICEPROVIDER_MEMO=description"),
+            ["t_service_provider_payment"] = Map("paymentNumber=payment_num"),
+            ["t_service_provider_refund_item"] = Map("waynum=waybill_num transnum=transfer_num price=refund_amount desp=description"),
+            ["t_tracking_config"] = Map("trackStatus=tracking_status"), ["t_tracking_map"] = Map("trackNetwork=tracking_network TrackCode=tracking_code"),
+            ["t_warehouse"] = Map("contactNumber=contact_phone"), ["tt_compensation_agreement"] = Map("clientid=client_id cl=status"),
+            ["compensationAgreement/delete"] = Map("id=client_id"), ["cost/updateConfig"] = Map("costId=id"),
+            ["fm/clientBill/addBillProcessing"] = Map("id=bill_id operate_date=bill_date"), ["fm/cost/update"] = Map("costType=cost_name"),
+            ["tracking/batchAdd"] = Map("startTime=time location=place localInfo=pos standardInfo=info trackingStatus=status waybillNum=client_number"),
+            ["welrino/sendout/update/fee/batch"] = Map("pickupFee=pick_fee insuranceFee=insurance status="),
+        };
+
+        /// <summary>
+        /// The columns an update or delete that carries no id goes by, per table; an update by them that finds no row adds one.
+        /// </summary>
+        private static readonly Dictionary<string, string> Keys = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["t_area"] = "price_id name", ["t_order_image"] = "image_id", ["t_order_problem"] = "waybill_num", ["t_sendout_order"] = "waybill_num",
+            ["tt_compensation_agreement"] = "client_id", ["tt_goods_compensation"] = "client_id goods_id",
+        };
+
+        /// <summary>
+        /// The values a new row takes where the body gives none, so that its page lists it (the user and the dates are
+        /// filled for every table that has the columns, see Insert).
+        /// </summary>
+        private static readonly Dictionary<string, Dictionary<string, string>> Defaults = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["t_order_problem"] = Map("status=11"), ["t_price"] = Map("type=2"), ["t_waybill_number"] = Map("status=0"),
+        };
+
+        /// <summary>
+        /// Columns a new row takes from its waybill's order where the body leaves them empty.
+        /// </summary>
+        private static readonly Dictionary<string, string> Lookups = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["t_charge"] = "select client_id from t_sendout_order where waybill_num = ?",
+            ["t_compensation"] = "select client_id from t_sendout_order where waybill_num = ?",
+            ["t_order_problem"] = "select client_id, model_code express_model_code from t_sendout_order where waybill_num = ?",
+        };
+
+        /// <summary>
+        /// Child rows: the parent table, the body key that lists them (a list of objects or values, or lines of text; null: they are
+        /// only deleted with the parent), their table, their column holding the parent's column. A save replaces the listed ones.
+        /// </summary>
+        private static readonly (string Table, string Key, string ItemTable, string Column, string ParentColumn)[] Children =
+        {
+            ("t_client", "perches", "t_client_price", "client_id", "id"), ("t_client_bill", null, "t_client_bill_item", "bill_id", "id"),
+            ("t_client_contract", null, "t_client_contract_item_g", "client_contract_id", "id"),
+            ("t_client_contract", null, "t_client_contract_item_p", "client_contract_id", "id"), ("t_des", "postcode", "t_des_postcode", "des_id", "id"),
+            ("t_group_activity", "goods", "t_group_activity_item", "group_activity_id", "id"), ("t_price", null, "t_area", "price_id", "id"),
+            ("t_price", null, "t_price_item", "price_id", "id"), ("t_service_provider_bill", "itemsList", "t_service_provider_bill_item", "bill_id", "id"),
+            ("t_service_provider_payment", "items", "t_service_provider_pay_item", "payment_id", "id"),
+            ("t_service_provider_refund", "items", "t_service_provider_refund_item", "refund_id", "id"),
+            ("tt_compensation_agreement", "discountList", "tt_compensation_discount", "client_id", "client_id"),
+        };
+
+        /// <summary>
+        /// What an add or update answers where its caller reads neither the id nor the count: the saved row's column, or nothing ("").
+        /// </summary>
+        private static readonly Dictionary<string, string> Answers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["problem/add"] = "client_id", ["problem/update"] = "client_id", ["fm/clientBill/addBillItem"] = "",
+        };
+
+        private static Dictionary<string, string> Map(string pairs) => pairs.Split(' ').Select(p => p.Split('='))
+            .ToDictionary(p => p[0], p => p[1], StringComparer.OrdinalIgnoreCase);
 
         private static string ConnectionString;
 
@@ -109,7 +218,7 @@ namespace Server
                     else if (Handlers.TryGetValue(path, out var handler))
                         answer = handler(new Request(connection, path, body, context.Request.Headers["Key"]));
                     else
-                        answer = Entity(connection, path, body);
+                        answer = Entity(new Request(connection, path, body, context.Request.Headers["Key"]));
                 }
             }
             catch (Exception e)
@@ -251,73 +360,210 @@ namespace Server
             return rows;
         }
 
-        private static object Entity(MySqlConnection connection, string path, string body)
+        private static object Entity(Request request)
         {
+            string path = request.Path;
+            if (Paths.TryGetValue(path, out string named))
+                return Entity(request, named.Split(' ')[0], named.Split(' ')[1]);
             string operation = Operations.FirstOrDefault(o => path.EndsWith("/" + o, StringComparison.OrdinalIgnoreCase));
             string entity = operation == null ? path : path.Substring(0, path.Length - operation.Length - 1);
             if (!Tables.TryGetValue(entity, out string table))
                 return Error("The server stand-in does not serve /" + path);
-            JToken data = string.IsNullOrWhiteSpace(body) ? new JObject() : JToken.Parse(body);
-            var columns = new HashSet<string>(Rows(Command(connection,
-                "select lower(column_name) name from information_schema.columns where table_schema = database() and table_name = ?", new object[] { table }))
-                .Select(r => (string)r["name"]));
+            return Entity(request, table, operation);
+        }
+
+        /// <summary>
+        /// Without an operation lists the table, or saves the body posted to it (an add); add, addBatch and update save
+        /// each object the body gives (one, or a list) and answer the new id, or the number saved; delete answers the number deleted.
+        /// </summary>
+        private static object Entity(Request request, string table, string operation)
+        {
+            if (operation == null && request.Body is JObject save && save.HasValues)
+                operation = "add";
             switch (operation)
             {
                 case null:
-                    return Success(Rows(Command(connection, "select * from " + table + " order by id"))
+                    return Success(Rows(Command(request.Connection, "select * from " + table + " order by id"))
                         .Select(r => r.ToDictionary(c => Regex.Replace(c.Key.ToLowerInvariant(), "_([a-z0-9])", m => m.Groups[1].Value.ToUpperInvariant()),
                             c => c.Value is DateTime d ? d.ToString("yyyy-MM-dd HH:mm:ss") : c.Value)));
-                case "add":
-                    return Success(Insert(connection, table, columns, (JObject)data));
-                case "addBatch":
-                    var ok = new List<object>();
-                    var errors = new List<object>();
-                    foreach (JObject item in data.Children<JObject>())
-                    {
-                        try { Insert(connection, table, columns, item); ok.Add(new { target = item, message = "", success = true }); }
-                        catch (MySqlException e) { errors.Add(new { target = item, message = e.Message, success = false }); }
-                    }
-                    return Success(new { total = ok.Count + errors.Count, ok = ok.Count, okList = ok, errorList = errors, resultList = ok.Concat(errors) });
-                case "update":
-                    var values = Matched(columns, (JObject)data);
-                    if (!values.ContainsKey("id") || values["id"] == null)
-                        return Error("update needs an id");
-                    var set = values.Where(v => v.Key != "id").ToList();
-                    if (set.Count == 0)
-                        return Success(0);
-                    string sql = "update " + table + " set " + string.Join(", ", set.Select(v => "`" + v.Key + "` = ?")) + " where id = ?";
-                    return Success(Command(connection, sql, set.Select(v => v.Value).Concat(new[] { values["id"] })).ExecuteNonQuery());
+                case "delete":
+                    return Success(Delete(request, table));
                 default:
-                    var ids = Ids(data).ToList();
-                    if (ids.Count == 0)
-                        return Error("delete needs ids");
-                    return Success(Command(connection, "delete from " + table + " where id in (" + string.Join(", ", ids.Select(i => "?")) + ")", ids).ExecuteNonQuery());
+                    var ids = Items(request.Body).Cast<JObject>().SelectMany(item => Save(request, table, item, operation == "update", request.Path)).ToList();
+                    if (Answers.TryGetValue(request.Path, out string column))
+                        return Success(column == "" || ids.Count == 0 ? null
+                            : Rows(request.Connection, "select " + column + " from " + table + " where id = ?", ids.Last()).Select(r => r[column]?.ToString()).FirstOrDefault());
+                    return Success(operation == "add" ? ids.LastOrDefault() : ids.Count);
             }
         }
 
         /// <summary>
-        /// The body's scalar values whose key names a column: createUser or create_user is the column create_user; other keys are ignored.
+        /// Saves one object of the body and answers the ids of the rows saved. With an id it changes that row (an add whose id
+        /// names no row adds it); an update without one changes the rows its Keys name, leaving the columns it sends as null alone
+        /// ("" still clears, as it is null in Oracle), and adds a row when there is none. The child lists it carries replace the saved rows' children.
         /// </summary>
-        private static Dictionary<string, object> Matched(HashSet<string> columns, JObject data)
+        private static List<object> Save(Request request, string table, JObject item, bool update, string path)
+        {
+            var connection = request.Connection;
+            var columns = Columns(connection, table);
+            var children = Children.Where(c => c.Table.Equals(table, StringComparison.OrdinalIgnoreCase) && c.Key != null).ToList();
+            var values = Matched(Aliased(path, table), columns, item, children.Select(c => c.Key));
+            bool byId = values.TryGetValue("id", out object id) && id != null;
+            string[] keys = byId ? new[] { "id" } : update && Keys.TryGetValue(table, out string named) ? named.Split(' ') : null;
+            if (update && keys == null)
+                throw new InvalidOperationException("update needs an id");
+            var ids = keys == null ? new List<object>() : Rows(Command(connection, "select id from " + table + " where " + string.Join(" and ", keys.Select(k => k + " = ?")),
+                keys.Select(k => values.TryGetValue(k, out object v) ? v : null))).Select(r => r["id"]).ToList();
+            if (ids.Count == 0 && !(update && byId))
+                ids.Add(Insert(request, table, columns, values));
+            else
+            {
+                var sent = byId ? values
+                    : Matched(Aliased(path, table), columns, new JObject(item.Properties().Where(p => p.Value.Type != JTokenType.Null)), children.Select(c => c.Key));
+                var set = sent.Where(v => v.Key != "id").ToDictionary(v => v.Key, v => v.Value);
+                if (set.Count > 0)
+                {
+                    if (columns.Contains("modify_user") && !set.ContainsKey("modify_user")) set["modify_user"] = UserName(request);
+                    if (columns.Contains("modify_date") && !set.ContainsKey("modify_date")) set["modify_date"] = DateTime.Now;
+                    foreach (object row in ids)
+                        Command(connection, "update " + table + " set " + string.Join(", ", set.Select(v => "`" + v.Key + "` = ?")) + " where id = ?",
+                            set.Values.Concat(new[] { row })).ExecuteNonQuery();
+                }
+            }
+            foreach (var child in children)
+            {
+                JProperty list = item.Properties().FirstOrDefault(p => p.Name.Equals(child.Key, StringComparison.OrdinalIgnoreCase));
+                if (list == null)
+                    continue;
+                foreach (object row in ids)
+                {
+                    object parent = Rows(connection, "select " + child.ParentColumn + " from " + table + " where id = ?", row).First()[child.ParentColumn];
+                    Execute(connection, "delete from " + child.ItemTable + " where " + child.Column + " = ?", parent);
+                    foreach (JObject line in Lines(list))
+                    {
+                        line[child.Column] = new JValue(parent);
+                        Save(request, child.ItemTable, line, false, null);
+                    }
+                }
+            }
+            return ids;
+        }
+
+        /// <summary>
+        /// Adds a row: the table's Defaults, the user (as create_user, or modify_user where there is none), the dates,
+        /// and its Lookups fill what the values leave empty.
+        /// </summary>
+        private static object Insert(Request request, string table, HashSet<string> columns, Dictionary<string, object> values)
+        {
+            var fill = Defaults.TryGetValue(table, out var defaults) ? defaults.ToDictionary(d => d.Key, d => (object)d.Value) : new Dictionary<string, object>();
+            string who = columns.Contains("create_user") ? "create_user" : "modify_user";
+            if (columns.Contains(who)) fill[who] = UserName(request);
+            if (columns.Contains("create_date")) fill["create_date"] = DateTime.Now;
+            if (columns.Contains("modify_date")) fill["modify_date"] = DateTime.Now;
+            if (Lookups.TryGetValue(table, out string lookup) && values.TryGetValue("waybill_num", out object waybill) && waybill != null)
+                foreach (var found in Rows(request.Connection, lookup, waybill).Take(1).SelectMany(r => r))
+                    fill[found.Key] = found.Value;
+            foreach (var value in fill.Where(f => !values.TryGetValue(f.Key, out object given) || given == null).ToList())
+                values[value.Key] = value.Value;
+            var given = values.Where(v => v.Key != "id" || v.Value != null).ToList();
+            string sql = "insert into " + table + " (" + string.Join(", ", given.Select(v => "`" + v.Key + "`")) + ") values (" + string.Join(", ", given.Select(v => "?")) + ")";
+            var command = Command(request.Connection, sql, given.Select(v => v.Value));
+            command.ExecuteNonQuery();
+            return values.TryGetValue("id", out object id) && id != null ? id : command.LastInsertedId;
+        }
+
+        /// <summary>
+        /// Deletes the rows the body names (ids, or for an object without one the table's Keys) and their child rows.
+        /// </summary>
+        private static int Delete(Request request, string table)
+        {
+            var connection = request.Connection;
+            var columns = Columns(connection, table);
+            var ids = new List<object>();
+            bool keyed = false;
+            foreach (JToken item in Items(request.Body))
+            {
+                var values = item is JObject o ? Matched(Aliased(request.Path, table), columns, o, new string[0]) : new Dictionary<string, object>();
+                string[] keys = !values.ContainsKey("id") && Keys.TryGetValue(table, out string named) ? named.Split(' ') : new string[0];
+                if (keys.Length > 0 && keys.All(values.ContainsKey))
+                {
+                    keyed = true;
+                    ids.AddRange(Rows(Command(connection, "select id from " + table + " where " + string.Join(" and ", keys.Select(k => k + " = ?")),
+                        keys.Select(k => values[k]))).Select(r => r["id"]));
+                }
+                else
+                    ids.AddRange(Ids(item));
+            }
+            if (ids.Count == 0)
+                return keyed ? 0 : throw new InvalidOperationException("delete needs ids");
+            string list = string.Join(", ", ids.Select(i => "?"));
+            foreach (var child in Children.Where(c => c.Table.Equals(table, StringComparison.OrdinalIgnoreCase)))
+                Command(connection, "delete from " + child.ItemTable + " where " + child.Column + " in (select " + child.ParentColumn + " from " + table
+                    + " where id in (" + list + "))", ids).ExecuteNonQuery();
+            return Command(connection, "delete from " + table + " where id in (" + list + ")", ids).ExecuteNonQuery();
+        }
+
+        /// <summary>
+        /// The body's values whose key names a column: by its alias, else as it is or from camelCase (createUser or create_user
+        /// is create_user); "" is null, as in Oracle; an object is kept as its JSON text. Child lists (skip) and other keys are left out.
+        /// </summary>
+        private static Dictionary<string, object> Matched(Dictionary<string, string> aliases, HashSet<string> columns, JObject data, IEnumerable<string> skip)
         {
             var values = new Dictionary<string, object>();
-            foreach (JProperty property in data.Properties().Where(p => p.Value is JValue))
+            foreach (JProperty property in data.Properties().Where(p => (p.Value is JValue || p.Value is JObject) && !skip.Contains(p.Name, StringComparer.OrdinalIgnoreCase)))
             {
                 string snake = Regex.Replace(property.Name, "(?<=[a-z0-9])([A-Z])", "_$1").ToLowerInvariant();
-                string column = columns.Contains(property.Name.ToLowerInvariant()) ? property.Name.ToLowerInvariant() : columns.Contains(snake) ? snake : null;
-                if (column != null) values[column] = Value(property.Value);
+                string column = aliases.TryGetValue(property.Name, out string alias) ? alias
+                    : columns.Contains(property.Name.ToLowerInvariant()) ? property.Name.ToLowerInvariant() : snake;
+                object value = property.Value is JObject ? property.Value.ToString(Formatting.None) : Value(property.Value);
+                if (columns.Contains(column)) values[column] = "".Equals(value) ? null : value;
             }
             return values;
         }
 
-        private static long Insert(MySqlConnection connection, string table, HashSet<string> columns, JObject data)
+        /// <summary>
+        /// The aliases of a table, overridden by those of the path posted.
+        /// </summary>
+        private static Dictionary<string, string> Aliased(string path, string table)
         {
-            var values = Matched(columns, data).Where(v => v.Key != "id" || v.Value != null).ToList();
-            string sql = "insert into " + table + " (" + string.Join(", ", values.Select(v => "`" + v.Key + "`")) + ") values (" + string.Join(", ", values.Select(v => "?")) + ")";
-            var command = Command(connection, sql, values.Select(v => v.Value));
-            command.ExecuteNonQuery();
-            return command.LastInsertedId;
+            var aliases = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            foreach (string name in new[] { table, path }.Where(n => n != null && Aliases.ContainsKey(n)))
+                foreach (var alias in Aliases[name])
+                    aliases[alias.Key] = alias.Value;
+            return aliases;
         }
+
+        /// <summary>
+        /// The child rows a body key lists: its objects, or one row per value or per line of text holding it under the key's name.
+        /// </summary>
+        private static IEnumerable<JObject> Lines(JProperty list)
+        {
+            var items = list.Value is JArray array ? array.Children() : TextLines(list.Value).Select(s => (JToken)s);
+            return items.Select(i => i is JObject o ? (JObject)o.DeepClone() : new JObject { [list.Name] = i });
+        }
+
+        /// <summary>
+        /// The lines of a text, trimmed, without the empty ones.
+        /// </summary>
+        private static IEnumerable<string> TextLines(JToken text) => Regex.Split((string)text ?? "", "\r\n|\r|\n").Select(s => s.Trim()).Where(s => s != "");
+
+        /// <summary>
+        /// What a body gives: the elements of a list, or the body itself.
+        /// </summary>
+        private static IEnumerable<JToken> Items(JToken body) => body is JArray ? (IEnumerable<JToken>)body.Children() : new[] { body };
+
+        private static HashSet<string> Columns(MySqlConnection connection, string table)
+        {
+            string[] name = table.Split('.');
+            return new HashSet<string>(Rows(connection, "select lower(column_name) name from information_schema.columns where table_schema = "
+                + (name.Length > 1 ? "?" : "database()") + " and table_name = ?", name).Select(r => (string)r["name"]));
+        }
+
+        /// <summary>
+        /// The name of the account in the Key header, which the pages compare create_user and modify_user with.
+        /// </summary>
+        private static string UserName(Request request) =>
+            Rows(request.Connection, "select name from t_user where account = ?", request.User).Select(r => (string)r["name"]).FirstOrDefault() ?? request.User;
 
         /// <summary>
         /// Ids to delete: numbers or comma-separated strings, an object's id, or those found in the lists it carries.

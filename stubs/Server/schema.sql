@@ -7,6 +7,7 @@ create table ixderex.t_order (
   `create_date` datetime,
   `des` varchar(100),
   `express_model_code` varchar(100),
+  `memo` text,
   `order_id` bigint,
   `sign_date` datetime,
   `status` decimal(20,4),
@@ -824,7 +825,7 @@ create table t_order_track (
   `source` varchar(100),
   `status` decimal(20,4),
   `time` datetime
-);
+) auto_increment = 1000000001; -- apart from t_tracking_item's ids: /tracking/delete is sent ids of either
 create table t_organization (
   id bigint not null auto_increment primary key,
   `address` text,
@@ -957,6 +958,7 @@ create table t_sendin_order (
   `shipping_num` varchar(100),
   `source` varchar(100),
   `status` decimal(20,4),
+  `transfer_num` varchar(100),
   `transport_mode` varchar(100),
   `transport_num` varchar(100),
   `transport_param` text,
@@ -1250,7 +1252,7 @@ create table t_service_provider_transaction (
 create table t_service_type (
   id bigint not null auto_increment primary key,
   `api_code` varchar(100),
-  `api_config` varchar(100),
+  `api_config` text,
   `cost_price_path` varchar(100),
   `create_date` datetime,
   `create_user` varchar(100),
@@ -1522,5 +1524,6 @@ end//
 delimiter ;
 set sql_mode = 'ORACLE';
 insert into t_role (id, name, description, permission, status, create_user, create_date) values (1, 'admin', 'every permission', 'AccountEdit,AccountReceivable,Area,AreaAdd,AreaDelete,Bill,BillData,BillDelete,BillDetail,BillPay,BillRelease,BillSendout,BillSendoutAdd,BillWarehouse,BillWarehouseAdd,Charge,ChargeAdd,ChargeDelete,ChargeUpdate,CheckDifference,CheckPrice,ClassificationSet,ClientFunds,Collection,Compensation,CompensationAdd,CostInquiry,CostPriceListManagement,CostPriceManagement,CurstorInfoManagementData,CustomerBalanceInquiry,CustomerClaimsManage,CustomerDataManagementData,CustomerOrderStatemenAnalysis,CustomerSpecialDiscountManagement,CustomerSpecialPriceManagement,Deadline,Depot,Des,DesAdd,DesDelete,DesUpdate,Download,Expressmodel,ExpressmodelAdd,ExpressmodelDelete,ExpressmodelUpdate,Goods,GoodsAdd,GoodsBatchPrintSku,GoodsDelete,GoodsInventoryRec,GoodsManuallySync,GoodsMod,HandSync,InBoundOrderTrack,Indemnity,Inventory,InventoryData,InventoryDataCompensationList,InventorySync,MarketingActivityManagement,OrganizationManagementAdd,OrganizationManagementDelete,OrganizationManagementUpdate,OutOrderTrackManage,OutOrderTrackManageDate,OutOrderTrackManageMod,PreliminaryCost,Q_Client,R_AutoTrackingConfig,R_Deduction,R_ExchangeRate,R_ServiceProvider,R_ServiceType,R_TrackingConfig,R_TrackingStatusConfig,Replenishment,SKUQueryData,SQL,SendInTrackData,Sendin,SendinData,SendinEdit,SendinSend,Sendout,SendoutCancel,SendoutData,SendoutEdit,SendoutMod,SendoutOld,SendoutReCal,SendoutSend,ServiceBill,ServicePManage,ServiceProviderManage,ServiceProviderPayment,ServiceProviderRefund,ServiceTypeManage,SynchronizedSKU,TrackManage,TrackMap,TransactionHistoryQuery,UpdateSkuWeight,UserManagementAdd,UserManagementDelete,UserManagementUpdate,UserManagementUpdatePassword,W_Billing,W_ClientBalance,W_ClientBill,W_Cost,W_ServiceProvider,W_ServiceType,W_SupplierCost,W_SystemTool,W_TrackingConfig,W_TrackingMap,WayBillNumber,WayBillNumberAdd,WayBillNumberDel,WayBillNumberImport,Withhold', 1, 'admin', sysdate);
-insert into t_user (id, account, password, name, status) values (1, 'admin', md5('admin'), 'admin', 1);
+insert into t_organization (id, name, status) values (1, 'Head office', 1);
+insert into t_user (id, account, password, name, status, organization_id) values (1, 'admin', md5('admin'), 'admin', 1, 1);
 insert into t_user_role (user_id, role_id) values (1, 1);

@@ -278,8 +278,8 @@ namespace WELRINO.Base.ViewModels.CustomerManage
                 }
                 string param = JsonConvert.SerializeObject(new
                 {
-                    orderId = long.Parse(Row["ID"].ToString()),
-                    id = Id,
+                    id = long.Parse(Row["ID"].ToString()),
+                    orderId = Id,
                     time = this.Time,
                     location = this.Location,
                     info = this.Info,

@@ -1,0 +1,181 @@
+// The server stand-in's saves that are more than one row of one table: track rows of two pages, imports of many numbers,
+// a bill built from charges, bills marked paid, an order's costs replaced, SKU weights, a client's contract and its installments.
+using MySqlConnector;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace Server
+{
+    public partial class Program
+    {
+        static partial void ServeCrud()
+        {
+            Handlers["tracking/add"] = r => Entity(r, TrackTable(r.Body), "add");
+            Handlers["tracking/update"] = r => Entity(r, TrackTable(r.Body), "update");
+            // #14 deletes t_order_track rows, #17 t_tracking_item rows, both by id: their ids lie apart (schema.sql)
+            Handlers["tracking/delete"] = r => Success(Delete(r, "t_tracking_item") + Delete(r, "t_order_track"));
+            Handlers["tracking/batchAdd"] = AddTracks;
+            Handlers["waybillnumber/addBatch"] = AddWaybillNumbers;
+            Handlers["fm/clientBill"] = r => r.Body["Ids"] != null ? BillCharges(r) : Entity(r);
+            Handlers["serviceProviderBill/update"] = r => r.Body["data"] is JArray ? SetPaymentStatus(r) : Entity(r);
+            Handlers["fm/cost/update"] = ReplaceCosts;
+            Handlers["welrino/sendout/updateWeight"] = UpdateWeights;
+            Handlers["contract/client/add"] = AddClientContract;
+        }
+
+        /// <summary>
+        /// /tracking rows: an inbound order's (#14, sendOrderId) are t_order_track, an outbound order's (#17, orderId) t_tracking_item.
+        /// </summary>
+        private static string TrackTable(JToken body) =>
+            body is JObject item && item.GetValue("sendOrderId", StringComparison.OrdinalIgnoreCase) != null ? "t_order_track" : "t_tracking_item";
+
+        /// <summary>
+        /// /tracking/batchAdd: a t_order_track row for each waybill number (lines of waybillNum), on the inbound order whose
+        /// shipping or transfer number it is, as #14's page finds them.
+        /// </summary>
+        private static object AddTracks(Request request)
+        {
+            var missing = new List<string>();
+            int added = 0;
+            foreach (string number in TextLines(request.Body["waybillNum"]))
+            {
+                var order = Rows(request.Connection, "select id from t_sendin_order where shipping_num = ? or transfer_num = ?", number, number).FirstOrDefault();
+                if (order == null)
+                {
+                    missing.Add(number);
+                    continue;
+                }
+                var item = (JObject)request.Body.DeepClone();
+                item["waybillNum"] = number;
+                item["sendOrderId"] = new JValue(order["id"]);
+                added += Save(request, "t_order_track", item, false, request.Path).Count;
+            }
+            return missing.Count == 0 ? Success(added) : Error("No inbound order has the waybill number " + string.Join(", ", missing));
+        }
+
+        /// <summary>
+        /// /waybillnumber/addBatch: a t_waybill_number row for each number (lines of waybillNum); a number already there is not
+        /// added, and such failures are the answer's data, the caller's List&lt;ReturnData&gt; (Value, Message).
+        /// </summary>
+        private static object AddWaybillNumbers(Request request)
+        {
+            var failed = new List<object>();
+            foreach (JToken body in Items(request.Body))
+                foreach (string number in TextLines(body["waybillNum"]))
+                {
+                    if (Rows(request.Connection, "select id from t_waybill_number where waybill_num = ?", number).Count > 0)
+                        failed.Add(new { Value = number, Message = "The waybill number exists" });
+                    else
+                        Save(request, "t_waybill_number", new JObject { ["modelCode"] = body["modelCode"], ["waybillNum"] = number }, false, request.Path);
+                }
+            return failed.Count == 0 ? Success(failed) : new { status = "error", message = failed.Count + " waybill numbers were not added", data = failed };
+        }
+
+        /// <summary>
+        /// /fm/clientBill with charge ids (Ids): a new client bill of the charges, status 1 (new) and payment_status 0 (awaiting payment), with a type 2 item for each
+        /// charge's waybill, which #25 lists as the charge's bill. Answers the bill's id.
+        /// </summary>
+        private static object BillCharges(Request request)
+        {
+            var ids = Ids(request.Body["Ids"]).ToList();
+            if (ids.Count == 0)
+                return Error("No charges to bill");
+            var charges = Rows(Command(request.Connection, "select waybill_num, amount from t_charge where id in (" + string.Join(", ", ids.Select(i => "?")) + ")", ids));
+            var bill = (JObject)request.Body.DeepClone();
+            bill.Remove("Ids");
+            bill["status"] = 1;
+            bill["paymentStatus"] = 0;
+            bill["amount"] = charges.Sum(c => Convert.ToDecimal(c["amount"] ?? 0m));
+            object id = Save(request, "t_client_bill", bill, false, null).Single();
+            foreach (var charge in charges)
+                Save(request, "t_client_bill_item", new JObject { ["billId"] = new JValue(id), ["waybillNum"] = new JValue(charge["waybill_num"]),
+                    ["amount"] = new JValue(charge["amount"]), ["type"] = 2 }, false, null);
+            return Success(id);
+        }
+
+        /// <summary>
+        /// /serviceProviderBill/update with {data: [bill ids], type}: the bills' payment_status becomes type (1 paid, 0 not paid).
+        /// </summary>
+        private static object SetPaymentStatus(Request request)
+        {
+            var ids = Ids(request.Body["data"]).ToList();
+            return Success(ids.Count == 0 ? 0 : Command(request.Connection, "update t_service_provider_bill set payment_status = ? where id in ("
+                + string.Join(", ", ids.Select(i => "?")) + ")", new[] { Value(request.Body["type"]) }.Concat(ids)).ExecuteNonQuery());
+        }
+
+        /// <summary>
+        /// /fm/cost/update: the orders' t_cost_budget rows become the costs listed (an item without costType only clears them),
+        /// all with one modify_date, by which the cost pages group them.
+        /// </summary>
+        private static object ReplaceCosts(Request request)
+        {
+            var items = Items(request.Body).Cast<JObject>().ToList();
+            foreach (object order in items.Select(i => Value(i["orderId"])).Distinct())
+                Execute(request.Connection, "delete from t_cost_budget where order_id = ?", order);
+            DateTime now = DateTime.Now;
+            int added = 0;
+            foreach (JObject item in items.Where(i => Value(i["costType"]) != null))
+            {
+                item["modifyDate"] = now;
+                added += Save(request, "t_cost_budget", item, false, request.Path).Count;
+            }
+            return Success(added);
+        }
+
+        /// <summary>
+        /// /welrino/sendout/updateWeight: each {waybillNum, sku, weight} sets the weight of that SKU's item of the outbound order;
+        /// answers the caller's BatchResult, with the items not found in errorList.
+        /// </summary>
+        private static object UpdateWeights(Request request)
+        {
+            var ok = new List<object>();
+            var errors = new List<object>();
+            foreach (JToken item in Items(request.Body))
+            {
+                int count = Execute(request.Connection, "update t_sendout_item set weight = ? where sku = ? and sendout_order_id in "
+                    + "(select id from t_sendout_order where waybill_num = ?)",
+                    Value(item["weight"]), Value(item["sku"]), Value(item["waybillNum"]));
+                if (count > 0)
+                    ok.Add(new { target = item, message = "", success = true });
+                else
+                    errors.Add(new { target = item, message = "No item " + item["sku"] + " in the order " + item["waybillNum"], success = false });
+            }
+            var batch = new { total = ok.Count + errors.Count, ok = ok.Count, okList = ok, errorList = errors, resultList = ok.Concat(errors) };
+            return errors.Count == 0 ? Success(batch) : new { status = "error", message = errors.Count + " items were not found", data = batch };
+        }
+
+        /// <summary>
+        /// /contract/client/add: the client signs the contract named contractName, for a recharge amount within its range, from the
+        /// month beginTime ("yyyy-MM"); the principal and the bonus (amount × rate %) are paid back in periods_p and periods_g
+        /// equal installments, not yet paid (status 0). The two refusals are in the words the caller compares.
+        /// </summary>
+        private static object AddClientContract(Request request)
+        {
+            var body = (JObject)request.Body.DeepClone();
+            var contract = Rows(request.Connection, "select id, amount_min, amount_max, periods_p, periods_g, rate from t_contract where name = ?",
+                Value(body["contractName"])).FirstOrDefault();
+            decimal amount = Convert.ToDecimal(Value(body["amount"]), CultureInfo.InvariantCulture);
+            if (contract == null || amount < Convert.ToDecimal(contract["amount_min"], CultureInfo.InvariantCulture)
+                || amount > Convert.ToDecimal(contract["amount_max"], CultureInfo.InvariantCulture))
+                return Error("The current input contract name does not match the corresponding name of recharge amount!");
+            if (Rows(request.Connection, "select id from t_client_contract where client_id = ?", Value(body["clientId"])).Count > 0)
+                return Error("The client has signed the contract");
+            body["contractId"] = new JValue(contract["id"]);
+            body["beginTime"] = DateTime.ParseExact((string)body["beginTime"] + "-01", "yyyy-MM-dd", CultureInfo.InvariantCulture);
+            object id = Save(request, "t_client_contract", body, false, request.Path).Single();
+            AddInstallments(request.Connection, "t_client_contract_item_p", id, amount, contract["periods_p"]);
+            AddInstallments(request.Connection, "t_client_contract_item_g", id, amount * Convert.ToDecimal(contract["rate"] ?? 0m) / 100, contract["periods_g"]);
+            return Success(id);
+        }
+
+        private static void AddInstallments(MySqlConnection connection, string table, object contract, decimal total, object periods)
+        {
+            int count = Convert.ToInt32(periods ?? 0, CultureInfo.InvariantCulture);
+            for (int period = 1; period <= count; period++)
+                Execute(connection, "insert into " + table + " (client_contract_id, periods, amount, status) values (?, ?, ?, 0)", contract, period, Math.Round(total / count, 2));
+        }
+    }
+}
