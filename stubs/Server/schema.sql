@@ -9,6 +9,7 @@ create table ixderex.t_order (
   `distribute_number` varchar(100),
   `distribute_provider` varchar(100),
   `express_model_code` varchar(100),
+  `memo` text,
   `order_id` bigint,
   `outbound_time` datetime,
   `refer_no` varchar(100),
@@ -835,7 +836,7 @@ create table t_order_track (
   `source` varchar(100),
   `status` decimal(20,4),
   `time` datetime
-);
+) auto_increment = 1000000001; -- apart from t_tracking_item's ids: /tracking/delete is sent ids of either
 create table t_organization (
   id bigint not null auto_increment primary key,
   `address` text,
@@ -1549,7 +1550,8 @@ end//
 delimiter ;
 set sql_mode = 'ORACLE';
 insert into t_role (id, name, description, permission, status, create_user, create_date) values (1, 'admin', 'every permission', 'AccountEdit,AccountReceivable,Area,AreaAdd,AreaDelete,Bill,BillData,BillDelete,BillDetail,BillPay,BillRelease,BillSendout,BillSendoutAdd,BillWarehouse,BillWarehouseAdd,Charge,ChargeAdd,ChargeDelete,ChargeUpdate,CheckDifference,CheckPrice,ClassificationSet,ClientFunds,Collection,Compensation,CompensationAdd,CostInquiry,CostPriceListManagement,CostPriceManagement,CurstorInfoManagementData,CustomerBalanceInquiry,CustomerClaimsManage,CustomerDataManagementData,CustomerOrderStatemenAnalysis,CustomerSpecialDiscountManagement,CustomerSpecialPriceManagement,Deadline,Depot,Des,DesAdd,DesDelete,DesUpdate,Download,Expressmodel,ExpressmodelAdd,ExpressmodelDelete,ExpressmodelUpdate,Goods,GoodsAdd,GoodsBatchPrintSku,GoodsDelete,GoodsInventoryRec,GoodsManuallySync,GoodsMod,HandSync,InBoundOrderTrack,Indemnity,Inventory,InventoryData,InventoryDataCompensationList,InventorySync,MarketingActivityManagement,OrganizationManagementAdd,OrganizationManagementDelete,OrganizationManagementUpdate,OutOrderTrackManage,OutOrderTrackManageDate,OutOrderTrackManageMod,PreliminaryCost,Q_Client,R_AutoTrackingConfig,R_Deduction,R_ExchangeRate,R_ServiceProvider,R_ServiceType,R_TrackingConfig,R_TrackingStatusConfig,Replenishment,SKUQueryData,SQL,SendInTrackData,Sendin,SendinData,SendinEdit,SendinSend,Sendout,SendoutCancel,SendoutData,SendoutEdit,SendoutMod,SendoutOld,SendoutReCal,SendoutSend,ServiceBill,ServicePManage,ServiceProviderManage,ServiceProviderPayment,ServiceProviderRefund,ServiceTypeManage,SynchronizedSKU,TrackManage,TrackMap,TransactionHistoryQuery,UpdateSkuWeight,UserManagementAdd,UserManagementDelete,UserManagementUpdate,UserManagementUpdatePassword,W_Billing,W_ClientBalance,W_ClientBill,W_Cost,W_ServiceProvider,W_ServiceType,W_SupplierCost,W_SystemTool,W_TrackingConfig,W_TrackingMap,WayBillNumber,WayBillNumberAdd,WayBillNumberDel,WayBillNumberImport,Withhold', 1, 'admin', sysdate);
-insert into t_user (id, account, password, name, status) values (1, 'admin', md5('admin'), 'admin', 1);
+insert into t_organization (id, name, status) values (1, 'Head office', 1);
+insert into t_user (id, account, password, name, status, organization_id) values (1, 'admin', md5('admin'), 'admin', 1, 1);
 insert into t_user_role (user_id, role_id) values (1, 1);
 -- The config lists the real server keeps: the carrier APIs a service type can connect to (properties: setting name → what it holds)
 -- and the tracking networks (name → tracking website)
