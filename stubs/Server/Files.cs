@@ -47,7 +47,7 @@ namespace Server
                 string name = Field(item, "fileName");
                 string fileId = StoreFile(request.Connection, name, Convert.FromBase64String(Field(item, "file") ?? ""));
                 count += Execute(request.Connection, "insert into t_order_problem_att (problem_id, type, file_id, file_name, create_user, create_date) values (?, ?, ?, ?, ?, sysdate)",
-                    Field(item, "problemId"), Field(item, "type"), fileId, name, request.User);
+                    Field(item, "problemId"), Field(item, "type"), fileId, name, UserName(request));
             }
             return count == 0 ? Error("No attachment was sent") : Success(count);
         }

@@ -11,11 +11,6 @@ namespace Server
     public partial class Program
     {
         /// <summary>
-        /// The creator or modifier of a row: the name of the user whose account is the request's Key (pages join it to t_user.name).
-        /// </summary>
-        private const string ByUser = "(select name from t_user where account = ?)";
-
-        /// <summary>
         /// A bill's amount: the fees of its items (delivery bills) and the amounts of its warehousing fees (warehouse bills).
         /// </summary>
         private const string BillAmountSql = @"select nvl((select sum(nvl(ship_fee, 0) + nvl(insurance, 0) + nvl(other_fee, 0) + nvl(base_fee, 0) + nvl(pick_fee, 0)
@@ -42,18 +37,18 @@ namespace Server
             object id = Value(request.Body["id"] ?? request.Body["priceId"]);
             var command = Command(request.Connection, @"insert into t_price (name, type, status, memo, discount, check_fee, customs_fee, fuel_fee, other_fee, pack_fee,
                 pick_fee, ship_fee, create_user, create_date, modify_date)
-                select name || ' copy', nvl(?, type), status, memo, discount, check_fee, customs_fee, fuel_fee, other_fee, pack_fee, pick_fee, ship_fee, " + ByUser + @", sysdate, sysdate
-                from t_price where id = ?", new[] { Value(request.Body["type"]), request.User, id });
+                select name || ' copy', nvl(?, type), status, memo, discount, check_fee, customs_fee, fuel_fee, other_fee, pack_fee, pick_fee, ship_fee, ?, sysdate, sysdate
+                from t_price where id = ?", new[] { Value(request.Body["type"]), UserName(request), id });
             if (command.ExecuteNonQuery() == 0)
                 return Error("No price list " + id);
             long copy = command.LastInsertedId;
             Execute(request.Connection, @"insert into t_area (price_id, area_id, area_name, charged_mark, code, description, discount, estimated_time, length_limit, memo, name,
                 status, volume_limit, volumetric_method, weight_limit, create_user, create_date, modify_date)
                 select ?, area_id, area_name, charged_mark, code, description, discount, estimated_time, length_limit, memo, name, status, volume_limit, volumetric_method,
-                weight_limit, " + ByUser + ", sysdate, sysdate from t_area where price_id = ? order by id", copy, request.User, id);
+                weight_limit, ?, sysdate, sysdate from t_area where price_id = ? order by id", copy, UserName(request), id);
             Execute(request.Connection, @"insert into t_price_item (price_id, area_id, cargo_type, begin_weight, end_weight, price, price_type, unit_price, unit_weight, modify_user, modify_date)
-                select ?, area_id, cargo_type, begin_weight, end_weight, price, price_type, unit_price, unit_weight, " + ByUser + @", sysdate
-                from t_price_item where price_id = ? order by id", copy, request.User, id);
+                select ?, area_id, cargo_type, begin_weight, end_weight, price, price_type, unit_price, unit_weight, ?, sysdate
+                from t_price_item where price_id = ? order by id", copy, UserName(request), id);
             return Success(copy);
         }
 
@@ -68,8 +63,8 @@ namespace Server
             foreach (JToken item in request.Body.Children())
             {
                 string waybill = (string)item["ClientNumber"];
-                if (Execute(request.Connection, "update t_sendout_order set status = 70, modify_user = " + ByUser + ", modify_date = sysdate where waybill_num = ?",
-                    request.User, waybill) > 0)
+                if (Execute(request.Connection, "update t_sendout_order set status = 70, modify_user = ?, modify_date = sysdate where waybill_num = ?",
+                    UserName(request), waybill) > 0)
                     ok.Add(new { target = waybill, message = "", success = true });
                 else
                     errors.Add(new { target = waybill, message = "No outbound order " + waybill, success = false });
@@ -99,11 +94,11 @@ namespace Server
             {
                 var command = Command(request.Connection, @"insert into t_client_bill_warehousing_fee (bill_id, amount, quantity, sku, sku_age, volume, status, memo,
                     warehousing_fee_date, create_user, create_date, modify_date)
-                    select ?, fee, quantity, sku, datediff(create_date, warehousing_date), volume, status, memo, warehousing_date, " + ByUser + @", sysdate, sysdate
-                    from t_warehousing_fee where id = ?", new object[] { bill, request.User, id });
+                    select ?, fee, quantity, sku, datediff(create_date, warehousing_date), volume, status, memo, warehousing_date, ?, sysdate, sysdate
+                    from t_warehousing_fee where id = ?", new object[] { bill, UserName(request), id });
                 command.ExecuteNonQuery();
-                Execute(request.Connection, "update t_warehousing_fee set bill_warehousing_fee_id = ?, modify_user = " + ByUser + ", modify_date = sysdate where id = ?",
-                    command.LastInsertedId, request.User, id);
+                Execute(request.Connection, "update t_warehousing_fee set bill_warehousing_fee_id = ?, modify_user = ?, modify_date = sysdate where id = ?",
+                    command.LastInsertedId, UserName(request), id);
             }
             return Success(SetBillAmount(request.Connection, bill));
         }
@@ -140,8 +135,8 @@ namespace Server
         {
             object client = Value(request.Body["clientId"] ?? request.Body["ClientId"]);
             var command = Command(request.Connection, @"insert into t_client_bill (client_id, bill_type, depot_code, status, payment_status, bill_date, create_user, create_date, modify_date)
-                values (?, ?, ?, 1, 0, sysdate + interval nvl((select paydays from t_client where id = ?), 0) day, " + ByUser + ", sysdate, sysdate)",
-                new[] { client, type, depot, client, request.User });
+                values (?, ?, ?, 1, 0, sysdate + interval nvl((select paydays from t_client where id = ?), 0) day, ?, sysdate, sysdate)",
+                new[] { client, type, depot, client, UserName(request) });
             command.ExecuteNonQuery();
             Execute(request.Connection, "update t_client_bill set bill_num = 'B' || lpad(id, 8, '0') where id = ?", command.LastInsertedId);
             return command.LastInsertedId;
@@ -165,8 +160,8 @@ namespace Server
             var ids = Ids(request.Body).ToList();
             if (ids.Count == 0)
                 return Error("No bills given");
-            return Success(Execute(request.Connection, "update t_client_bill set status = 2, modify_user = " + ByUser + ", modify_date = sysdate where status = 1 and id in ("
-                + string.Join(", ", ids.Select(i => "?")) + ")", new object[] { request.User }.Concat(ids).ToArray()));
+            return Success(Execute(request.Connection, "update t_client_bill set status = 2, modify_user = ?, modify_date = sysdate where status = 1 and id in ("
+                + string.Join(", ", ids.Select(i => "?")) + ")", new object[] { UserName(request) }.Concat(ids).ToArray()));
         }
 
         /// <summary>
@@ -189,10 +184,10 @@ namespace Server
             {
                 Execute(request.Connection, "update t_cache_amount set amount = amount - ?, update_date = sysdate where pay_account = ?", fund.Amount, fund.Account);
                 Execute(request.Connection, "insert into t_transfer_record (tno, pay_account, amount, status, memo, create_user, create_date, modify_date) values (?, ?, ?, 1, ?, "
-                    + ByUser + ", sysdate, sysdate)", Value(request.Body["billNo"]), fund.Account, fund.Amount, Value(request.Body["memo"]), request.User);
+                    + "?, sysdate, sysdate)", Value(request.Body["billNo"]), fund.Account, fund.Amount, Value(request.Body["memo"]), UserName(request));
             }
-            return Success(Execute(request.Connection, "update t_client_bill set payment_status = 1, modify_user = " + ByUser + ", modify_date = sysdate where id = ?",
-                request.User, bill["id"]));
+            return Success(Execute(request.Connection, "update t_client_bill set payment_status = 1, modify_user = ?, modify_date = sysdate where id = ?",
+                UserName(request), bill["id"]));
         }
 
         /// <summary>
@@ -211,8 +206,8 @@ namespace Server
                 Execute(request.Connection, "update t_cache_amount set amount = amount + ?, update_date = sysdate where pay_account = ?", transfer["amount"], transfer["pay_account"]);
                 Execute(request.Connection, "delete from t_transfer_record where id = ?", transfer["id"]);
             }
-            return Success(Execute(request.Connection, "update t_client_bill set payment_status = 0, modify_user = " + ByUser + ", modify_date = sysdate where id = ?",
-                request.User, bill["id"]));
+            return Success(Execute(request.Connection, "update t_client_bill set payment_status = 0, modify_user = ?, modify_date = sysdate where id = ?",
+                UserName(request), bill["id"]));
         }
 
         /// <summary>

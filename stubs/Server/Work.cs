@@ -300,7 +300,7 @@ namespace Server
             Execute(connection, "delete from t_cost_budget where order_id = ?", order["id"]);
             DateTime now = DateTime.Now;
             foreach (var cost in costs)
-                Execute(connection, "insert into t_cost_budget (order_id, cost_name, amount, modify_user, modify_date) values (?, ?, ?, ?, ?)", order["id"], cost.Key, cost.Value, request.User, now);
+                Execute(connection, "insert into t_cost_budget (order_id, cost_name, amount, modify_user, modify_date) values (?, ?, ?, ?, ?)", order["id"], cost.Key, cost.Value, UserName(request), now);
             return Success(costs);
         }
 
@@ -382,7 +382,7 @@ namespace Server
                 Execute(request.Connection, @"insert into t_order_forward (client_number, order_id, send_order_id, client_id, depot_code, status, memo, request, request_time, create_user, create_date)
                     values (?, ?, ?, ?, ?, 'SUCCESS', ?, ?, sysdate, ?, sysdate)",
                     inbound ? order["transport_num"] ?? number : number, inbound ? null : order["id"], inbound ? order["id"] : null, order["client_id"], order["depot_code"],
-                    request.Path, JsonConvert.SerializeObject(order), request.User);
+                    request.Path, JsonConvert.SerializeObject(order), UserName(request));
                 ok.Add(new { target = number, message = "", success = true });
             }
             var data = new { total = ok.Count + errors.Count, ok = ok.Count, okList = ok, errorList = errors, resultList = ok.Concat(errors) };
@@ -430,7 +430,7 @@ namespace Server
                 return Error("No client " + body["clientId"]);
             string content = "DingTalk to " + client["name"] + ": " + string.Join(", ", body.Properties().Where(p => p.Name != "clientId").Select(p => p.Name + "=" + p.Value));
             var command = Command(request.Connection, "insert into t_log (content, modify_date, modify_user, ref_id, source) values (?, sysdate, ?, ?, 'dingTalk')",
-                new object[] { content, request.User, client["id"] });
+                new object[] { content, UserName(request), client["id"] });
             command.ExecuteNonQuery();
             return Success(command.LastInsertedId);
         }
