@@ -1,4 +1,4 @@
-// The server stand-in's saves that are more than one row of one table: track rows of two pages, imports of many numbers,
+// Stands in for the real server's saves that are more than one row of one table: track rows of two pages, imports of many numbers,
 // a bill built from charges, bills marked paid, an order's costs replaced, SKU weights, a client's contract and its installments.
 using MySqlConnector;
 using Newtonsoft.Json.Linq;

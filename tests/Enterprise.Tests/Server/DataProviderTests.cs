@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System;
+using System.Data;
 using System.Linq;
 using WELRINO.Base;
 using WELRINO.Base.Data;
@@ -42,6 +43,33 @@ namespace Enterprise.Tests.Server
             Assert.NotNull(provider.Id);
             Assert.Equal("Lee", provider.Contact);
             Assert.Equal((short?)1, provider.Status);
+        }
+
+        [Fact]
+        public void ConnectedServiceProvidersComeFromTheServerConfig()
+        {
+            string code = "API-" + Guid.NewGuid();
+            DataRequest.Query("insert into t_provider_api (code, name, type, properties) values (?, ?, 'express', ?)",
+                new object[] { code, "Parcel API", "{\"apiKey\":\"API key\"}" });
+
+            var list = new ConnectedServiceProvider { Optional = true }.ProvideValue();
+
+            Assert.Equal("(None)", list[0].Name);
+            var api = list.Single(p => p.Code == code);
+            Assert.Equal("Parcel API", api.Name);
+            Assert.Equal("API key", api.Properties["apiKey"]);
+        }
+
+        [Fact]
+        public void TrackNetworksListTheServersNetworksAfterNone()
+        {
+            string name = "Post " + Guid.NewGuid();
+            DataRequest.Query("insert into t_tracking_network (name, website) values (?, 'https://post.example/track')", new object[] { name });
+
+            DataTable networks = DataProvider.LoadConnectedTrackNetwrok();
+
+            Assert.Equal("(None)", networks.Rows[0]["Name"]);
+            Assert.Equal("https://post.example/track", networks.Select("Name = '" + name + "'").Single()["Website"]);
         }
     }
 }
