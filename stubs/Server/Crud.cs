@@ -143,8 +143,7 @@ namespace Server
                 else
                     errors.Add(new { target = item, message = "No item " + item["sku"] + " in the order " + item["waybillNum"], success = false });
             }
-            var batch = new { total = ok.Count + errors.Count, ok = ok.Count, okList = ok, errorList = errors, resultList = ok.Concat(errors) };
-            return errors.Count == 0 ? Success(batch) : new { status = "error", message = errors.Count + " items were not found", data = batch };
+            return Batch(ok, errors, "items not found");
         }
 
         /// <summary>

@@ -293,6 +293,16 @@ namespace Server
 
         private static object Error(string message) => new { status = "error", message };
 
+        /// <summary>
+        /// The caller's BatchResult of the items done (ok) and not (errors): a success when all were done, else an error that still
+        /// carries it (the callers read its errorList).
+        /// </summary>
+        private static object Batch(List<object> ok, List<object> errors, string what)
+        {
+            var batch = new { total = ok.Count + errors.Count, ok = ok.Count, okList = ok, errorList = errors, resultList = ok.Concat(errors) };
+            return errors.Count == 0 ? Success(batch) : new { status = "error", message = errors.Count + " of " + batch.total + " " + what, data = batch };
+        }
+
         private static object Value(JToken token) => token is JValue value ? value.Value : null;
 
         private static bool IsUser(MySqlConnection connection, string key, string secret)

@@ -69,10 +69,7 @@ namespace Server
                 else
                     errors.Add(new { target = waybill, message = "No outbound order " + waybill, success = false });
             }
-            var result = new { total = ok.Count + errors.Count, ok = ok.Count, okList = ok, errorList = errors, resultList = ok.Concat(errors) };
-            if (errors.Count == 0)
-                return Success(result);
-            return new { status = "error", message = errors.Count + " of " + result.total + " orders not cancelled", data = result };
+            return Batch(ok, errors, "orders not cancelled");
         }
 
         /// <summary>

@@ -385,8 +385,7 @@ namespace Server
                     request.Path, JsonConvert.SerializeObject(order), UserName(request));
                 ok.Add(new { target = number, message = "", success = true });
             }
-            var data = new { total = ok.Count + errors.Count, ok = ok.Count, okList = ok, errorList = errors, resultList = ok.Concat(errors) };
-            return errors.Count == 0 ? Success(data) : new { status = "error", message = errors.Count + " of " + data.total + " failed", data };
+            return Batch(ok, errors, "failed");
         }
 
         /// <summary>
