@@ -810,7 +810,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
 
             if (aOperType.Equals("Mod"))
             {
-                List<String> list = DataList?.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).Select(i => i["ID"].ToString()).ToList();
+                List<String> list = DataList?.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).Select(i => i["I_ID"].ToString()).ToList();
                 if (list == null || list.Count != 1)
                 {
                     MessageBox.Show(WELRINO.Base.Data.Language.Get("Lang.PleaseSelectedOne"));
@@ -831,7 +831,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                             foreach (DataRow row in list)
                             {
                                 Dictionary<String, int> items = new Dictionary<string, int>();
-                                items.Add("id", int.Parse(row["ID"].ToString()));
+                                items.Add("id", int.Parse(row["I_ID"].ToString()));
                                 data.Add(items);
                             }
                             string json = Newtonsoft.Json.JsonConvert.SerializeObject(data);

@@ -224,7 +224,7 @@ namespace WELRINO.Base.ViewModels.LineChinel
                        t.modify_user,
                        t.modify_date,
                        t.status,
-                       (select count(t3.postcode) from t_des_postcode t3 where t3.des_id = 0) as postcode_count,
+                       (select count(t3.postcode) from t_des_postcode t3 where t3.des_id = t.id) as postcode_count,
                        (
                          case 
                            when t.alias is not null and tmp.alias is not null then t.alias||' | '||tmp.alias 
@@ -269,7 +269,7 @@ namespace WELRINO.Base.ViewModels.LineChinel
                        t.modify_user,
                        t.modify_date,
                        t.status,
-                       (select count(t3.postcode) from t_des_postcode t3 where t3.des_id = 0) as postcode_count,
+                       (select count(t3.postcode) from t_des_postcode t3 where t3.des_id = t.id) as postcode_count,
                        (
                          case 
                            when t.alias is not null and tmp.alias is not null then t.alias||' | '||tmp.alias 

@@ -928,7 +928,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                 string WaybillNum = "";
                 if (DataList != null)
                 {
-                    var checkSelected = (from i in DataList.AsEnumerable() where bool.Parse(i["IsSelected"].ToString()) == true select i["WAYBILL_NUM"].ToString()).ToList();
+                    var checkSelected = (from i in DataList.AsEnumerable() where bool.Parse(i["IsSelected"].ToString()) == true select i["SHIPPING_NUM"].ToString()).ToList();
                     if (checkSelected.Count > 0)
                     {
                         foreach (var item in checkSelected)

@@ -220,8 +220,8 @@ namespace WELRINO.Base.ViewModels.CustomerManage
                 this.TransferNum = ParaRow["TRANSFER_NUM"].ToString();
                 this.OrderStatus = Converter.Convert<int?>(ParaRow["STATUS"]);
                 this.Day = Converter.Convert<int?>(ParaRow["DAYS"]);
-                int id = Converter.Convert<int>(ParaRow["ID"]);
-                string sql = string.Format(@"select t.*  from  t_tracking_item t  where order_id = {0} order by time desc ", id);
+                Id = Converter.Convert<int>(ParaRow["ID"]);
+                string sql = string.Format(@"select t.*  from  t_tracking_item t  where order_id = {0} order by time desc ", Id);
                 Data = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse, true);
             }
             catch (Exception ex)

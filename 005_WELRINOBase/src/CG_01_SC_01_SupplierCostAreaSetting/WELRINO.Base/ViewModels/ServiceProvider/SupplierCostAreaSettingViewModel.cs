@@ -519,7 +519,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
             var rows = new List<DataRow>();
             foreach (DataRow row in Data.Rows)
             {
-                if (row["IsSelected"].Equals("True"))
+                if (row["IsSelected"].Equals(true))
                 {
                     rows.Add(row);
                 }
