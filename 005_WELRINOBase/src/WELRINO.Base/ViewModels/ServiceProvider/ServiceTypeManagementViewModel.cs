@@ -222,6 +222,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
             this.SelectPriceCommand = new DelegateCommand(SelectPrice);
 
             PriceList = new PriceList();
+            PriceData = SavePrice = new SupplierCost().ProvideValue();
         }
 
         public void AddCost()
