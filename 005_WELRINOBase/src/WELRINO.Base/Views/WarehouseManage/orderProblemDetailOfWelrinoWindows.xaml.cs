@@ -11,7 +11,12 @@ namespace WELRINO.Views
         public OrderProblemDetailOfWelrinoWindows()
         {
             InitializeComponent();
-            Loaded += (s, e) => (DataContext as OrderProblemDetailOfWelrinoViewModel).QueryCommand.Execute();
+            Loaded += (s, e) =>
+            {
+                var model = DataContext as OrderProblemDetailOfWelrinoViewModel;
+                model.QueryCommand.Execute();
+                model.LoadPicture();
+            };
         }
 
         private void ImageClick(object sender, MouseButtonEventArgs e)
