@@ -1,5 +1,6 @@
 // Stands in for the real server's saves that are more than one row of one table: track rows of two pages, imports of many numbers,
-// a bill built from charges, bills marked paid, an order's costs replaced, SKU weights, a client's contract and its installments.
+// a bill built from charges, bills marked paid, an order's costs replaced, SKU weights, a client's contract and its installments,
+// a destination's aliases, orders' fees and their amount.
 using MySqlConnector;
 using Newtonsoft.Json.Linq;
 using System;
@@ -19,6 +20,14 @@ namespace Server
             Handlers["tracking/delete"] = r => Success(Delete(r, "t_tracking_item") + Delete(r, "t_order_track"));
             Handlers["tracking/batchAdd"] = AddTracks;
             Handlers["waybillnumber/addBatch"] = AddWaybillNumbers;
+            Handlers["waybillnumber/add"] = r => Rows(r.Connection, "select id from t_waybill_number where waybill_num = ?", Value(r.Body["waybillNum"])).Count > 0
+                ? Error("The waybill number " + r.Body["waybillNum"] + " exists") : Entity(r);
+            Handlers["des/add"] = r => SaveDes(r, false);
+            Handlers["des/update"] = r => SaveDes(r, true);
+            Handlers["fm/clientBill/addBillItem"] = r => Rows(r.Connection, "select id from t_sendout_order where waybill_num = ?", Value(r.Body["waybillNum"])).Count == 0
+                ? new { status = "error", message = "No outbound order " + r.Body["waybillNum"], data = new[] { new { Value = (string)r.Body["waybillNum"], Message = "No outbound order has this waybill number" } } }
+                : Entity(r);
+            Handlers["welrino/sendout/update/fee/batch"] = UpdateFees;
             Handlers["fm/clientBill"] = r => r.Body["Ids"] != null ? BillCharges(r) : Entity(r);
             Handlers["serviceProviderBill/update"] = r => r.Body["data"] is JArray ? SetPaymentStatus(r) : Entity(r);
             Handlers["fm/cost/update"] = ReplaceCosts;
@@ -34,26 +43,55 @@ namespace Server
 
         /// <summary>
         /// /tracking/batchAdd: a t_order_track row for each waybill number (lines of waybillNum), on the inbound order whose
-        /// shipping or transfer number it is, as #14's page finds them.
+        /// shipping or transfer number it is, as #14's page finds them; when a number names no order, nothing is saved.
         /// </summary>
         private static object AddTracks(Request request)
         {
-            var missing = new List<string>();
+            var numbers = TextLines(request.Body["waybillNum"]).ToList();
+            var orders = numbers.Select(n => Rows(request.Connection, "select id from t_sendin_order where shipping_num = ? or transfer_num = ?", n, n).FirstOrDefault()).ToList();
+            var missing = numbers.Where((n, i) => orders[i] == null).ToList();
+            if (missing.Count > 0)
+                return Error("No inbound order has the waybill number " + string.Join(", ", missing));
             int added = 0;
-            foreach (string number in TextLines(request.Body["waybillNum"]))
+            for (int i = 0; i < numbers.Count; i++)
             {
-                var order = Rows(request.Connection, "select id from t_sendin_order where shipping_num = ? or transfer_num = ?", number, number).FirstOrDefault();
-                if (order == null)
-                {
-                    missing.Add(number);
-                    continue;
-                }
                 var item = (JObject)request.Body.DeepClone();
-                item["waybillNum"] = number;
-                item["sendOrderId"] = new JValue(order["id"]);
+                item["waybillNum"] = numbers[i];
+                item["sendOrderId"] = new JValue(orders[i]["id"]);
                 added += Save(request, "t_order_track", item, false, request.Path).Count;
             }
-            return missing.Count == 0 ? Success(added) : Error("No inbound order has the waybill number " + string.Join(", ", missing));
+            return Success(added);
+        }
+
+        /// <summary>
+        /// /des/add, /des/update: alias is the " | "-joined list the edit window shows; each alias is a t_des_alias row and the
+        /// first is t_des.alias (the list and edit SQL leave out the alias equal to it). Answers the new id, or the number saved.
+        /// </summary>
+        private static object SaveDes(Request request, bool update)
+        {
+            var body = (JObject)request.Body.DeepClone();
+            var aliases = ((string)body["alias"] ?? "").Split('|').Select(a => a.Trim()).Where(a => a != "").Distinct(StringComparer.OrdinalIgnoreCase).ToList();
+            body["alias"] = aliases.FirstOrDefault();
+            var ids = Save(request, "t_des", body, update, request.Path);
+            foreach (object id in ids)
+            {
+                Execute(request.Connection, "delete from t_des_alias where des_id = ?", id);
+                foreach (string alias in aliases)
+                    Execute(request.Connection, "insert into t_des_alias (des_id, alias) values (?, ?)", id, alias);
+            }
+            return Success(update ? ids.Count : ids.Last());
+        }
+
+        /// <summary>
+        /// /welrino/sendout/update/fee/batch: saves the orders' fees (by id); each order's amount becomes the sum of its fees, as the bill SQL adds them.
+        /// </summary>
+        private static object UpdateFees(Request request)
+        {
+            object answer = Entity(request);
+            foreach (object id in Items(request.Body).Select(i => Value(i["id"])).Where(i => i != null))
+                Execute(request.Connection, @"update t_sendout_order set amount = nvl(ship_fee, 0) + nvl(insurance, 0) + nvl(other_fee, 0) + nvl(base_fee, 0) + nvl(pick_fee, 0)
+                    + nvl(pack_fee, 0) + nvl(check_fee, 0) + nvl(remote_fee, 0) + nvl(tariff_fee, 0) + nvl(non_standard_fee, 0) + nvl(fuel_fee, 0) where id = ?", id);
+            return answer;
         }
 
         /// <summary>

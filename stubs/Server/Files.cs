@@ -18,6 +18,7 @@ namespace Server
     {
         static partial void ServeFiles()
         {
+            Handlers["problem/add"] = AddProblem;
             Handlers["problem/add/att"] = AddProblemAttachments;
             Handlers["problem/delete/att"] = DeleteProblemAttachments;
             Handlers["group/file"] = GroupFile;
@@ -36,20 +37,36 @@ namespace Server
         private static string Field(JToken body, string name) => (string)(body as JObject)?.GetValue(name, StringComparison.OrdinalIgnoreCase);
 
         /// <summary>
-        /// [{problemId,type,fileName,fileSuffix,file(base64)}]: keeps each file and lists it on the problem as a t_order_problem_att row
-        /// whose file_id the detail page downloads; answers how many were added.
+        /// /problem/add: saves the problem (its waybill must name an order, see Lookups) and keeps its attachments
+        /// [{type,fileName,suffix,content(base64)}] as /problem/add/att keeps them; answers the problem's client id, which the caller parses.
+        /// </summary>
+        private static object AddProblem(Request request)
+        {
+            object id = Save(request, "t_order_problem", (JObject)request.Body, false, request.Path).Single();
+            foreach (JObject item in (request.Body["attachments"] as JArray)?.Children<JObject>() ?? Enumerable.Empty<JObject>())
+                AddProblemAttachment(request, id, Field(item, "type"), Field(item, "fileName"), Field(item, "content"));
+            return Success(Rows(request.Connection, "select client_id from t_order_problem where id = ?", id)[0]["client_id"]?.ToString());
+        }
+
+        /// <summary>
+        /// [{problemId,type,fileName,fileSuffix,file(base64)}]: keeps each file and lists it on the problem; answers how many were added.
         /// </summary>
         private static object AddProblemAttachments(Request request)
         {
             int count = 0;
             foreach (JObject item in request.Body.Children<JObject>())
-            {
-                string name = Field(item, "fileName");
-                string fileId = StoreFile(request.Connection, name, Convert.FromBase64String(Field(item, "file") ?? ""));
-                count += Execute(request.Connection, "insert into t_order_problem_att (problem_id, type, file_id, file_name, create_user, create_date) values (?, ?, ?, ?, ?, sysdate)",
-                    Field(item, "problemId"), Field(item, "type"), fileId, name, UserName(request));
-            }
+                count += AddProblemAttachment(request, Field(item, "problemId"), Field(item, "type"), Field(item, "fileName"), Field(item, "file"));
             return count == 0 ? Error("No attachment was sent") : Success(count);
+        }
+
+        /// <summary>
+        /// Keeps a file and lists it on the problem as a t_order_problem_att row whose file_id the detail page downloads.
+        /// </summary>
+        private static int AddProblemAttachment(Request request, object problemId, string type, string name, string base64)
+        {
+            string fileId = StoreFile(request.Connection, name, Convert.FromBase64String(base64 ?? ""));
+            return Execute(request.Connection, "insert into t_order_problem_att (problem_id, type, file_id, file_name, create_user, create_date) values (?, ?, ?, ?, ?, sysdate)",
+                problemId, type, fileId, name, UserName(request));
         }
 
         /// <summary>

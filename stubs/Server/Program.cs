@@ -102,7 +102,7 @@ namespace Server
             ["t_client_price"] = Map("priceListId=price_id"), ["t_compensation"] = Map("WaybillNumber=waybill_num IndemnityAmount=amount IndemnityType=type"),
             ["t_cost_config"] = Map("serveTypeId=service_type_id costId=price_id"), ["t_des"] = Map("expression=postcode_expression"),
             ["t_group_activity_item"] = Map("goodsId=id goodsname=category_name img=image"), ["t_inventory"] = Map("Inventory=quantity"),
-            ["t_order_image"] = Map("image=image_id"), ["t_order_problem"] = Map("waybillNumber=waybill_num"),
+            ["t_order_image"] = Map("image=image_id"), ["t_order_problem"] = Map("waybillNumber=waybill_num"), ["t_price"] = Map("status=type"),
             ["t_sendin_order"] = Map("transportparam=transport_param"), ["t_sendout_order"] = Map("status_bill=billing_check"),
             ["t_service_provider_bill_item"] = Map("FEE=amount SERVICEPROVIDER_WEIGHT=service_provider_weight "
                 + "SERVICEPROVIDER_COST=service_provider_amount SERVICEPROVIDER_MEMO=description"),
@@ -117,7 +117,8 @@ namespace Server
         };
 
         /// <summary>
-        /// The columns an update or delete that carries no id goes by, per table; an update by them that finds no row adds one.
+        /// The columns an update or delete that carries no id goes by, per table; an update by them that finds no row adds one
+        /// (one by a waybill number answers an error: the waybill names an order).
         /// </summary>
         private static readonly Dictionary<string, string> Keys = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
@@ -127,15 +128,15 @@ namespace Server
 
         /// <summary>
         /// The values a new row takes where the body gives none, so that its page lists it (the user and the dates are
-        /// filled for every table that has the columns, see Insert).
+        /// filled for every table that has the columns, see Insert; "column=" leaves it empty).
         /// </summary>
         private static readonly Dictionary<string, Dictionary<string, string>> Defaults = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase)
         {
-            ["t_order_problem"] = Map("status=11"), ["t_price"] = Map("type=2"), ["t_waybill_number"] = Map("status=0"),
+            ["t_order_problem"] = Map("status=11"), ["t_price"] = Map("type=1 status=1"), ["t_waybill_number"] = Map("status=0 modify_date="),
         };
 
         /// <summary>
-        /// Columns a new row takes from its waybill's order where the body leaves them empty.
+        /// Columns a new row takes from its waybill's order where the body leaves them empty; a waybill that names no order is refused.
         /// </summary>
         private static readonly Dictionary<string, string> Lookups = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
@@ -153,6 +154,7 @@ namespace Server
             ("t_client", "perches", "t_client_price", "client_id", "id"), ("t_client_bill", null, "t_client_bill_item", "bill_id", "id"),
             ("t_client_contract", null, "t_client_contract_item_g", "client_contract_id", "id"),
             ("t_client_contract", null, "t_client_contract_item_p", "client_contract_id", "id"), ("t_des", "postcode", "t_des_postcode", "des_id", "id"),
+            ("t_des", null, "t_des_alias", "des_id", "id"),
             ("t_group_activity", "goods", "t_group_activity_item", "group_activity_id", "id"), ("t_price", null, "t_area", "price_id", "id"),
             ("t_price", null, "t_price_item", "price_id", "id"), ("t_service_provider_bill", "itemsList", "t_service_provider_bill_item", "bill_id", "id"),
             ("t_service_provider_payment", "items", "t_service_provider_pay_item", "payment_id", "id"),
@@ -165,7 +167,7 @@ namespace Server
         /// </summary>
         private static readonly Dictionary<string, string> Answers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
-            ["problem/add"] = "client_id", ["problem/update"] = "client_id", ["fm/clientBill/addBillItem"] = "",
+            ["problem/update"] = "client_id", ["fm/clientBill/addBillItem"] = "",
         };
 
         private static Dictionary<string, string> Map(string pairs) => pairs.Split(' ').Select(p => p.Split('='))
@@ -424,6 +426,8 @@ namespace Server
                 throw new InvalidOperationException("update needs an id");
             var ids = keys == null ? new List<object>() : Rows(Command(connection, "select id from " + table + " where " + string.Join(" and ", keys.Select(k => k + " = ?")),
                 keys.Select(k => values.TryGetValue(k, out object v) ? v : null))).Select(r => r["id"]).ToList();
+            if (ids.Count == 0 && update && !byId && keys.Contains("waybill_num"))
+                throw new InvalidOperationException("No " + table + " row has the waybill number " + (values.TryGetValue("waybill_num", out object number) ? number : null));
             if (ids.Count == 0 && !(update && byId))
                 ids.Add(Insert(request, table, columns, values));
             else
@@ -465,14 +469,17 @@ namespace Server
         /// </summary>
         private static object Insert(Request request, string table, HashSet<string> columns, Dictionary<string, object> values)
         {
-            var fill = Defaults.TryGetValue(table, out var defaults) ? defaults.ToDictionary(d => d.Key, d => (object)d.Value) : new Dictionary<string, object>();
+            var fill = Defaults.TryGetValue(table, out var defaults) ? defaults.ToDictionary(d => d.Key, d => d.Value == "" ? null : (object)d.Value) : new Dictionary<string, object>();
             string who = columns.Contains("create_user") ? "create_user" : "modify_user";
             if (columns.Contains(who)) fill[who] = UserName(request);
             if (columns.Contains("create_date")) fill["create_date"] = DateTime.Now;
-            if (columns.Contains("modify_date")) fill["modify_date"] = DateTime.Now;
+            if (columns.Contains("modify_date") && !fill.ContainsKey("modify_date")) fill["modify_date"] = DateTime.Now;
             if (Lookups.TryGetValue(table, out string lookup) && values.TryGetValue("waybill_num", out object waybill) && waybill != null)
-                foreach (var found in Rows(request.Connection, lookup, waybill).Take(1).SelectMany(r => r))
+            {
+                var order = Rows(request.Connection, lookup, waybill).FirstOrDefault() ?? throw new InvalidOperationException("No outbound order has the waybill number " + waybill);
+                foreach (var found in order)
                     fill[found.Key] = found.Value;
+            }
             foreach (var value in fill.Where(f => !values.TryGetValue(f.Key, out object given) || given == null).ToList())
                 values[value.Key] = value.Value;
             var given = values.Where(v => v.Key != "id" || v.Value != null).ToList();

@@ -88,7 +88,7 @@ create table t_area (
   `create_user` varchar(100),
   `description` text,
   `discount` decimal(20,4),
-  `estimated_time` datetime,
+  `estimated_time` varchar(100),
   `length_limit` decimal(20,4),
   `memo` text,
   `modify_date` datetime,
@@ -740,7 +740,7 @@ create table t_order_forward (
 create table t_order_image (
   id bigint not null auto_increment primary key,
   `create_date` datetime,
-  `image_id` bigint,
+  `image_id` varchar(32),
   `order_id` bigint
 );
 create table t_order_pre (
@@ -1566,4 +1566,12 @@ insert into t_tracking_network (name, website) values ('USPS', 'https://tools.us
 insert into t_tracking_network (name, website) values ('DHL', 'https://www.dhl.com/global-en/home/tracking.html');
 insert into t_tracking_network (name, website) values ('Royal Mail', 'https://www.royalmail.com/track-your-item');
 insert into t_tracking_network (name, website) values ('Australia Post', 'https://auspost.com.au/mypost/track');
+-- Reference data no page creates: two line channels (type 2, the express channels #16's picker lists; status 1 in use) and the
+-- currencies a provider's bill is converted with (exchange_rate: one unit in the local currency, CNY)
+insert into t_express_model (code, name, type, status, position, published, tracking_network, create_user, create_date) values ('UPS-GROUND', 'UPS Ground', 2, 1, 1, 0, 'UPS', 'admin', sysdate);
+insert into t_express_model (code, name, type, status, position, published, tracking_network, create_user, create_date) values ('DHL-EXPRESS', 'DHL Express', 2, 1, 2, 0, 'DHL', 'admin', sysdate);
+insert into t_currency (name, exchange_rate) values ('CNY', 1);
+insert into t_currency (name, exchange_rate) values ('USD', 7.1);
+insert into t_currency (name, exchange_rate) values ('EUR', 7.7);
+insert into t_currency (name, exchange_rate) values ('GBP', 9.0);
 insert into t_config (`key`, value) values ('cost.type', '运费,保险费,基础费,拣货费,包装费,验货费,偏远费,关税,非标费,燃油费,其他费用');

@@ -71,5 +71,30 @@ namespace Enterprise.Tests.Server
             Assert.Equal("(None)", networks.Rows[0]["Name"]);
             Assert.Equal("https://post.example/track", networks.Select("Name = '" + name + "'").Single()["Website"]);
         }
+
+        [Fact]
+        public void CostListMadeOnTheCostPricePageIsOfferedByTheCostPickers()
+        {
+            string name = "Cost " + Guid.NewGuid();
+            var added = DataRequest.Post<int?>("/price/add", JsonConvert.SerializeObject(new { name, status = 2 }));
+
+            var offered = new SupplierCost().ProvideValue().Single(p => p.Name == name);
+
+            Assert.Equal(added.Data, offered.Id);
+        }
+
+        [Fact]
+        public void ProblemOnAnUnknownWaybillIsRefusedByName()
+        {
+            string waybill = "W" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            DataRequest.Query("insert into t_sendout_order (waybill_num, client_id) values (?, 7)", new object[] { waybill });
+
+            var known = DataRequest.Post<string>("/problem/add", JsonConvert.SerializeObject(new { waybillNumber = waybill, type = 1, description = "torn" }));
+            var unknown = DataRequest.Post<string>("/problem/add", JsonConvert.SerializeObject(new { waybillNumber = waybill + "X", type = 1, description = "torn" }));
+
+            Assert.Equal(7, int.Parse(known.Data));
+            Assert.Equal("error", unknown.Status);
+            Assert.Contains(waybill + "X", unknown.Message);
+        }
     }
 }
