@@ -1,5 +1,6 @@
 // Stands in for the real server's saves that are more than one row of one table: track rows of two pages, imports of many numbers,
-// a bill built from charges, bills marked paid, an order's costs replaced, SKU weights, a client's contract and its installments.
+// a bill built from charges, a bill's added items, memos and dates, bills marked paid, an order's costs replaced, SKU weights,
+// a client's contract and its installments.
 using MySqlConnector;
 using Newtonsoft.Json.Linq;
 using System;
@@ -20,6 +21,10 @@ namespace Server
             Handlers["tracking/batchAdd"] = AddTracks;
             Handlers["waybillnumber/addBatch"] = AddWaybillNumbers;
             Handlers["fm/clientBill"] = r => r.Body["Ids"] != null ? BillCharges(r) : Entity(r);
+            Handlers["fm/clientBill/addBillItem"] = AddBillItem;
+            Handlers["fm/clientBill/update"] = UpdateClientBill;
+            Handlers["fm/clientBill/updateBillDate"] = EachBill;
+            Handlers["fm/clientBill/addBillProcessing"] = EachBill;
             Handlers["serviceProviderBill/update"] = r => r.Body["data"] is JArray ? SetPaymentStatus(r) : Entity(r);
             Handlers["fm/cost/update"] = ReplaceCosts;
             Handlers["welrino/sendout/updateWeight"] = UpdateWeights;
@@ -75,25 +80,70 @@ namespace Server
         }
 
         /// <summary>
-        /// /fm/clientBill with charge ids (Ids): a new client bill of the charges, status 1 (new) and payment_status 0 (awaiting payment), with a type 2 item for each
-        /// charge's waybill, which #25 lists as the charge's bill. Answers the bill's id.
+        /// /fm/clientBill with charge ids (Ids, #25's bill of charges): a new WELRINO-SEND bill of the client (ClientID) made as the other bills
+        /// are (NewClientBill; billType is the client's billing period, not a fee type), with a type 2 item for each charge carrying
+        /// its amount as other_fee, which #25 lists as the charge's bill and #23 adds up. Answers the bill's id.
         /// </summary>
         private static object BillCharges(Request request)
         {
             var ids = Ids(request.Body["Ids"]).ToList();
             if (ids.Count == 0)
                 return Error("No charges to bill");
-            var charges = Rows(Command(request.Connection, "select waybill_num, amount from t_charge where id in (" + string.Join(", ", ids.Select(i => "?")) + ")", ids));
-            var bill = (JObject)request.Body.DeepClone();
-            bill.Remove("Ids");
-            bill["status"] = 1;
-            bill["paymentStatus"] = 0;
-            bill["amount"] = charges.Sum(c => Convert.ToDecimal(c["amount"] ?? 0m));
-            object id = Save(request, "t_client_bill", bill, false, null).Single();
+            var charges = Rows(Command(request.Connection, "select c.waybill_num, c.amount, (select max(o.depot_code) from t_sendout_order o where o.waybill_num = c.waybill_num) depot_code"
+                + " from t_charge c where c.id in (" + string.Join(", ", ids.Select(i => "?")) + ")", ids));
+            long bill = NewClientBill(request, "WELRINO-SEND", charges.Select(c => c["depot_code"]).FirstOrDefault(d => d != null));
             foreach (var charge in charges)
-                Save(request, "t_client_bill_item", new JObject { ["billId"] = new JValue(id), ["waybillNum"] = new JValue(charge["waybill_num"]),
-                    ["amount"] = new JValue(charge["amount"]), ["type"] = 2 }, false, null);
-            return Success(id);
+                Execute(request.Connection, "insert into t_client_bill_item (bill_id, type, waybill_num, amount, other_fee) values (?, 2, ?, ?, ?)",
+                    bill, charge["waybill_num"], charge["amount"], charge["amount"]);
+            return Success(SetBillAmount(request.Connection, bill));
+        }
+
+        /// <summary>
+        /// /fm/clientBill/addBillItem {clientId,billId,waybillNum,billItemType(,amount,description)}: an ordinary order (billItemType 1)
+        /// is added with the order's fees as /pay/deliveryBill adds it, a replenishment (2) with its amount as other_fee; the bill's
+        /// amount follows. An order the client does not have is refused as the caller's List&lt;ReturnData&gt; (Value, Message).
+        /// </summary>
+        private static object AddBillItem(Request request)
+        {
+            var body = (JObject)request.Body;
+            if (Convert.ToInt32(Value(body["billItemType"]) ?? 0) != 1)
+            {
+                body["otherFee"] = body["amount"];
+                Entity(request);
+            }
+            else
+            {
+                var order = Rows(request.Connection, "select id from t_sendout_order where waybill_num = ? and client_id = ?", Value(body["waybillNum"]), Value(body["clientId"])).FirstOrDefault();
+                if (order == null)
+                    return new { status = "error", message = "No outbound order " + body["waybillNum"],
+                        data = new[] { new { Value = (string)body["waybillNum"], Message = "No outbound order of client " + body["clientId"] } } };
+                AddOrderItem(request.Connection, Value(body["billId"]), order["id"]);
+            }
+            SetBillAmount(request.Connection, Convert.ToInt64(Value(body["billId"])));
+            return Success(null);
+        }
+
+        /// <summary>
+        /// /fm/clientBill/update: the bill's columns, and memo1/memo2 (the detail window's, which it reads from the bill's items) on each of its items.
+        /// </summary>
+        private static object UpdateClientBill(Request request)
+        {
+            var body = (JObject)request.Body;
+            foreach (string memo in new[] { "memo1", "memo2" }.Where(m => body.Property(m) != null))
+                Execute(request.Connection, "update t_client_bill_item set " + memo + " = ? where bill_id = ?", "".Equals(Value(body[memo])) ? null : Value(body[memo]), Value(body["id"]));
+            return Entity(request);
+        }
+
+        /// <summary>
+        /// A body whose id names several bills ("12,13": #23 extends the ticked bills at once) is saved for each of them.
+        /// </summary>
+        private static object EachBill(Request request)
+        {
+            var ids = request.Body["id"] == null ? new List<object>() : Ids(request.Body["id"]).ToList();
+            if (ids.Count < 2)
+                return Entity(request);
+            var items = new JArray(ids.Select(id => { var item = (JObject)request.Body.DeepClone(); item["id"] = new JValue(id); return item; }));
+            return Entity(new Request(request.Connection, request.Path, items.ToString(), request.User));
         }
 
         /// <summary>
@@ -147,13 +197,18 @@ namespace Server
         }
 
         /// <summary>
-        /// /contract/client/add: the client signs the contract named contractName, for a recharge amount within its range, from the
-        /// month beginTime ("yyyy-MM"); the principal and the bonus (amount × rate %) are paid back in periods_p and periods_g
-        /// equal installments, not yet paid (status 0). The two refusals are in the words the caller compares.
+        /// /contract/client/add: the client whose auth_id is clientId (the "Client ID" the contract pages export) signs the contract named
+        /// contractName, for a recharge amount within its range, from the month beginTime ("yyyy-MM"); the principal and the bonus
+        /// (amount × rate %) are paid back in periods_p and periods_g equal monthly installments from that month, not yet paid (status 0),
+        /// and the contract ends (end_time) the month after the last. The two refusals the caller compares are in its words.
         /// </summary>
         private static object AddClientContract(Request request)
         {
             var body = (JObject)request.Body.DeepClone();
+            var client = Rows(request.Connection, "select id from t_client where auth_id = ?", Value(body["clientId"])).FirstOrDefault();
+            if (client == null)
+                return Error("No client has the Client ID " + body["clientId"]);
+            body["clientId"] = new JValue(client["id"]);
             var contract = Rows(request.Connection, "select id, amount_min, amount_max, periods_p, periods_g, rate from t_contract where name = ?",
                 Value(body["contractName"])).FirstOrDefault();
             decimal amount = Convert.ToDecimal(Value(body["amount"]), CultureInfo.InvariantCulture);
@@ -163,7 +218,9 @@ namespace Server
             if (Rows(request.Connection, "select id from t_client_contract where client_id = ?", Value(body["clientId"])).Count > 0)
                 return Error("The client has signed the contract");
             body["contractId"] = new JValue(contract["id"]);
-            body["beginTime"] = DateTime.ParseExact((string)body["beginTime"] + "-01", "yyyy-MM-dd", CultureInfo.InvariantCulture);
+            DateTime begin = DateTime.ParseExact((string)body["beginTime"] + "-01", "yyyy-MM-dd", CultureInfo.InvariantCulture);
+            body["beginTime"] = begin;
+            body["endTime"] = begin.AddMonths(Math.Max(Convert.ToInt32(contract["periods_p"] ?? 0), Convert.ToInt32(contract["periods_g"] ?? 0)));
             object id = Save(request, "t_client_contract", body, false, request.Path).Single();
             AddInstallments(request.Connection, "t_client_contract_item_p", id, amount, contract["periods_p"]);
             AddInstallments(request.Connection, "t_client_contract_item_g", id, amount * Convert.ToDecimal(contract["rate"] ?? 0m) / 100, contract["periods_g"]);

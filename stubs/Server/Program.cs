@@ -101,6 +101,7 @@ namespace Server
             ["t_client_bill_warehousing_fee"] = Map("agerange=sku_age_range"), ["t_client_contract"] = Map("standardAmount=qualified_amount"),
             ["t_client_price"] = Map("priceListId=price_id"), ["t_compensation"] = Map("WaybillNumber=waybill_num IndemnityAmount=amount IndemnityType=type"),
             ["t_cost_config"] = Map("serveTypeId=service_type_id costId=price_id"), ["t_des"] = Map("expression=postcode_expression"),
+            ["t_group_activity"] = Map("groupBuyingName=group_name groupBuyingPrice=group_price targetNum=weight_limit"),
             ["t_group_activity_item"] = Map("goodsId=id goodsname=category_name img=image"), ["t_inventory"] = Map("Inventory=quantity"),
             ["t_order_image"] = Map("image=image_id"), ["t_order_problem"] = Map("waybillNumber=waybill_num"),
             ["t_sendin_order"] = Map("transportparam=transport_param"), ["t_sendout_order"] = Map("status_bill=billing_check"),
@@ -132,6 +133,7 @@ namespace Server
         private static readonly Dictionary<string, Dictionary<string, string>> Defaults = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase)
         {
             ["t_order_problem"] = Map("status=11"), ["t_price"] = Map("type=2"), ["t_waybill_number"] = Map("status=0"),
+            ["t_service_provider_bill"] = Map("payment_status=0"), ["t_service_provider_refund"] = Map("status=0"),
         };
 
         /// <summary>
@@ -151,6 +153,7 @@ namespace Server
         private static readonly (string Table, string Key, string ItemTable, string Column, string ParentColumn)[] Children =
         {
             ("t_client", "perches", "t_client_price", "client_id", "id"), ("t_client_bill", null, "t_client_bill_item", "bill_id", "id"),
+            ("t_client_bill", null, "t_client_bill_warehousing_fee", "bill_id", "id"),
             ("t_client_contract", null, "t_client_contract_item_g", "client_contract_id", "id"),
             ("t_client_contract", null, "t_client_contract_item_p", "client_contract_id", "id"), ("t_des", "postcode", "t_des_postcode", "des_id", "id"),
             ("t_group_activity", "goods", "t_group_activity_item", "group_activity_id", "id"), ("t_price", null, "t_area", "price_id", "id"),

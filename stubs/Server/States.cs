@@ -1,5 +1,6 @@
 // Stands in for the real server's state changes: copying a price list, cancelling outbound orders, generating warehouse and
-// delivery bills, releasing bills, withholding a bill from the client's wallets and reversing that, and the bill's receivables.
+// delivery bills (and freeing a deleted storage bill's fees), releasing bills, withholding a bill from the client's wallets and
+// reversing that, and the bill's receivables.
 using MySqlConnector;
 using Newtonsoft.Json.Linq;
 using System;
@@ -27,6 +28,8 @@ namespace Server
             Handlers["fm/clientBill/refund"] = ClientBillRefund;
             Handlers["fm/withhold"] = Withhold;
             Handlers["fm/clientBill/generateReceivable"] = GenerateReceivable;
+            Handlers["fm/clientBill/delete"] = r => FreeWarehousingFees(r, "bill_id");
+            Handlers["fm/clientBill/deleteWarehousingBill"] = r => FreeWarehousingFees(r, "id");
         }
 
         /// <summary>
@@ -74,7 +77,8 @@ namespace Server
 
         /// <summary>
         /// {fees:"id1,id2,",clientId}: a new STORAGE bill with one t_client_bill_warehousing_fee per fee, each fee marked with it
-        /// (bill_warehousing_fee_id, the page lists only unmarked fees); answers the bill's id.
+        /// (bill_warehousing_fee_id, the page lists only unmarked fees) and detailed by a t_bill_warehousing_fee_item (its SKU's
+        /// weight × quantity as weight), which the fee-details window lists; answers the bill's id.
         /// </summary>
         private static object PayWarehouseBill(Request request)
         {
@@ -96,6 +100,9 @@ namespace Server
                 command.ExecuteNonQuery();
                 Execute(request.Connection, "update t_warehousing_fee set bill_warehousing_fee_id = ?, modify_user = ?, modify_date = sysdate where id = ?",
                     command.LastInsertedId, UserName(request), id);
+                Execute(request.Connection, @"insert into t_bill_warehousing_fee_item (item_id, sku, sku_age, quantity, volume, weight, status, memo)
+                    select id, sku, sku_age, quantity, volume, (select max(g.weight) from t_goods g where g.sku = f.sku) * quantity, status, memo
+                    from t_client_bill_warehousing_fee f where f.id = ?", command.LastInsertedId);
             }
             return Success(SetBillAmount(request.Connection, bill));
         }
@@ -116,12 +123,37 @@ namespace Server
                 return Error(waybills.Count == 0 ? "No orders given" : problems);
             long bill = NewClientBill(request, "WELRINO-SEND", orders.Select(o => o["depot_code"]).FirstOrDefault(d => d != null));
             foreach (var order in orders)
-                Execute(request.Connection, @"insert into t_client_bill_item (bill_id, type, waybill_num, transfer_num, des, weight, ship_fee, insurance, other_fee, base_fee,
-                    pick_fee, pack_fee, check_fee, remote_fee, tariff_fee, non_standard_fee, fuel_fee)
-                    select ?, 1, waybill_num, transfer_num, des, (select sum(s.weight * s.quantity) from t_sendout_item s where s.sendout_order_id = o.id), ship_fee, insurance,
-                    other_fee, base_fee, pick_fee, pack_fee, check_fee, remote_fee, tariff_fee, non_standard_fee, fuel_fee
-                    from t_sendout_order o where o.id = ?", bill, order["id"]);
+                AddOrderItem(request.Connection, bill, order["id"]);
             return Success(SetBillAmount(request.Connection, bill));
+        }
+
+        /// <summary>
+        /// A bill's item (type 1) for an outbound order: its waybill and transfer numbers, destination, the weight of its items, its fees, and their sum as amount.
+        /// </summary>
+        private static void AddOrderItem(MySqlConnection connection, object bill, object order)
+        {
+            Execute(connection, @"insert into t_client_bill_item (bill_id, type, waybill_num, transfer_num, des, weight, ship_fee, insurance, other_fee, base_fee,
+                pick_fee, pack_fee, check_fee, remote_fee, tariff_fee, non_standard_fee, fuel_fee, amount)
+                select ?, 1, waybill_num, transfer_num, des, (select sum(s.weight * s.quantity) from t_sendout_item s where s.sendout_order_id = o.id), ship_fee, insurance,
+                other_fee, base_fee, pick_fee, pack_fee, check_fee, remote_fee, tariff_fee, non_standard_fee, fuel_fee, nvl(ship_fee, 0) + nvl(insurance, 0) + nvl(other_fee, 0)
+                + nvl(base_fee, 0) + nvl(pick_fee, 0) + nvl(pack_fee, 0) + nvl(check_fee, 0) + nvl(remote_fee, 0) + nvl(tariff_fee, 0) + nvl(non_standard_fee, 0) + nvl(fuel_fee, 0)
+                from t_sendout_order o where o.id = ?", bill, order);
+        }
+
+        /// <summary>
+        /// [{id}] of bills (column bill_id) or of a storage bill's fee rows (column id): before they are deleted, the warehousing fees
+        /// they billed are freed (bill_warehousing_fee_id empty, so #21 lists them again) and the fee rows' details removed.
+        /// </summary>
+        private static object FreeWarehousingFees(Request request, string column)
+        {
+            var ids = Ids(request.Body).ToList();
+            string rows = "select id from t_client_bill_warehousing_fee where " + column + " in (" + string.Join(", ", ids.Select(i => "?")) + ")";
+            if (ids.Count > 0)
+            {
+                Command(request.Connection, "update t_warehousing_fee set bill_warehousing_fee_id = null where bill_warehousing_fee_id in (" + rows + ")", ids).ExecuteNonQuery();
+                Command(request.Connection, "delete from t_bill_warehousing_fee_item where item_id in (" + rows + ")", ids).ExecuteNonQuery();
+            }
+            return Entity(request);
         }
 
         /// <summary>
@@ -130,7 +162,7 @@ namespace Server
         /// </summary>
         private static long NewClientBill(Request request, string type, object depot)
         {
-            object client = Value(request.Body["clientId"] ?? request.Body["ClientId"]);
+            object client = Value(((JObject)request.Body).GetValue("clientId", StringComparison.OrdinalIgnoreCase));
             var command = Command(request.Connection, @"insert into t_client_bill (client_id, bill_type, depot_code, status, payment_status, bill_date, create_user, create_date, modify_date)
                 values (?, ?, ?, 1, 0, sysdate + interval nvl((select paydays from t_client where id = ?), 0) day, ?, sysdate, sysdate)",
                 new[] { client, type, depot, client, UserName(request) });

@@ -544,14 +544,9 @@ create table t_group_activity (
   `create_date` datetime,
   `create_user` varchar(100),
   `end_time` datetime,
-  `group_buying_name` varchar(100),
-  `group_buying_price` decimal(20,4),
   `group_name` varchar(100),
   `group_price` decimal(20,4),
-  `memo` text,
-  `name` varchar(100),
   `status` decimal(20,4),
-  `target_num` varchar(100),
   `weight_limit` decimal(20,4)
 );
 create table t_group_activity_item (
