@@ -101,6 +101,7 @@ namespace Server
             ["t_client_bill_warehousing_fee"] = Map("agerange=sku_age_range"), ["t_client_contract"] = Map("standardAmount=qualified_amount"),
             ["t_client_price"] = Map("priceListId=price_id"), ["t_compensation"] = Map("WaybillNumber=waybill_num IndemnityAmount=amount IndemnityType=type"),
             ["t_cost_config"] = Map("serveTypeId=service_type_id costId=price_id"), ["t_des"] = Map("expression=postcode_expression"),
+            ["t_group_activity"] = Map("groupBuyingName=group_name groupBuyingPrice=group_price targetNum=weight_limit"),
             ["t_group_activity_item"] = Map("goodsId=id goodsname=category_name img=image"), ["t_inventory"] = Map("Inventory=quantity"),
             ["t_order_image"] = Map("image=image_id"), ["t_order_problem"] = Map("waybillNumber=waybill_num"), ["t_price"] = Map("status=type"),
             ["t_sendin_order"] = Map("transportparam=transport_param"), ["t_sendout_order"] = Map("status_bill=billing_check"),
@@ -133,6 +134,7 @@ namespace Server
         private static readonly Dictionary<string, Dictionary<string, string>> Defaults = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase)
         {
             ["t_order_problem"] = Map("status=11"), ["t_price"] = Map("type=1 status=1"), ["t_waybill_number"] = Map("status=0 modify_date="),
+            ["t_service_provider_bill"] = Map("payment_status=0"), ["t_service_provider_refund"] = Map("status=0"),
         };
 
         /// <summary>
@@ -152,6 +154,7 @@ namespace Server
         private static readonly (string Table, string Key, string ItemTable, string Column, string ParentColumn)[] Children =
         {
             ("t_client", "perches", "t_client_price", "client_id", "id"), ("t_client_bill", null, "t_client_bill_item", "bill_id", "id"),
+            ("t_client_bill", null, "t_client_bill_warehousing_fee", "bill_id", "id"),
             ("t_client_contract", null, "t_client_contract_item_g", "client_contract_id", "id"),
             ("t_client_contract", null, "t_client_contract_item_p", "client_contract_id", "id"), ("t_des", "postcode", "t_des_postcode", "des_id", "id"),
             ("t_des", null, "t_des_alias", "des_id", "id"),
