@@ -90,8 +90,7 @@ namespace Server
         {
             object answer = Entity(request);
             foreach (object id in Items(request.Body).Select(i => Value(i["id"])).Where(i => i != null))
-                Execute(request.Connection, @"update t_sendout_order set amount = nvl(ship_fee, 0) + nvl(insurance, 0) + nvl(other_fee, 0) + nvl(base_fee, 0) + nvl(pick_fee, 0)
-                    + nvl(pack_fee, 0) + nvl(check_fee, 0) + nvl(remote_fee, 0) + nvl(tariff_fee, 0) + nvl(non_standard_fee, 0) + nvl(fuel_fee, 0) where id = ?", id);
+                Execute(request.Connection, "update t_sendout_order set amount = " + FeeSum + " where id = ?", id);
             return answer;
         }
 

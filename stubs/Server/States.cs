@@ -14,9 +14,14 @@ namespace Server
         /// <summary>
         /// A bill's amount: the fees of its items (delivery bills) and the amounts of its warehousing fees (warehouse bills).
         /// </summary>
-        private const string BillAmountSql = @"select nvl((select sum(nvl(ship_fee, 0) + nvl(insurance, 0) + nvl(other_fee, 0) + nvl(base_fee, 0) + nvl(pick_fee, 0)
-            + nvl(pack_fee, 0) + nvl(check_fee, 0) + nvl(remote_fee, 0) + nvl(tariff_fee, 0) + nvl(non_standard_fee, 0) + nvl(fuel_fee, 0))
+        private const string BillAmountSql = "select nvl((select sum(" + FeeSum + @")
             from t_client_bill_item where bill_id = ?), 0) + nvl((select sum(amount) from t_client_bill_warehousing_fee where bill_id = ?), 0) amount from dual";
+
+        /// <summary>
+        /// The fees of an order or a bill's item added up, as the bill SQL adds them (BillIManagePageViewModel).
+        /// </summary>
+        private const string FeeSum = @"nvl(ship_fee, 0) + nvl(insurance, 0) + nvl(other_fee, 0) + nvl(base_fee, 0) + nvl(pick_fee, 0)
+            + nvl(pack_fee, 0) + nvl(check_fee, 0) + nvl(remote_fee, 0) + nvl(tariff_fee, 0) + nvl(non_standard_fee, 0) + nvl(fuel_fee, 0)";
 
         static partial void ServeStates()
         {
@@ -135,8 +140,7 @@ namespace Server
             Execute(connection, @"insert into t_client_bill_item (bill_id, type, waybill_num, transfer_num, des, weight, ship_fee, insurance, other_fee, base_fee,
                 pick_fee, pack_fee, check_fee, remote_fee, tariff_fee, non_standard_fee, fuel_fee, amount)
                 select ?, 1, waybill_num, transfer_num, des, (select sum(s.weight * s.quantity) from t_sendout_item s where s.sendout_order_id = o.id), ship_fee, insurance,
-                other_fee, base_fee, pick_fee, pack_fee, check_fee, remote_fee, tariff_fee, non_standard_fee, fuel_fee, nvl(ship_fee, 0) + nvl(insurance, 0) + nvl(other_fee, 0)
-                + nvl(base_fee, 0) + nvl(pick_fee, 0) + nvl(pack_fee, 0) + nvl(check_fee, 0) + nvl(remote_fee, 0) + nvl(tariff_fee, 0) + nvl(non_standard_fee, 0) + nvl(fuel_fee, 0)
+                other_fee, base_fee, pick_fee, pack_fee, check_fee, remote_fee, tariff_fee, non_standard_fee, fuel_fee, " + FeeSum + @"
                 from t_sendout_order o where o.id = ?", bill, order);
         }
 
