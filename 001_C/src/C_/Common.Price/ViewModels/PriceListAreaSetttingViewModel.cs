@@ -186,7 +186,7 @@ namespace Common.Price.ViewModels
                        t.price_id,
                        t2.code,
                       t.VOLUMETRIC_METHOD,
-                       (case t2.id when null then 0 else 1 end) as is_valid,
+                       (case when t2.id is null then 0 else 1 end) as is_valid,
                                    (case
                                      when t.discount is null or t.discount = 0 then
                                       null
@@ -209,8 +209,8 @@ namespace Common.Price.ViewModels
             if (!string.IsNullOrEmpty(str))
             {
                 DataTable newdt = new DataTable();
-                newdt = this.Data.Clone();
-                var query = from a in this.Data.AsEnumerable()
+                newdt = this.SaveData.Clone();
+                var query = from a in this.SaveData.AsEnumerable()
                             where (a["NAME"].ToString().Contains(str) ||
                                 (a["CODE"].ToString().Contains((str.ToUpper().Trim()))))
                             select a;
@@ -337,13 +337,13 @@ namespace Common.Price.ViewModels
         /// </summary>
         public void Import()
         {
-            Data.Rows.Clear();
             string message = string.Empty;
             var dialog = new OpenFileDialog();
             dialog.Filter = "Excel文件|*.xls;*.xlsx";
             var result = dialog.ShowDialog();
             if (result == true)
             {
+                Data.Rows.Clear();
                 Dictionary<string, string> columnMapping = new Dictionary<string, string>();
                 columnMapping.Add(Language.Get("Lang.Des"), "NAME");
                 columnMapping.Add(Language.Get("Lang.Partition"), "AREA_ID");
