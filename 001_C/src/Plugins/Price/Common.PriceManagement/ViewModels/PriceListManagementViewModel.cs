@@ -951,6 +951,9 @@ namespace Common.Price.ViewModels
                             PriceType = 2; break;
                         case "直乘":
                             PriceType = 3; break;
+                        default:
+                            MessageBox.Show("Invalid price type");
+                            return;
                     }
                     var data = new
                     {
@@ -1002,7 +1005,7 @@ namespace Common.Price.ViewModels
                 var priceTemplate = (win.DataContext as PriceTemplateViewModel).PriceTemplate;
 
                 var temp = string.Format("{0}", priceTemplate);
-                var path = Directory.GetCurrentDirectory() + string.Format(@"\{0}{1}", @"ExcelTemplate\", priceTemplate);
+                var path = System.AppDomain.CurrentDomain.BaseDirectory + string.Format(@"{0}{1}", @"ExcelTemplate\", priceTemplate);
                 ExportUtils.DownloadTemplate(temp, path);
             }
         }
