@@ -32,7 +32,7 @@ namespace Common.Price.ViewModels
 
         public PriceTemplateViewModel()
         {
-            string dir = Path.Combine(Directory.GetCurrentDirectory(), "ExcelTemplate");
+            string dir = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "ExcelTemplate");
             Templates = Directory.Exists(dir)
                 ? Directory.GetFiles(dir).Select(Path.GetFileNameWithoutExtension).Distinct().ToList()
                 : new List<string>();
