@@ -53,16 +53,18 @@ namespace MELNOLIA.SDK.ScanMgr
         public string OpenDevice(PictureBox picturebox)
         {
             int count = 0;
+            string result = null;
             while (true)
             {
-                if(OpenCamera(picturebox).Equals("0"))
+                result = OpenCamera(picturebox);
+                if(result.Equals("0"))
                 {
                     break;
                 }
 
                 if(count >= 100)
                 {
-                    break;
+                    return result;
                 }
 
                 count++;
@@ -93,11 +95,11 @@ namespace MELNOLIA.SDK.ScanMgr
                 return "enum device failed 0x" + string.Format("{0:X}", nRet);
             }
 
-            MVIDCodeReader.MVID_CAMERA_INFO stDevInfo = (MVIDCodeReader.MVID_CAMERA_INFO)Marshal.PtrToStructure(this.stDevList.pstCamInfo[0], typeof(MVIDCodeReader.MVID_CAMERA_INFO));
             if (0 == this.stDevList.nDeviceNum || -1 == m_nDeviceIndex)
             {
                 return "No device, please select";
             }
+            MVIDCodeReader.MVID_CAMERA_INFO stDevInfo = (MVIDCodeReader.MVID_CAMERA_INFO)Marshal.PtrToStructure(this.stDevList.pstCamInfo[0], typeof(MVIDCodeReader.MVID_CAMERA_INFO));
 
             int nIndex = m_nDeviceIndex;
             if (nIndex >= 256)
@@ -257,6 +259,7 @@ namespace MELNOLIA.SDK.ScanMgr
         public string UpdateAndParsePicture()
         {
             int nRet = 0;
+            baList.Clear();
             nRet = MyCodeReader.MVID_CR_CAM_GetOneFrameTimeout_NET(ptr, 1000);
 
             if (pictureBoxDisplay.IsDisposed == false &&
