@@ -42,13 +42,14 @@ namespace MELNOLIA.SDK.ScanMgr
             int i = 0;
             while (true)
             {
-                if (OpenCamera(picturebox, enableallcode).Equals("0"))
+                string result = OpenCamera(picturebox, enableallcode);
+                if (result.Equals("0"))
                 {
                     break;
                 }
                 if (i >= 100)
                 {
-                    break;
+                    return result;
                 }
                 i++;
                 Thread.Sleep(300);
