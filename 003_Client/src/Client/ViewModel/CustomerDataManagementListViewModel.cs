@@ -364,31 +364,31 @@ namespace Client.ViewModel
             //创建日期--开始日期
             if (StartTime.HasValue)
             {
-                string openTime = StartTime.ToString().Substring(0, StartTime.ToString().Length - 8).Replace("/", "-").Trim();
+                string openTime = StartTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                 string startTime = "TO_DATE('" + openTime + "','yyyy-mm-dd')";
-                WhereStr += String.Format(@"AND trunc（i .CREATE_DATE)>={0}", startTime);
+                WhereStr += String.Format(@"AND trunc(i .CREATE_DATE)>={0}", startTime);
             }
             //创建日期--结束日期
             if (EndTime.HasValue)
             {
-                string openTime = EndTime.ToString().Substring(0, EndTime.ToString().Length - 8).Replace("/", "-").Trim();
+                string openTime = EndTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                 string endTime = "TO_DATE('" + openTime + "','yyyy-mm-dd')";
-                WhereStr += String.Format(" AND trunc（i .CREATE_DATE)<={0}", endTime);
+                WhereStr += String.Format(" AND trunc(i .CREATE_DATE)<={0}", endTime);
             }
             //业务录入日期--开始日期
             if (BusinessStartTime.HasValue)
             {
-                string openTime = BusinessStartTime.ToString().Substring(0, BusinessStartTime.ToString().Length - 8).Replace("/", "-").Trim();
+                string openTime = BusinessStartTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                 string startTime = "TO_DATE('" + openTime + "','yyyy-mm-dd')";
 
-                WhereStr += String.Format(" and i.id in (select distinct(o.client_id)  from t_order o where trunc（o .CREATE_DATE)>={0})", startTime);
+                WhereStr += String.Format(" and i.id in (select distinct(o.client_id)  from t_order o where trunc(o .CREATE_DATE)>={0})", startTime);
             }
             //业务录入日期--结束日期
             if (BusinessEndTime.HasValue)
             {
-                string openTime = BusinessEndTime.ToString().Substring(0, BusinessEndTime.ToString().Length - 8).Replace("/", "-").Trim();
+                string openTime = BusinessEndTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                 string endTime = "TO_DATE('" + openTime + "','yyyy-mm-dd')";
-                WhereStr += String.Format(" and i.id in (select distinct(o.client_id)  from t_order o where trunc（o.CREATE_DATE)<={0})", endTime);
+                WhereStr += String.Format(" and i.id in (select distinct(o.client_id)  from t_order o where trunc(o.CREATE_DATE)<={0})", endTime);
             }
             //是否有业务 
             string BusinessRecord = Data["BUSINESS_RECORD"] as string;
@@ -428,9 +428,9 @@ namespace Client.ViewModel
             if (!string.IsNullOrEmpty(sqlStr))
             {
                 var worker = new BackgroundWorker();
+                DataTable?.Clear();
                 worker.DoWork += (sender, e) => {
 
-                    DataTable?.Clear();
                     IsLoading = true;
                     var table = DataRequest.Query(sqlStr,parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse);
                     e.Result = table;
