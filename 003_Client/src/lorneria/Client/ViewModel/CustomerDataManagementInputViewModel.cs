@@ -259,7 +259,10 @@ namespace Client.ViewModel
                         };
                         worker.RunWorkerCompleted += (e, s) =>
                         {
-
+                            if (s.Error != null)
+                            {
+                                MessageBox.Show(s.Error.Message, Client.Data.Language.Get("Lang.Title.Alert"));
+                            }
                         };
                         worker.RunWorkerAsync();
                     }
@@ -342,6 +345,7 @@ namespace Client.ViewModel
                 StartTime = Common.Utils.Converter.Convert<DateTime?>(Row["START_DATE"]);
                 EndTime = Common.Utils.Converter.Convert<DateTime?>(Row["END_DATE"]);
                 Memo = Common.Utils.Converter.Convert<string>(Row["MEMO"]);
+                LocalTemplateFile = null;
             }
         }
         #endregion
