@@ -153,6 +153,7 @@ namespace Client.ViewModel
                     city = Data["CITY"] == null ? "" : Data["CITY"].ToString(),
                     address = Data["ADDRESS"] == null ? "" : Data["ADDRESS"].ToString(),
                     qq = Data["QQ"] == null ? "" : Data["QQ"].ToString(),
+                    wechat = Data["WECHAT"] == null ? "" : Data["WECHAT"].ToString(),
                     msn = Data["MSN"] == null ? "" : Data["MSN"].ToString(),
                     skype = Data["SKYPE"] == null ? "" : Data["SKYPE"].ToString(),
                     fax = Data["FAX"] == null ? "" : Data["FAX"].ToString(),
