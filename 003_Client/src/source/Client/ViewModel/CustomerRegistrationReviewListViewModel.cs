@@ -173,13 +173,13 @@ namespace Client.ViewModel
             if (!string.IsNullOrEmpty(Name)) { sql += String.Format("AND (T .NAME like '%'||?||'%')"); parameters.Add(Name); }
             if (Sdate.HasValue)
             {
-                var csdate = Sdate.ToString().Substring(0, Sdate.ToString().Length - 8).Replace("/", "-").Trim();
+                var csdate = Sdate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                 var s = string.Format("{0}{1}{2}", "TO_DATE('", csdate, "','yyyy-MM-dd')");
                 sql += String.Format(" AND trunc(T .CREATE_DATE)>={0}", s);
             }
             if (Edate.HasValue)
             {
-                var cedate = Edate.ToString().Substring(0, Edate.ToString().Length - 8).Replace("/", "-").Trim();
+                var cedate = Edate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                 string e = string.Format("{0}{1}{2}", "TO_DATE('", cedate, "','yyyy-MM-dd')");
                 sql += String.Format("AND trunc(T .CREATE_DATE)<={0}", e);
             }
@@ -201,12 +201,12 @@ namespace Client.ViewModel
                                             ) where rownum <= 5000 ";
             if (!string.IsNullOrEmpty(sqlselect))
             {
+                if (DataTable != null)
+                    DataTable.Clear();
+                IsLoading = true;
                 var worker = new BackgroundWorker();
                 worker.DoWork += (sender, e) =>
                 {
-                    if (DataTable != null)
-                        DataTable.Clear();
-                    IsLoading = true;
                     var dt = DataRequest.Query(sqlselect, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);//查询后加选中列
                     e.Result = dt;
                 };
@@ -267,6 +267,7 @@ namespace Client.ViewModel
                 MessageBox.Show(Language.Get("Lang.PleaseCheckTheData"));
                 return;
             }
+            bool updated = false;
             foreach (var itemrow in selectedRows)
             {
                 if (string.IsNullOrEmpty(itemrow["NAME"].ToString())) { MessageBox.Show(Language.Get("Lang.Alert.Required", "Lang.Name")); return; }
@@ -282,13 +283,15 @@ namespace Client.ViewModel
                 if (result.Status == "success")
                 {
                     Toast.Show(Language.Get("Lang.UpdateSuccess"));
-                    Query();
+                    updated = true;
                 }
                 else
                 {
                     MessageBox.Show(Language.Get("Lang.UpdateFailed") + ":" + result.Message);
                 }
             }
+            if (updated)
+                Query();
         }
 
         public void Update()
