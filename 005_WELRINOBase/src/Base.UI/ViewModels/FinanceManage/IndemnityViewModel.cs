@@ -234,13 +234,13 @@ namespace WELRINO.Base.ViewModels.FinanceManage
             }
             if (BeginDate.HasValue)
             {
-                string begindate = BeginDate.ToString().Substring(0, BeginDate.ToString().Length - 8).Replace("/", "-").Trim();
+                string begindate = BeginDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                 param.Add(begindate);
                 filter += " and trunc(t .create_date)>=to_date(?,'yyyy-MM-dd')";
             }
             if (EndDate.HasValue)
             {
-                string enddate = EndDate.ToString().Substring(0, EndDate.ToString().Length - 8).Replace("/", "-").Trim();
+                string enddate = EndDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                 param.Add(enddate);
                 filter += " and trunc(t .create_date)<=to_date(?,'yyyy-MM-dd')";
             }
@@ -280,10 +280,6 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                    {
                        try
                        {
-                           if (type == "1")
-                           {
-                               DataList?.Clear();
-                           }
                            IsLoading = true;
                            DataTable dt = DataRequest.Query(sql, param.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                            e.Result = dt;
@@ -304,6 +300,10 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                             }
                             if (type == "2")
                             {
+                                if (DataList == null)
+                                {
+                                    DataList = table.Clone();
+                                }
                                 foreach (DataRow item in table.Rows)
                                 {
                                     DataList.Rows.Add(item.ItemArray);
@@ -314,6 +314,10 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                         }
                         IsLoading = false;
                     };
+                    if (type == "1")
+                    {
+                        DataList?.Clear();
+                    }
                     worker.RunWorkerAsync();
                 }
             }
