@@ -128,15 +128,18 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                                           memo = Converter.Convert<string>(item["Memo"])
                                       });
                                       var result = DataRequest.Post<string>("/fm/compensation", requestJson, 300000);
-                                      if (result.Status == "success")
+                                      lock (DataTable)
                                       {
-                                          item["RunStatus"] = 3;
-                                          item["RunResult"] = Language.Get("Lang.RunSuccess"); ;
-                                      }
-                                      else
-                                      {
-                                          item["RunStatus"] = 2;
-                                          item["RunResult"] = result.Message;
+                                          if (result.Status == "success")
+                                          {
+                                              item["RunStatus"] = 3;
+                                              item["RunResult"] = Language.Get("Lang.RunSuccess"); ;
+                                          }
+                                          else
+                                          {
+                                              item["RunStatus"] = 2;
+                                              item["RunResult"] = result.Message;
+                                          }
                                       }
 
                                   }
@@ -196,7 +199,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                         DataRow dr = DataTable.NewRow();
 
                         dr["WaybillNumber"] = table.Rows[i]["WaybillNumber"] == null ? "" : table.Rows[i]["WaybillNumber"].ToString();
-                        dr["IndemnityAmount"] = table.Rows[i]["IndemnityAmount"] == null ? "" : table.Rows[i]["IndemnityAmount"].ToString();
+                        dr["IndemnityAmount"] = string.IsNullOrWhiteSpace(Convert.ToString(table.Rows[i]["IndemnityAmount"])) ? (object)DBNull.Value : table.Rows[i]["IndemnityAmount"].ToString();
                         dr["IndemnityType"] = table.Rows[i]["IndemnityType"] == null ? "" : table.Rows[i]["IndemnityType"].ToString();
                         dr["Memo"] = table.Rows[i]["Memo"] == null ? "" : table.Rows[i]["Memo"].ToString();
                         dr["RunStatus"] = 1;
