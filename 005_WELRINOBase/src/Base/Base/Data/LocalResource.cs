@@ -35,6 +35,13 @@ namespace WELRINO.Base.Data
 
         public static object FindResource(string key)
         {
+            if (_resource == null)
+            {
+                _resource = new ResourceDictionary
+                {
+                    Source = new Uri("pack://application:,,,/WELRINO.Base;component/Resource.xaml"),
+                };
+            }
             return _resource[key];
         }
     }
