@@ -909,12 +909,15 @@ namespace WELRINO.Base.ViewModels.FinanceManage
 
                 if (!string.IsNullOrEmpty(QuerySql))
                 {
+                    if (type == "1")
+                    {
+                        DataList?.Clear();
+                    }
                     var worker = new BackgroundWorker();
                     worker.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            DataList?.Clear();
                             IsLoading = true;
                             var dt = DataRequest.Query(QuerySql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse);
                             e.Result = dt;
@@ -929,11 +932,11 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                         var result = (DataTable)e.Result;
                         if (result != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataList == null)
                             {
                                 DataList = result;
                             }
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow row in result.Rows)
                                 {
@@ -993,19 +996,19 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                 }
 
                 var window = new AddChargebackWindow();
-                var source = this.Row;
+                var source = DataList.DefaultView.Cast<DataRowView>().First(v => bool.Parse(v["IsSelected"].ToString()));
                 (window.DataContext as AddChargebackViewModel).Row = source;
-                (window.DataContext as AddChargebackViewModel).PayAccount = Row["PAY_ACCOUNT"].ToString();
+                (window.DataContext as AddChargebackViewModel).PayAccount = source["PAY_ACCOUNT"].ToString();
                 if (window.ShowDialog() == true)
                 {
-                    UpdateRow(Converter.Convert<int?>(Row["ID"]));
+                    UpdateRow(Converter.Convert<int?>(source["ID"]));
                 }
             }
 
             if (aOperType.Equals("Del"))
             {
-                var selected = DataList.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString()));
-                if (selected.Count() <= 0)
+                var selected = DataList?.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString()));
+                if (selected == null || selected.Count() <= 0)
                 {
                     MessageBox.Show(Language.Get("Lang.PleaseCheckTheSata"));
                     return;
@@ -1237,7 +1240,8 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                         return;
                     }
 
-                    var status = Converter.Convert<int?>(Row["PAYMENT_STATUS"]);
+                    var checkedRow = DataList.AsEnumerable().First(i => bool.Parse(i["IsSelected"].ToString()));
+                    var status = Converter.Convert<int?>(checkedRow["PAYMENT_STATUS"]);
                     if (status == 3)
                     {
                         MessageBox.Show(Language.Get("Lang.BillPaid"));
@@ -1256,14 +1260,14 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                         account = checkedRows[0].ToString();
                     }
                     (window.DataContext as ChangePeriodWindowViewModel).BillId = account;
-                    (window.DataContext as ChangePeriodWindowViewModel).BillDate = Converter.Convert<DateTime?>(Row["BILL_DATE"]);
-                    (window.DataContext as ChangePeriodWindowViewModel).Memo = Converter.Convert<string>(Row["MEMO"]);
+                    (window.DataContext as ChangePeriodWindowViewModel).BillDate = Converter.Convert<DateTime?>(checkedRow["BILL_DATE"]);
+                    (window.DataContext as ChangePeriodWindowViewModel).Memo = Converter.Convert<string>(checkedRow["MEMO"]);
 
                     string sql = @"select t.bill_date,
                                                        t.modify_user,
                                                        t.modify_date,
                                                        t.memo from T_CLIENT_BILL_PROCESSING t where t.type=1 and t.bill_id=?  order by t.bill_date desc ";
-                    var dt = DataRequest.Query(sql, new object[] { account }, DataColumnUtils.IsSelectedDefaultFalse);
+                    var dt = DataRequest.Query(sql, new object[] { checkedRows[0] }, DataColumnUtils.IsSelectedDefaultFalse);
                     var count = dt.Rows.Count;
                     if (checkedRows.Count > 1)
                     {
@@ -1717,7 +1721,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                 var billId = "";
                 billId = selected[0].ToString();
                 (window.DataContext as UpdateMemoViewModel).BillId = billId;
-                (window.DataContext as UpdateMemoViewModel).Memo = Converter.Convert<string>(Row["MEMO"]);
+                (window.DataContext as UpdateMemoViewModel).Memo = Converter.Convert<string>(DataList.AsEnumerable().First(i => bool.Parse(i["IsSelected"].ToString()))["MEMO"]);
                 if (window.ShowDialog() == true)
                 {
                     UpdateRow(Converter.Convert<int?>(billId));
