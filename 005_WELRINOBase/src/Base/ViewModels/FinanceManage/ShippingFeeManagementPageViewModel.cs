@@ -426,6 +426,11 @@ t.waybill_num,
         {
             int? age = Parameters == "MarkAsChecked" ? 10 : 1;
             string error = "";
+            if (DataList == null)
+            {
+                MessageBox.Show(Language.Get("Lang.PleaseCheckTheSata"));
+                return;
+            }
             var qu = DataList.AsEnumerable().Where(i => Boolean.Parse(i["IsSelected"].ToString())).ToList();
             if (qu.Count == 0)
             {
@@ -589,7 +594,7 @@ t.waybill_num,
                 if (StartTime != null)
                 {
                     string sss = StartTime.ToString();
-                    string str = sss.Substring(0, StartTime.ToString().Length - 8).Replace("/", "-").Trim();
+                    string str = StartTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     if (DateText == Language.Get("Lang.CreationDate"))
                     {
                         var aa = String.Format("{0}{1}{2}", "TO_DATE('", str, "','yyyy-MM-dd')");
@@ -605,7 +610,7 @@ t.waybill_num,
                 if (EndTime != null)
                 {
                     string ss = EndTime.ToString();
-                    string str1 = ss.Substring(0, EndTime.ToString().Length - 8).Replace("/", "-").Trim();
+                    string str1 = EndTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     if (DateText == Language.Get("Lang.CreationDate"))
                     {
                         var bb = String.Format("{0}{1}{2}", "TO_DATE('", str1, "','yyyy-MM-dd')");
@@ -638,7 +643,7 @@ t.waybill_num,
                     {
                         try
                         {
-                            if (type == "1") { DataList?.Clear(); }
+                            if (type == "1") { Application.Current.Dispatcher.Invoke(new Action(() => DataList?.Clear())); }
                             IsLoading = true;
                             DataTable d = Include.DataAccess.DataRequest.Query(QuerySql, parameters.ToArray(), Common.Utils.DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = d;
@@ -657,7 +662,11 @@ t.waybill_num,
                             {
                                 DataList = data;
                             }
-                            if (type == "2")
+                            if (type == "2" && DataList == null)
+                            {
+                                DataList = data;
+                            }
+                            else if (type == "2")
                             {
                                 foreach (DataRow dr in data.Rows)
                                 {
@@ -699,7 +708,13 @@ t.waybill_num,
                         foreach (var d in qu)
                         {
                             WaybillNum = WaybillNum + d["WAYBILL_NUM"].ToString() + ",";
-                            clientId = long.Parse(d["CLIENT_ID"].ToString());
+                            long rowClientId;
+                            if (!long.TryParse(d["CLIENT_ID"].ToString(), out rowClientId) || (clientId != null && clientId != rowClientId))
+                            {
+                                MessageBox.Show(Language.Get("Lang.PleaseCheckTheOneUser"));
+                                return;
+                            }
+                            clientId = rowClientId;
                         }
                         var param = new { Waybillnum = WaybillNum, ClientId = clientId };
                         try
