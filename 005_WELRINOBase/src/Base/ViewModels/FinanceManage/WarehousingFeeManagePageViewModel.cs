@@ -285,25 +285,25 @@ i.depot_code depot_name,
                 }
                 if (StartTime != null)
                 {
-                    string aFrom = StartTime.ToString().Substring(0, StartTime.ToString().Length - 8).Replace("/", "-").Trim();
+                    string aFrom = StartTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     aFrom = $"{"TO_DATE('"}{aFrom}{"','yyyy-MM-dd')"}";
                     parameter += $" AND trunc(t.warehousing_date)>={aFrom}";
                 }
                 if (EndTime != null)
                 {
-                    string aTo = EndTime.ToString().Substring(0, EndTime.ToString().Length - 8).Replace("/", "-").Trim();
+                    string aTo = EndTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     aTo = $"{"TO_DATE('"}{aTo}{"','yyyy-MM-dd')"}";
                     parameter += $" AND trunc(t.warehousing_date)<={aTo}";
                 }
                 if (StartFeeTime != null)
                 {
-                    string aFrom = StartFeeTime.ToString().Substring(0, StartFeeTime.ToString().Length - 8).Replace("/", "-").Trim();
+                    string aFrom = StartFeeTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     aFrom = $"{"TO_DATE('"}{aFrom}{"','yyyy-MM-dd')"}";
                     parameter += $" AND trunc(t.CREATE_DATE)>={aFrom}";
                 }
                 if (EndFeeTime != null)
                 {
-                    string aTo = EndFeeTime.ToString().Substring(0, EndFeeTime.ToString().Length - 8).Replace("/", "-").Trim();
+                    string aTo = EndFeeTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     aTo = $"{"TO_DATE('"}{aTo}{"','yyyy-MM-dd')"}";
                     parameter += $" AND trunc(t.CREATE_DATE)<={aTo}";
                 }
@@ -347,7 +347,7 @@ i.depot_code depot_name,
                         {
                             if (type == "1")
                             {
-                                DataList?.Clear();
+                                Application.Current.Dispatcher.Invoke(() => DataList?.Clear());
                             }
                             IsLoading = true;
                             DataTable table = DataRequest.Query(QuerySql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
@@ -365,11 +365,11 @@ i.depot_code depot_name,
                         DataTable table = (DataTable)e.Result;
                         if (table != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataList == null)
                             {
                                 DataList = table;
                             }
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow row in table.Rows)
                                 {
@@ -519,6 +519,11 @@ i.depot_code depot_name,
         {
             if (aOperType.Equals("GenerateBill"))
             {
+                if (DataList == null)
+                {
+                    MessageBox.Show(Language.Get("Lang.PleaseCheckTheData"));
+                    return;
+                }
                 var List = (from x in DataList.AsEnumerable()
                             where bool.Parse(x["IsSelected"].ToString())
                             select x).ToList();
@@ -531,7 +536,13 @@ i.depot_code depot_name,
                         foreach (var item in List)
                         {
                             Result += item["ID"].ToString() + ",";
-                            ClientId = long.Parse(item["CLIENT_ID"].ToString());
+                            long rowClientId;
+                            if (!long.TryParse(item["CLIENT_ID"].ToString(), out rowClientId) || (ClientId != null && ClientId != rowClientId))
+                            {
+                                System.Windows.MessageBox.Show(Language.Get("Lang.PleaseCheckTheOneUser"));
+                                return;
+                            }
+                            ClientId = rowClientId;
                         }
                         var bill = new
                         {
