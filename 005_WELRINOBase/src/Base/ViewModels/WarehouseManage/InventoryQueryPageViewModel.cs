@@ -713,26 +713,29 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                 QuerySql = String.Format(SqlUtils.ConvertSql(String.Format(BaseSql, parameter, BaseSqlOrder), PageArgument.RowsStart, PageArgument.RowsEnd), new object[] { });
                 if (!string.IsNullOrEmpty(QuerySql))
                 {
+                    if (type == "1")
+                    {
+                        DataList?.Clear();
+                    }
                     System.ComponentModel.BackgroundWorker worker = new System.ComponentModel.BackgroundWorker();
                     worker.DoWork += delegate (object sender, System.ComponentModel.DoWorkEventArgs e)
                     {
                         try
                         {
-                            if (type == "1")
-                            {
-                                DataList?.Clear();
-                            }
                             IsLoading = true;
                             DataTable dataList = WELRINO.Base.Include.DataAccess.DataRequest.Query(QuerySql, parameters.ToArray(), Common.Utils.DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = dataList;
                         }
                         catch (Exception ex)
                         {
-                            TextWindow window = new TextWindow()
+                            Application.Current.Dispatcher.Invoke(new Action(() =>
                             {
-                                Text = ex.Message
-                            };
-                            window.ShowDialog();
+                                TextWindow window = new TextWindow()
+                                {
+                                    Text = ex.Message
+                                };
+                                window.ShowDialog();
+                            }));
                         }
 
                     };
@@ -741,11 +744,11 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                         DataTable dataList = e.Result as DataTable;
                         if (dataList != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataList == null)
                             {
                                 DataList = dataList;
                             }
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow row in dataList.Rows)
                                 {
@@ -786,8 +789,8 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                 }
                 else {
                     InventoryRecWindow inventoryRecWindow = new InventoryRecWindow();
-                    (inventoryRecWindow.DataContext as InventoryRecWindowViewModel).SKU= Row["SKU"].ToString();
-                    (inventoryRecWindow.DataContext as InventoryRecWindowViewModel).Depot= Row["DEPOT_CODE"].ToString();
+                    (inventoryRecWindow.DataContext as InventoryRecWindowViewModel).SKU= list[0]["SKU"].ToString();
+                    (inventoryRecWindow.DataContext as InventoryRecWindowViewModel).Depot= list[0]["DEPOT_CODE"].ToString();
                     (inventoryRecWindow.DataContext as InventoryRecWindowViewModel).Caller = "OTHER";
                     inventoryRecWindow.ShowDialog();
                 }
@@ -803,7 +806,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                     return;
                 }
                 else {
-                    System.Diagnostics.Process.Start("http://storage-portal.example/ru/cabinet/storage?storage_item="+ Row["SKU"].ToString());
+                    System.Diagnostics.Process.Start("http://storage-portal.example/ru/cabinet/storage?storage_item="+ list[0]["SKU"].ToString());
                 }
 
             }
