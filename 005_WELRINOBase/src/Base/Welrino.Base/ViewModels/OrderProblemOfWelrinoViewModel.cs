@@ -437,13 +437,13 @@ namespace WELRINO.Base.ViewModels
                     case "创建日期":
                         if (StartTime != null)
                         {
-                            string startDate = StartTime.ToString().Substring(0, StartTime.ToString().Length - 8).Replace("/", "-").Trim();
+                            string startDate = StartTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                             string startDateResult = string.Format($"{"TO_DATE('"}{startDate}{"','yyyy-MM-dd')"}");
                             whereSql += string.Format($" AND trunc(o.create_date)>={startDateResult}");
                         };
                         if (EndTime != null)
                         {
-                            string endDate = EndTime.ToString().Substring(0, EndTime.ToString().Length - 8).Replace("/", "-").Trim();
+                            string endDate = EndTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                             string endDateResult = string.Format($"{"TO_DATE('"}{endDate}{"','yyyy-MM-dd')"}");
                             whereSql += string.Format($" AND trunc(o.create_date)<={endDateResult}");
                         };
@@ -451,13 +451,13 @@ namespace WELRINO.Base.ViewModels
                     case "截止日期":
                         if (StartTime != null)
                         {
-                            string startDate = StartTime.ToString().Substring(0, StartTime.ToString().Length - 8).Replace("/", "-").Trim();
+                            string startDate = StartTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                             string startDateResult = string.Format($"{"TO_DATE('"}{startDate}{"','yyyy-MM-dd')"}");
                             whereSql += string.Format($" AND trunc(o.deadline)>={startDateResult}");
                         };
                         if (EndTime != null)
                         {
-                            string endDate = EndTime.ToString().Substring(0, EndTime.ToString().Length - 8).Replace("/", "-").Trim();
+                            string endDate = EndTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                             string endDateResult = string.Format($"{"TO_DATE('"}{endDate}{"','yyyy-MM-dd')"}");
                             whereSql += string.Format($" AND trunc(o.deadline)<={endDateResult}");
                         };
@@ -499,7 +499,7 @@ namespace WELRINO.Base.ViewModels
                         {
                             if (type == "1")
                             {
-                                DataTable?.Clear();
+                                Application.Current.Dispatcher.Invoke(() => DataTable?.Clear());
                             }
                             IsLoading = true;
                             DataTable datas = DataRequest.Query(sql, parameterlist.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
@@ -516,11 +516,11 @@ namespace WELRINO.Base.ViewModels
                         DataTable datas = (DataTable)e.Result;
                         if (datas != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataTable == null)
                             {
                                 DataTable = datas;
                             }
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow row in datas.Rows)
                                 {
