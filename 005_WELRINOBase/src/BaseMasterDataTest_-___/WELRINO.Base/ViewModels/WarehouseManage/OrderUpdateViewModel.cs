@@ -531,13 +531,13 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                             }
 
                             Data.Rows[dataIndex][columnIndex] = excelList[i][j].Trim();
-                            columnIndex++;
 
                         }
                         catch (Exception)
                         {
 
                         }
+                        columnIndex++;
 
                     }
                     dataIndex++;
