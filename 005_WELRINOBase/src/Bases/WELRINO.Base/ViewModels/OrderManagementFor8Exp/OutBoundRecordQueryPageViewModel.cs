@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -177,7 +178,7 @@ namespace WELRINO.Base.ViewModels.OrderManagementFor8Exp
             set
             {
                 _visible = value;
-                this.RaisePropertyChanged("visible");
+                this.RaisePropertyChanged("Visible");
             }
             get { return _visible; }
         }
@@ -685,6 +686,11 @@ namespace WELRINO.Base.ViewModels.OrderManagementFor8Exp
             //导入备注
             if (type == "UpdateMemo")
             {
+                if (DataList == null)
+                {
+                    System.Windows.MessageBox.Show(Language.Get("Lang.PleaseCheckTheSata"));
+                    return;
+                }
                 var w = new OrderUpdateBatchWindow();
                 var rows = DataList.AsEnumerable().Where(i =>
                 {
@@ -736,7 +742,7 @@ namespace WELRINO.Base.ViewModels.OrderManagementFor8Exp
                 this.parameters = new List<Object>();
                 if (StartTime != null)
                 {
-                    var temp = StartTime.ToString().Substring(0, StartTime.ToString().Length - 8).Replace("/", "-").Trim();
+                    var temp = StartTime.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                     var dbDataStart = $"{"TO_DATE('"}{temp}{"','yyyy-MM-dd')"}";
                     if (Time == Language.Get("Lang.CreationTime"))
                     {
@@ -754,7 +760,7 @@ namespace WELRINO.Base.ViewModels.OrderManagementFor8Exp
                 }
                 if (EndTime != null)
                 {
-                    var temp = EndTime.ToString().Substring(0, EndTime.ToString().Length - 8).Replace("/", "-").Trim();
+                    var temp = EndTime.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                     var dbDataStart = $"{"TO_DATE('"}{temp}{"','yyyy-MM-dd')"}";
                     if (Time == Language.Get("Lang.CreationTime"))
                     {
@@ -838,15 +844,15 @@ namespace WELRINO.Base.ViewModels.OrderManagementFor8Exp
                 QuerySql = string.Format(SqlUtils.ConvertSql(String.Format(this.BaseSql, @where, BaseSqlOrder), PageArgument.RowsStart, PageArgument.RowsEnd));
                 if (!String.IsNullOrEmpty(QuerySql))
                 {
+                    if (type == "1")
+                    {
+                        DataList?.Clear();
+                    }
                     BackgroundWorker bw = new BackgroundWorker();
                     bw.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            if (type == "1")
-                            {
-                                DataList?.Clear();
-                            }
                             IsLoading = true;
                             DataTable dt;
                             dt = DataRequest.Query(QuerySql, this.parameters.ToArray(),
@@ -864,11 +870,11 @@ namespace WELRINO.Base.ViewModels.OrderManagementFor8Exp
                         var result = (DataTable)e.Result;
                         if (!(result is null))
                         {
-                            if (type == "1")
+                            if (type == "1" || DataList == null)
                             {
                                 DataList = result;
                             }
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow item in result.Rows)
                                 {
