@@ -194,12 +194,12 @@ namespace WELRINO.Base.ViewModels
                                             ) where rownum <= 5000 ";
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    this.DataTable?.Clear();
                     BackgroundWorker backgroundWorker = new BackgroundWorker();
                     backgroundWorker.DoWork += delegate (object sender, DoWorkEventArgs e)
                     {
                         try
                         {
-                            this.DataTable?.Clear();
                             this.IsLoading = true;
                             DataTable table = DataRequest.Query(sql, new DataColumn[] { DataColumnUtils.IsSelectedDefaultFalse, DataColumnUtils.MapResult }, true);
 
@@ -329,7 +329,7 @@ namespace WELRINO.Base.ViewModels
                 DataTrackNetwrok = this.SaveTrackNetwrok;
                 return;
             }
-            DataTrackNetwrok.Select($"NAME like '%{key.Replace("'", "''")}%'");
+            DataTrackNetwrok = new DataView(this.SaveTrackNetwrok) { RowFilter = $"NAME like '%{key.Replace("'", "''")}%'" }.ToTable();
 
         }
         public void Export()
@@ -339,8 +339,8 @@ namespace WELRINO.Base.ViewModels
             columns.Add((new ExcelGridTextColumn(Language.Get("Lang.TrackMappingExpression"), "MATCH_EXPRESSION")));
             columns.Add((new ExcelGridTextColumn(Language.Get("Lang.TrackVariable"), "VARIABLE_EXPRESSION")));
             columns.Add((new ExcelGridTextColumn(Language.Get("Lang.TrackMappingResult"), "TRACKING_CODE")));
-            columns.Add((new ExcelGridTextColumn(Language.Get("Lang.TrackMappingResultLocal"), "TRACKING_LOCAL")));
-            columns.Add((new ExcelGridTextColumn(Language.Get("Lang.TrackMappingResultStandard"), "TRACKING_STANDARD")));
+            columns.Add((new ExcelGridTextColumn(Language.Get("Lang.TrackMappingResultLocal"), "LOCAL_INFO")));
+            columns.Add((new ExcelGridTextColumn(Language.Get("Lang.TrackMappingResultStandard"), "STANDARD_INFO")));
             columns.Add((new ExcelGridTextColumn(Language.Get("Lang.State"), "STATUS", new ExcelGridConverter(delegate (object value)
             {
                 return ResourceUtils.Status("Default", value);
