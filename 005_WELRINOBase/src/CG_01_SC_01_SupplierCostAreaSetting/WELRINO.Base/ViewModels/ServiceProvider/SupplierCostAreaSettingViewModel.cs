@@ -230,9 +230,9 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
             {
                 // 创建新的存储筛选出的数据的表格
                    DataTable tmp = new DataTable();
-                   tmp = Data.Clone();
+                   tmp = SaveData.Clone();
                 // 循环遍历获取到的DATATABLE中所有行
-                   foreach (DataRow row in Data.AsEnumerable().Where(a =>
+                   foreach (DataRow row in SaveData.AsEnumerable().Where(a =>
                    a["NAME"].ToString().Contains(str) || a["CODE"].ToString().Contains(str.ToUpper().Trim())
                    )) //查询条件：名称或代码中存在查询字符
                    {
@@ -260,6 +260,23 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
             string info = "";
             if (list.Count > 0)
             {
+                foreach (var row in list)
+                {
+                    if (string.IsNullOrWhiteSpace(Common.Utils.Converter.Convert<string>(row["NAME"])))
+                    {
+                        info += Language.Get("Lang.Alert.Required", "Lang.Des") + "\r\n";
+                    }
+                    var areaId = Common.Utils.Converter.Convert<int?>(row["AREA_ID"]);
+                    if (areaId == 0 || areaId == null)
+                    {
+                        info += Language.Get("Lang.Alert.Required", "Lang.Partition") + "\r\n";
+                    }
+                }
+                if (!string.IsNullOrEmpty(info))
+                {
+                    System.Windows.MessageBox.Show(info);
+                    return;
+                }
                 foreach (var row in list)
                 {
                     priceId = Common.Utils.Converter.Convert<int?>(row["PRICE_ID"]);
