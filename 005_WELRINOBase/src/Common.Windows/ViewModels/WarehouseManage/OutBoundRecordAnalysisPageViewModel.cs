@@ -559,7 +559,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
             ClientCommand = new DelegateCommand(Client);
             UnLoadedCommand = new DelegateCommand(UnLoaded);
             RefreshCommand = new DelegateCommand(Refresh);
-            QueryCommand = new DelegateCommand(Query);
+            QueryCommand = new DelegateCommand(() => { CurrentPage = 1; Query(); });
             RowDoubleClickCommand = new DelegateCommand(RowDoubleClick);
             SearchAction = new Action<string>(Search);
             MenuCommand = new DelegateCommand<string>(Menu);
@@ -698,7 +698,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                     }
                     else
                     {
-                        noDateWhere += " and nvl(f.STATUS,'') <> 'SUCCESS'";
+                        noDateWhere += " and nvl(f.STATUS,' ') <> 'SUCCESS'";
                     }
 
                 }
@@ -706,7 +706,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
 
                 if (StartTime != null)
                 {
-                    var startTime = StartTime.ToString().Substring(0, StartTime.ToString().Length - 8).Replace("/", "-").Trim();
+                    var startTime = StartTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
 
                     var sTrim = $@"{"TO_DATE('"}{startTime}{"','yyyy-MM-dd')"}";
 
@@ -714,7 +714,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                 }
                 if (EndTime != null)
                 {
-                    var endTime = EndTime.ToString().Substring(0, EndTime.ToString().Length - 8).Replace("/", "-").Trim();
+                    var endTime = EndTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
 
                     var eTrim = $@"{"TO_DATE('"}{endTime}{"','yyyy-MM-dd')"}";
 
@@ -777,6 +777,8 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
 
                 if (!string.IsNullOrEmpty(QuerySql))
                 {
+                    DataList?.Clear();
+                    IsLoading = true;
                     BackgroundWorker bw = new BackgroundWorker();
 
                     // define the event handler for the DoWork event
@@ -785,8 +787,6 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                     {
                         try
                         {
-                            DataList?.Clear();
-                            IsLoading = true;
                             DataTable dt = DataRequest.Query(GetPageSql(), parameters.ToArray(),
                                     DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = dt;
@@ -913,7 +913,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
 
                     OutBoundRecordEditWindow outBoundRecordEditWindow = new OutBoundRecordEditWindow();
                     var outboundRecordEdit = (outBoundRecordEditWindow.DataContext as OutboundRecordEditViewModel);
-                    outboundRecordEdit.Row = Row;
+                    outboundRecordEdit.Row = DataList.DefaultView.Cast<DataRowView>().First(v => bool.Parse(v["IsSelected"].ToString()));
                     outBoundRecordEditWindow.ShowDialog();
 
                     bool? result = outBoundRecordEditWindow.DialogResult;
