@@ -191,7 +191,7 @@ namespace WELRINO.Base.ViewModels.FM
                 {
                     if (string.IsNullOrWhiteSpace(Converter.Convert<string>(line["CostType"])))
                     {
-                        break;
+                        continue;
                     }
                     updateItems.Add(new Dictionary<string, object>
                     {
