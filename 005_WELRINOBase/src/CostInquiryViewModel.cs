@@ -90,7 +90,7 @@ namespace WELRINO.Base.ViewModels.FM
         public string TotalWeight
         {
             get { return _totalWeight; }
-            set { _totalWeight = value; RaisePropertyChanged("totalWeight"); }
+            set { _totalWeight = value; RaisePropertyChanged("TotalWeight"); }
         }
         private string _totolProfit = "0";
         public string TotalProfit
@@ -264,14 +264,14 @@ namespace WELRINO.Base.ViewModels.FM
                 }
                 if (BeginDate != null)
                 {
-                    var startDate = BeginDate.ToString().Substring(0, BeginDate.ToString().Length - 8).Replace("/", "-").Trim();
+                    var startDate = BeginDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(startDate);
                     item += " and trunc(o.create_date)>=to_date(?,'yyyy-MM-dd')";
                 }
                 if (EndDate != null)
                 {
 
-                    var endDate = EndDate.ToString().Substring(0, EndDate.ToString().Length - 8).Replace("/", "-").Trim();
+                    var endDate = EndDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(endDate);
                     item += " and trunc(o.create_date)<=to_date(?,'yyyy-MM-dd')";
                 }
@@ -365,7 +365,7 @@ namespace WELRINO.Base.ViewModels.FM
                         {
                             if (type == "1")
                             {
-                                DataList?.Clear();
+                                Application.Current.Dispatcher.Invoke(new Action(() => DataList?.Clear()));
                             }
                             IsLoading = true;
                             var dt = DataAccess.DataRequest.Query(sql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
@@ -381,11 +381,11 @@ namespace WELRINO.Base.ViewModels.FM
                         var dataTable = (DataTable)e.Result;
                         if (dataTable != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataList == null)
                             {
                                 DataList = dataTable;
                             }
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow line in dataTable.Rows)
                                 {
@@ -467,7 +467,7 @@ namespace WELRINO.Base.ViewModels.FM
                     DataList.Rows.Remove(item);
                 }
                 TotalCount = DataList.Rows.Count;
-                TotalFee = DataList.Compute("sum(total_amount)", "true").ToString();
+                TotalFee = DataList.Compute("sum(amount)", "true").ToString();
                 TotalWeight = DataList.Compute("sum(weight)", "true").ToString();
                 TotalProfit = DataList.Compute("sum(profit)", "true").ToString();
             }
@@ -497,7 +497,7 @@ namespace WELRINO.Base.ViewModels.FM
                 }
                 DataList = dt;
                 TotalCount = DataList.Rows.Count;
-                TotalFee = DataList.Compute("sum(total_amount)", "true").ToString();
+                TotalFee = DataList.Compute("sum(amount)", "true").ToString();
                 TotalWeight = DataList.Compute("sum(weight)", "true").ToString();
                 TotalProfit = DataList.Compute("sum(profit)", "true").ToString();
             }
