@@ -223,7 +223,7 @@ namespace WELRINO.Base.ViewModels.CustomerManage
                             str += Language.Get("Lang.Alert.NotExist", "Lang.SKU");
                             str += "\r\n";
                         }
-                        else if (string.IsNullOrWhiteSpace(tuple.renvorioDeclareValue.Convert<string>()))
+                        else if (string.IsNullOrWhiteSpace(item["DECLARE_VALUE"].ToString()))
                         {
                             str += Language.Get("Lang.Alert.Required", "Lang.Damages");
                             str += "\r\n";
@@ -352,12 +352,12 @@ namespace WELRINO.Base.ViewModels.CustomerManage
 
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    DataTable?.Clear();
                     BackgroundWorker backgroundWorker = new BackgroundWorker();
                     backgroundWorker.DoWork += (object sender, DoWorkEventArgs e) =>
                     {
                         try
                         {
-                            DataTable?.Clear();
                             IsLoading = true;
                             DataTable temp = DataRequest.Query(sql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse);
                             e.Result = temp;
@@ -537,7 +537,7 @@ namespace WELRINO.Base.ViewModels.CustomerManage
                 exportColumns.Add(new ExcelGridTextColumn(Language.Get("Lang.InventoryQuantity"), "JNETQUANTITY"));
                 exportColumns.Add(new ExcelGridTextColumn(Language.Get("Lang.GoodsID"), "PRODUCT_ID"));
                 exportColumns.Add(new ExcelGridTextColumn(Language.Get("Lang.CustomerSubmissionQuantity"), "QUANTITY"));
-                exportColumns.Add(new ExcelGridTextColumn(Language.Get("Lang.GoodsValue"), "DECLARE_VALUE"));
+                exportColumns.Add(new ExcelGridTextColumn(Language.Get("Lang.GoodsValue"), "RENVORIO_DECLARE_VALUE"));
                 exportColumns.Add(new ExcelGridTextColumn(Language.Get("Lang.GoodsUrl"), "PRODUCT_LINK"));
                 exportColumns.Add(new ExcelGridTextColumn(Language.Get("Lang.MinPrice"), "PRICE_MIN"));
                 exportColumns.Add(new ExcelGridTextColumn(Language.Get("Lang.MaxPrice"), "PRICE_MAX"));
