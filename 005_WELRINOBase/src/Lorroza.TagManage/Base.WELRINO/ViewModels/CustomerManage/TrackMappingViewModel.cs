@@ -210,12 +210,12 @@ namespace WELRINO.Base.ViewModels.CustomerManage
                                             ) where rownum <= 5000 ", condition);
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    DataTable?.Clear();
                     BackgroundWorker bw = new BackgroundWorker();
                     bw.DoWork += (object sender, DoWorkEventArgs e) =>
                     {
                         try
                         {
-                            DataTable?.Clear();
                             IsLoading = true;
                             QuerySql = sql;
                             DataTable dt = WELRINO.Base.Include.DataAccess.DataRequest.Query(QuerySql, new DataColumn[] { DataColumnUtils.IsSelectedDefaultFalse, DataColumnUtils.MapResult }, true);
@@ -348,8 +348,8 @@ namespace WELRINO.Base.ViewModels.CustomerManage
             columns.Add(new ExcelGridTextColumn(WELRINO.Base.Data.Language.Get("Lang.TrackMappingExpression"), "MATCH_EXPRESSION"));
             columns.Add(new ExcelGridTextColumn(WELRINO.Base.Data.Language.Get("Lang.TrackVariable"), "VARIABLE_EXPRESSION"));
             columns.Add(new ExcelGridTextColumn(WELRINO.Base.Data.Language.Get("Lang.TrackMappingResult"), "TRACKING_CODE"));
-            columns.Add(new ExcelGridTextColumn(WELRINO.Base.Data.Language.Get("Lang.TrackMappingResultLocal"), "TRACKING_LOCAL"));
-            columns.Add(new ExcelGridTextColumn(WELRINO.Base.Data.Language.Get("Lang.TrackMappingResultStandard"), "TRACKING_STANDARD"));
+            columns.Add(new ExcelGridTextColumn(WELRINO.Base.Data.Language.Get("Lang.TrackMappingResultLocal"), "LOCAL_INFO"));
+            columns.Add(new ExcelGridTextColumn(WELRINO.Base.Data.Language.Get("Lang.TrackMappingResultStandard"), "STANDARD_INFO"));
             columns.Add(new ExcelGridTextColumn(WELRINO.Base.Data.Language.Get("Lang.State"), "STATUS"
                 , new ExcelGridConverter((value) =>
             {
