@@ -248,6 +248,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                         model["SERVICEPROVIDER_WEIGHT"] = Converter.Convert<decimal?>(row["SERVICEPROVIDER_WEIGHT"]);
                         model["SERVICEPROVIDER_COST"] = cost;
                         model["SERVICEPROVIDER_MEMO"] = Converter.Convert<String>(row["SERVICEPROVIDER_MEMO"]);
+                        model["MEMO"] = Converter.Convert<String>(row["MEMO"]);
                         DataTable.Rows.Add(model);
                     }
                     if (!String.IsNullOrEmpty(message))
