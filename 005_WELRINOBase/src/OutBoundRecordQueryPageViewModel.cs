@@ -90,7 +90,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
         public string Visible
         {
             get { return _visible; }
-            set { _visible = value; RaisePropertyChanged("visible"); }
+            set { _visible = value; RaisePropertyChanged("Visible"); }
         }
         private DataTable _saveData;
         public DataTable SaveData
@@ -758,16 +758,16 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                 {
                     if (IsDelivered.Equals(1))
                     {
-                        sql1 += " and nvl(f.STATUS,'') = 'SUCCESS'";
+                        sql += " and nvl(f.STATUS,'') = 'SUCCESS'";
                     }
                     else
                     {
-                        sql1 += " and nvl(f.STATUS,'') <> 'SUCCESS'";
+                        sql += " and nvl(f.STATUS,'0') <> 'SUCCESS'";
                     }
                 }
                 if (StartTime != null)
                 {
-                    string starttime=StartTime.ToString().Substring(0, StartTime.ToString().Length - 8).Replace("/", "-").Trim();
+                    string starttime=StartTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     string _start = "TO_DATE('" + starttime + "','yyyy-MM-dd')";
                     if (Time == Language.Get("Lang.CreationTime"))
                     {
@@ -784,7 +784,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                 }
                 if (EndTime != null)
                 {
-                    string endtime=EndTime.ToString().Substring(0, EndTime.ToString().Length - 8).Replace("/", "-").Trim();
+                    string endtime=EndTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     string _end = "TO_DATE('" + endtime + "','yyyy-MM-dd')";
                     if (Time == Language.Get("Lang.CreationTime"))
                     {
@@ -923,7 +923,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                         {
                             if (type=="1")
                             {
-                                DataList?.Clear();
+                                Application.Current.Dispatcher.Invoke(new Action(() => DataList?.Clear()));
                             }
                             IsLoading = true;
                             var result = DataRequest.Query(QuerySql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
@@ -939,11 +939,11 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                         var result = e.Result as DataTable;
                         if (result != null)
                         {
-                            if (type=="1")
+                            if (type=="1" || DataList == null)
                             {
                                 DataList = result;
                             }
-                            if (type=="2")
+                            else if (type=="2")
                             {
                                 foreach (DataRow item in result.Rows)
                                 {
@@ -1077,12 +1077,13 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                         MessageBox.Show(Language.Get("Lang.OnlyOneCanBeSelected"));
                         return;
                     }
+                    var selectedRow = DataList.DefaultView.Cast<DataRowView>().First(i => bool.Parse(i["IsSelected"].ToString()));
                     OutBoundRecordEditWindow window = new OutBoundRecordEditWindow();
-                    (window.DataContext as OutboundRecordEditViewModel).Row = Row;
+                    (window.DataContext as OutboundRecordEditViewModel).Row = selectedRow;
                     window.ShowDialog();
                     if (window.DialogResult == true)
                     {
-                        RefreshRow(Row["ID"].Convert<int?>());
+                        RefreshRow(selectedRow["ID"].Convert<int?>());
                     }
                 }
                 catch (Exception ex)
@@ -1181,7 +1182,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                                     items_outstatus = items_outstatus + item["WAYBILL_NUM"].ToString() + ":" + Language.Get("Lang.Enum.OutboundStatus.3") + "\r\n";
                                 }
                             }
-                            if (string.IsNullOrEmpty(items_outstatus) && MessageUtils.ConfirmWithOkCancel(items_outstatus + Language.Get("Lang.SendoutOrderCancelTips")))
+                            if (string.IsNullOrEmpty(items_outstatus) || MessageUtils.ConfirmWithOkCancel(items_outstatus + Language.Get("Lang.SendoutOrderCancelTips")))
                             {
                                 var json = Newtonsoft.Json.JsonConvert.SerializeObject(items);
                                 //取消操作
