@@ -190,7 +190,7 @@ namespace WELRINO.Base.ViewModels.LineChinel
                         t.LENGTH_LIMIT,
                         t.VOLUME_LIMIT,
                         t.DESCRIPTION,
-                        (case t2.id when null then 0 else 1 end) as is_valid
+                        (case when t2.id is null then 0 else 1 end) as is_valid
                         FROM       t_area t
                   left join t_des t2
                     on t.name = t2.name
@@ -207,7 +207,7 @@ namespace WELRINO.Base.ViewModels.LineChinel
         {
             if (Row == null)
                 return;
-            if (Des == "")
+            if (string.IsNullOrEmpty(Des))
             {
                 MessageBox.Show(Language.Get("Lang.Validate.Required", "Lang.Des"));
                 return;
@@ -265,7 +265,7 @@ namespace WELRINO.Base.ViewModels.LineChinel
         /// </summary>
         public void Update()
         {
-            if (Des == "")
+            if (string.IsNullOrEmpty(Des))
             {
                 MessageBox.Show(Language.Get("Lang.Validate.Required", "Lang.Des"));
                 return;
