@@ -154,6 +154,8 @@ namespace WELRINO.Base.ViewModels.LineChinel
         }
         private decimal? _discount;
 
+        private string _memo;
+
 
         public DelegateCommand QueryCommand { get; private set; }
 
@@ -190,6 +192,7 @@ namespace WELRINO.Base.ViewModels.LineChinel
             }
             Name = Converter.Convert<string>(row["NAME"]);
             Discount = Converter.Convert<decimal?>(row["DISCOUNT"]);
+            _memo = Converter.Convert<string>(row["MEMO"]);
         }
 
 
@@ -221,7 +224,7 @@ namespace WELRINO.Base.ViewModels.LineChinel
             }
             else
             {
-                var data = new { id = Id, name = Name, discount = Discount, status = 1, memo = "" };
+                var data = new { id = Id, name = Name, discount = Discount, status = 1, memo = _memo ?? "" };
                 if (string.IsNullOrEmpty(data.name))
                 {
                     MessageBox.Show(Language.Get("Lang.Validate.Required", "Lang.Name"));
