@@ -2,6 +2,7 @@ using ICSharpCode.AvalonEdit.Document;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using WELRINO.Base.Utils;
+using System;
 using System.Windows;
 
 namespace WELRINO.Base.ViewModels.LineChinel
@@ -173,12 +174,18 @@ else{
             var scr = @"function MyFunc(" + argsList + "){" + PriceRule.Text.Trim() +
                       "}";
 
-            using (var engine = new ScriptEngine("jscript"))
+            try
             {
-                var script = engine.Parse(scr);
-                ReturnValue = script.CallMethod("MyFunc",
-                    new object[] { Destination, City, PostCode, Weight, FileType })
-                    .ToString();
+                using (var engine = new ScriptEngine("jscript"))
+                {
+                    var script = engine.Parse(scr);
+                    ReturnValue = Convert.ToString(script.CallMethod("MyFunc",
+                        new object[] { Destination, City, PostCode, Weight, FileType }));
+                }
+            }
+            catch (Exception ex)
+            {
+                ReturnValue = ex.Message;
             }
         }
 
