@@ -163,11 +163,13 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                             if (result.Status == "success")
                             {
                                 var p = " and o.waybill_num=?";
-                                var sql = SqlUtils.ConvertSql(string.Format(baseSql, p), PageArgument.RowsStart, PageArgument.RowsEnd);
+                                var sql = string.Format(baseSql, p);
                                 var dataAfter =
                              DataRequest.Query(sql, new object[] { s.waybillNum }, DataColumnUtils.IsSelectedDefaultFalse, true);
                                 if (dataAfter != null)
                                 {
+                                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                                    {
                                     for (int i = 0; i < dataAfter.Rows.Count; i++)
                                     {
                                         for (int j = 0; j < Data.Rows.Count; j++)
@@ -181,7 +183,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                        
                                                     Data.Rows[j]["total_amount_old"] = Converter.Convert<decimal?>(dataAfter.Rows[i]["TOTAL_AMOUNT"]);
                                                 }
-                                                else if (Converter.Convert<string>(dataAfter.Rows[i]["COST_NAME"]) !=
+                                                if (Converter.Convert<string>(dataAfter.Rows[i]["COST_NAME"]) !=
                                                     Converter.Convert<string>(Data.Rows[j]["COST_NAME"]))
                                                 {
                                                     Data.Rows[j]["cost_name_old"] = Converter.Convert<string>(dataAfter.Rows[i]["COST_NAME"]);
@@ -191,6 +193,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                                             }
                                         }
                                     }
+                                    }));
                                 }
 
 
@@ -640,7 +643,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                 }
                 TotalCount = this.Data.Rows.Count;
                 TotalFee = this.Data.Compute("sum(total_amount)", "true").ToString();
-                TotalWeight = this.Data.Compute("sum(weight)", "true").ToString();
+                TotalWeight = this.Data.Columns.Contains("weight") ? this.Data.Compute("sum(weight)", "true").ToString() : TotalWeight;
 
             }
             catch (Exception e)
@@ -674,7 +677,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                 this.Data = data;
                 TotalCount = this.Data.Rows.Count;
                 TotalFee = this.Data.Compute("sum(total_amount)", "true").ToString();
-                TotalWeight = this.Data.Compute("sum(weight)", "true").ToString();
+                TotalWeight = this.Data.Columns.Contains("weight") ? this.Data.Compute("sum(weight)", "true").ToString() : TotalWeight;
 
             }
             catch (Exception e)
@@ -726,7 +729,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                 Visible = "Collapsed";
                 TotalCount = this.Data.Rows.Count;
                 TotalFee = this.Data.Compute("sum(total_amount)", "true").ToString();
-                TotalWeight = this.Data.Compute("sum(weight)", "true").ToString();
+                TotalWeight = this.Data.Columns.Contains("weight") ? this.Data.Compute("sum(weight)", "true").ToString() : TotalWeight;
             }
             catch (Exception e)
             {
@@ -809,14 +812,14 @@ namespace WELRINO.Base.ViewModels.FinanceManage
 
                 if (StartTime.HasValue)
                 {
-                    var start = StartTime.ToString().Substring(0, StartTime.ToString().Length - 8).Replace("/", "-").Trim();
+                    var start = StartTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     var startspli = "TO_DATE('" + start + "','yyyy-MM-dd')";
                     result += string.Format(" AND trunc(o.create_date)>={0}", startspli);
                 }
 
                 if (EndTime.HasValue)
                 {
-                    var end = EndTime.ToString().Substring(0, EndTime.ToString().Length - 8).Replace("/", "-").Trim();
+                    var end = EndTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     var endspli = "TO_DATE('" + end + "','yyyy-MM-dd')";
                     result += string.Format(" AND trunc(o.create_date)<={0}", endspli);
 
@@ -845,7 +848,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                         {
                             if (type == "1")
                             {
-                                this.Data?.Clear();
+                                Application.Current.Dispatcher.Invoke(new Action(() => this.Data?.Clear()));
                             }
                             IsLoading = true;
                             var data =
@@ -866,7 +869,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
 
                         if (data != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || this.Data == null)
                             {
                                 this.Data = data;
                             }
