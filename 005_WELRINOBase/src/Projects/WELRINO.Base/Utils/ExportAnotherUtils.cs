@@ -18,7 +18,7 @@ namespace WELRINO.Base.Utils
         public static void ToExcel(DataGrid dg, string defaultFileName)
         {
             string clip = (string)Clipboard.GetData(DataFormats.Text);
-            DataTable dt = ((DataView)dg.ItemsSource).Table;
+            DataTable dt = (dg.ItemsSource as DataView)?.Table;
             if (dt == null || dt.Rows.Count == 0)
             {
                 MessageBox.Show(Language.Get("Lang.PleaseCheckTheSata"));
@@ -57,8 +57,8 @@ namespace WELRINO.Base.Utils
                 SaveFileDialog sfd = new SaveFileDialog();
 
                 sfd.FileName = s;
-                sfd.DefaultExt = "xlsx";
-                sfd.Filter = "excel|*.xlsx";
+                sfd.DefaultExt = "csv";
+                sfd.Filter = "excel|*.csv";
                 sfd.AddExtension = true;
                 sfd.RestoreDirectory = true;
                 if (sfd.ShowDialog() == true && !string.IsNullOrWhiteSpace(sfd.FileName))
