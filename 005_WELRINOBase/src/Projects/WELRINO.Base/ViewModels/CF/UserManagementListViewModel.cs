@@ -219,8 +219,9 @@ namespace WELRINO.Base.ViewModels.CF
 
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    this.DataTable?.Clear();
                     var bw = new BackgroundWorker();
-                    bw.DoWork += (sender, e) => { try { this.DataTable?.Clear(); this.IsLoading = true; var dt = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse, true); e.Result = dt; } catch (Exception ex) { MessageBox.Show(ex.Message); } };
+                    bw.DoWork += (sender, e) => { try { this.IsLoading = true; var dt = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse, true); e.Result = dt; } catch (Exception ex) { MessageBox.Show(ex.Message); } };
                     bw.RunWorkerCompleted += (sender, e) => { this.DataTable = e.Result as DataTable; this.IsLoading = false; };
                     bw.RunWorkerAsync();
                 }
