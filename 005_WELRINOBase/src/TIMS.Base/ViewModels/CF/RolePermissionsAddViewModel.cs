@@ -73,8 +73,8 @@ namespace WELRINO.Base.ViewModels.CF
             {
                 var add_role = new
                 {
-                    name = (Converter.Convert<string>(Data["NAME"])),
-                    description = (Converter.Convert<string>(Data["DESCRIPTION"]))
+                    name = (Data.ContainsKey("NAME") ? Converter.Convert<string>(Data["NAME"]) : null),
+                    description = (Data.ContainsKey("DESCRIPTION") ? Converter.Convert<string>(Data["DESCRIPTION"]) : null)
                 };
                 if (string.IsNullOrWhiteSpace(add_role.name))
                 {
