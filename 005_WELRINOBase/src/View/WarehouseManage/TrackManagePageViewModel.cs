@@ -117,7 +117,8 @@ namespace WELRINO.Base.Views.WarehouseManage
             #region 查询语句
 
             BaseSql = $@"
-                       SELECT o.waybill_num,
+                       SELECT o.id,
+       o.waybill_num,
        o.depot_code,
        o.sku,
        o.quantity,
@@ -199,12 +200,12 @@ t.MEMO
                 QuerySql = string.Format(BaseSql, parameter, BaseSqlOrder);
                 if (!string.IsNullOrEmpty(QuerySql))
                 {
+                    DataList?.Clear();
                     BackgroundWorker bw = new BackgroundWorker();
                     bw.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            DataList?.Clear();
                             IsLoading = true;
                             DataTable data = DataRequest.Query(QuerySql, parameters.ToArray(),
                             DataColumnUtils.IsSelectedDefaultFalse, true);
@@ -249,7 +250,7 @@ t.MEMO
             }
             if (aOperType.Equals("Del"))
             {
-                List<DataRow> dataRows = DataList.AsEnumerable().Where((i) =>
+                List<DataRow> dataRows = DataList?.AsEnumerable().Where((i) =>
                 {
                     return Boolean.Parse(i["IsSelected"].ToString()) == true;
                 }).ToList();
