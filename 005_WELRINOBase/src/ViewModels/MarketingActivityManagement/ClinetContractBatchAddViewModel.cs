@@ -230,6 +230,10 @@ namespace WELRINO.Base.ViewModels.MarketingActivityManagement
                     {
                         row["RunResultMsg"] = "该客户已签订合约";
                     }
+                    else
+                    {
+                        row["RunResultMsg"] = result.Message;
+                    }
                     resultStr += Language.Get("Lang.SaveFailed") + " " + result.Message + "\n";
                 }
             }
@@ -298,7 +302,16 @@ namespace WELRINO.Base.ViewModels.MarketingActivityManagement
                         MessageUtils.ShowText("", exMsg);
                     }
                     ClientNum = DataTable.Rows.Count.ToString();
-                    TotalRechargeAmount = DataTable.Compute("sum(RechargeAmount)", "true").ToString();
+                    decimal totalAmount = 0;
+                    foreach (DataRow totalRow in DataTable.Rows)
+                    {
+                        decimal amountValue;
+                        if (decimal.TryParse(totalRow["RechargeAmount"].ToString(), out amountValue))
+                        {
+                            totalAmount += amountValue;
+                        }
+                    }
+                    TotalRechargeAmount = totalAmount.ToString();
                 }
                 catch (Exception ex)
                 {
