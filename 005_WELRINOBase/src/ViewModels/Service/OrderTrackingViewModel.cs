@@ -573,7 +573,7 @@ namespace WELRINO.Base.ViewModels.Service
         public void Delete()
         {
 
-            var deleteData = Data.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).Select(i => i["ID"].ToString()).ToList();
+            var deleteData = Data == null ? new List<string>() : Data.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).Select(i => i["ID"].ToString()).ToList();
             if (deleteData.Count > 0)
             {
 
@@ -628,11 +628,12 @@ namespace WELRINO.Base.ViewModels.Service
             try
             {
                  DataTable dt=new DataTable();  
-                string sql = string.Format(@"select * from t_tracking_log t
-                                                 where rownum=1 and t.result='Success' and t.waybill_num='{0}'
-                                                  order by t.request_time desc", WaybillNum?.Replace("'", "''"));
+                string sql = string.Format(@"select * from (select * from t_tracking_log t
+                                                 where t.result='Success' and t.waybill_num='{0}'
+                                                  order by t.request_time desc) where rownum=1", WaybillNum?.Replace("'", "''"));
                 dt = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse, true);
                 if (dt == null) return;
+                Response = "";
                 foreach (DataRow i in dt.Rows)
                 {
                     Response = i["RESPONSE"] == null ? "" : i["RESPONSE"].ToString();
