@@ -156,14 +156,14 @@ namespace WELRINO.Base.ViewModels.FinanceManage
             }
             if (BeginDate != null)
             {
-                where += $"AND trunc(t.warehousing_date) >= to_date('{BeginDate.ToString()}','YYYY-MM-DD HH24:MI:SS') ";
+                where += $"AND trunc(t.warehousing_date) >= to_date('{BeginDate.Value.ToString("yyyy-MM-dd HH:mm:ss")}','YYYY-MM-DD HH24:MI:SS') ";
             }
             if (EndDate != null)
             {
                 var time = DateTime.Parse(EndDate.ToString());
-                time = time.AddDays(1);
+                time = time.Date.AddDays(1);
                 string times = time.ToString("yyyy-MM-dd HH:mm:ss");
-                where += $"AND trunc(t.warehousing_date) <= to_date('{times}','YYYY-MM-DD HH24:MI:SS') ";
+                where += $"AND trunc(t.warehousing_date) < to_date('{times}','YYYY-MM-DD HH24:MI:SS') ";
             }
             if (PaymentStatus != null)
             {
