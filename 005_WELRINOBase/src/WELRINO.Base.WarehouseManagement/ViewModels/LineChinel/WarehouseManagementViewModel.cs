@@ -118,6 +118,7 @@ namespace WELRINO.Base.ViewModels.LineChinel
         }
         public void Delete()
         {
+            if (Row == null) return;
             int? id = Converter.Convert<int?>(Row["ID"]);
             if (!id.HasValue)
             {
