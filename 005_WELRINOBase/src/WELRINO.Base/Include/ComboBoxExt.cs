@@ -87,6 +87,8 @@ namespace WELRINO.Base
                                     return;
                                 }
 
+                                columnSetting = Common.Utils.SerializeUtils.Deserialize<ComboBoxExtSettingModel>() ?? new ComboBoxExtSettingModel();
+
                                 var single = new List<ComboBoxItems>
                                 {
                                     new ComboBoxItems
