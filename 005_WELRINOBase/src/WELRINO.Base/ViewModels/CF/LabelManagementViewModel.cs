@@ -302,6 +302,7 @@ namespace WELRINO.Base.ViewModels.CF
 
         public void SelectionChange()
         {
+            LocalTemplateFile = null;
             if (Row != null)
             {
                 Id = Converter.Convert<int?>(Row["ID"]);
