@@ -237,7 +237,7 @@ namespace WELRINO.Base.ViewModels.CF
                 {
                     PermitionStr = PermitionStr + p["CODE"] + ",";
                 }
-                PermitionStr = PermitionStr.TrimEnd(',');
+                PermitionStr = (PermitionStr ?? string.Empty).TrimEnd(',');
                 var strPost = JsonConvert.SerializeObject(new { id = Data["Id"], permission = PermitionStr });
                 var result = DataRequest.Post<int?>("/role/update", strPost, 300 * 1000);
                 if (result.Status=="success")
