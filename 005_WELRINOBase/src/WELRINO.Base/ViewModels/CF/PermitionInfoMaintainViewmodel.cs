@@ -88,6 +88,7 @@ namespace WELRINO.Base.ViewModels.CF
         private void Delete(TreeView treeView)
         {
             var node = (treeView.SelectedItem as TreeNode);
+            if (node == null || node.Parent == null) return;
             node.Parent.Children.Remove(node);
 
         }
