@@ -132,6 +132,7 @@ namespace WELRINO.Base.ViewModels.CustomerManage
                         };
                         worker.RunWorkerCompleted += (ew, sw) =>
                         {
+                            if (sw.Error != null) MessageBox.Show(sw.Error.Message, Language.Get("Lang.Title.Alert"));
                         };
                         worker.RunWorkerAsync();
                     }
@@ -246,26 +247,26 @@ namespace WELRINO.Base.ViewModels.CustomerManage
                     }
 
                     var par = new { clientid = SelectIdByName(item["NAME"].ToString()), totalAmount = Converter.Convert<decimal>(item["TOTAL_AMOUNT"].ToString()), pcAmount = Converter.Convert<decimal>(item["PC_AMOUNT"].ToString()), bcAmount = Converter.Convert<decimal>(item["BC_AMOUNT"].ToString()), deductionAmount = Converter.Convert<decimal>(item["DEDUCTION_AMOUNT"].ToString()), deductionBeginDate = Converter.Convert<DateTime>(item["DEDUCTION_BEGIN_DATE"]), deductionEndDate = Converter.Convert<DateTime>(item["DEDUCTION_END_DATE"]), memo = item["MEMO"].ToString(), cl = 1, arrearsAmount = Converter.Convert<decimal?>(item["ARREARS_AMOUNT"].ToString()), isCanShip = isCanShip };
-                    if (string.IsNullOrWhiteSpace(Converter.Convert<String>(par.totalAmount)))
+                    if (string.IsNullOrWhiteSpace(item["TOTAL_AMOUNT"].ToString()))
                     {
                         message += Language.Get("Lang.Alert.Required", "Lang.TotalMoney");
                         message += "\r\n";
                     }
-                    else if (string.IsNullOrWhiteSpace(Converter.Convert<String>(par.pcAmount)))
+                    else if (string.IsNullOrWhiteSpace(item["PC_AMOUNT"].ToString()))
                     {
                         message += Language.Get("Lang.Alert.Required", "Lang.Damages");
                         message += "\r\n";
                     }
-                    else if (string.IsNullOrWhiteSpace(Converter.Convert<String>(par.bcAmount)))
+                    else if (string.IsNullOrWhiteSpace(item["BC_AMOUNT"].ToString()))
                     {
                         message += Language.Get("Lang.Alert.Required", "Lang.Compensation");
                         message += "\r\n";
                     }
-                    else if (string.IsNullOrWhiteSpace(Converter.Convert<String>(par.deductionAmount)))
+                    else if (string.IsNullOrWhiteSpace(item["DEDUCTION_AMOUNT"].ToString()))
                     {
                         message += Language.Get("Lang.Alert.Required", "Lang.DeductibleAmount"); ;
                     }
-                    else if (string.IsNullOrWhiteSpace(Converter.Convert<String>(par.deductionBeginDate)))
+                    else if (string.IsNullOrWhiteSpace(item["DEDUCTION_BEGIN_DATE"].ToString()))
                     {
                         message += Language.Get("Lang.Alert.Required", "Lang.DateDebitNote");
                     }
@@ -456,12 +457,12 @@ namespace WELRINO.Base.ViewModels.CustomerManage
                             ";
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    DataTable?.Clear();
                     var worker = new BackgroundWorker();
                     worker.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            DataTable?.Clear();
                             IsLoading = true;
                             var result = DataAccess.DataRequest.Query(sql, Common.Utils.DataColumnUtils.IsSelectedDefaultFalse);
                             e.Result = result;
@@ -515,12 +516,12 @@ namespace WELRINO.Base.ViewModels.CustomerManage
                             ", (name ?? "").Replace("'", "''"));
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    DataTable?.Clear();
                     var worker = new BackgroundWorker();
                     worker.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            DataTable?.Clear();
                             IsLoading = true;
                             var result = DataAccess.DataRequest.Query(sql, Common.Utils.DataColumnUtils.IsSelectedDefaultFalse);
                             e.Result = result;
