@@ -184,6 +184,8 @@ namespace WELRINO.Base.ViewModels.CustomerManage
         //增加一行
         public void AddLine()
         {
+            if (DataTable == null)
+                return;
             DataRow dr = DataTable.NewRow();
             DataTable.Rows.Add(dr);
             DataTable = DataTable.DefaultView.ToTable();
