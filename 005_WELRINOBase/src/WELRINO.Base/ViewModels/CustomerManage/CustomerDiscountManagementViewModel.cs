@@ -292,12 +292,12 @@ namespace WELRINO.Base.ViewModels.CustomerManage
 
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    DataTable?.Clear();
+                    IsLoading = true;
                     BackgroundWorker bgWorker = new BackgroundWorker();
                     bgWorker.DoWork += (object sender, DoWorkEventArgs e) => {
                         try
                         {
-                            DataTable?.Clear();
-                            IsLoading = true;
                             DataTable result = DataRequest.Query(sql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = result;
                         }
@@ -348,10 +348,10 @@ namespace WELRINO.Base.ViewModels.CustomerManage
         /// </summary>
         public void Delete()
         {
-            List<string> arr = DataTable
+            List<string> arr = DataTable?
                 .AsEnumerable()
                 .Where(i => bool.Parse(i["IsSelected"].ToString()))
-                .Select(i => i["ID"].ToString()).ToList<string>();
+                .Select(i => i["ID"].ToString()).ToList<string>() ?? new List<string>();
 
             // 删除选中数据
             if (arr.Count > 0)
