@@ -179,6 +179,10 @@ namespace WELRINO.Base.ViewModels.CustomerManage
         public void AddLine()
         {
 
+            if (this.DataTable == null)
+            {
+                return;
+            }
             var row = this.DataTable.NewRow();
             this.DataTable.Rows.Add(row);
             this.DataTable = this.DataTable.DefaultView.ToTable(); //重新加载数据表
