@@ -210,9 +210,10 @@ namespace WELRINO.Base.ViewModels.CustomerManage
 
                 try
                 {
+                    var selectedRow = this.DataList.AsEnumerable().First(i => bool.Parse(i["IsSelected"].ToString()));
                     var detailWindow = new CustomerPriceDetailWindow();
-                    (detailWindow.DataContext as CustomerPriceDetailWindowViewModel).ClientId = Converter.Convert<int?>(Row["CLIENT_ID"]);
-                    (detailWindow.DataContext as CustomerPriceDetailWindowViewModel).ClientName = Converter.Convert<string>(Row["CLIENT_NAME"]);
+                    (detailWindow.DataContext as CustomerPriceDetailWindowViewModel).ClientId = Converter.Convert<int?>(selectedRow["CLIENT_ID"]);
+                    (detailWindow.DataContext as CustomerPriceDetailWindowViewModel).ClientName = Converter.Convert<string>(selectedRow["CLIENT_NAME"]);
                     detailWindow.ShowDialog();
 
                     if (detailWindow.DialogResult == true)
@@ -376,14 +377,12 @@ namespace WELRINO.Base.ViewModels.CustomerManage
                     {
                         try
                         {
-                            DataList?.Clear();
-                            IsLoading = true;
                             DataTable dataSource = DataRequest.Query(sql, parameters: parameters.ToArray(), addCheckBox: DataColumnUtils.IsSelectedDefaultFalse, loading: true);
                             e.Result = dataSource;
                         }
                         catch (Exception ex)
                         {
-                            MessageBox.Show(ex.Message);
+                            Application.Current.Dispatcher.Invoke(new Action(() => MessageBox.Show(ex.Message)));
                         }
                     };
 
@@ -393,6 +392,8 @@ namespace WELRINO.Base.ViewModels.CustomerManage
                         IsLoading = false;
                     };
 
+                    DataList?.Clear();
+                    IsLoading = true;
                     bgWorker.RunWorkerAsync();
 
                 }
