@@ -177,6 +177,7 @@ namespace WELRINO.Base.ViewModels.CustomerManage
                         city = this.Data["CITY"] == null ? "" : this.Data["CITY"].ToString(),
                         address = this.Data["ADDRESS"] == null ? "" : this.Data["ADDRESS"].ToString(),
                         qq = this.Data["QQ"] == null ? "" : this.Data["QQ"].ToString(),
+                        wechat = this.Data["WECHAT"] == null ? "" : this.Data["WECHAT"].ToString(),
                         msn = this.Data["MSN"] == null ? "" : this.Data["MSN"].ToString(),
                         skype = this.Data["SKYPE"] == null ? "" : this.Data["SKYPE"].ToString(),
                         fax = this.Data["FAX"] == null ? "" : this.Data["FAX"].ToString(),
