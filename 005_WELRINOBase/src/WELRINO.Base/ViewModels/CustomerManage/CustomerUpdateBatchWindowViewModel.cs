@@ -166,6 +166,13 @@ namespace WELRINO.Base.ViewModels.CustomerManage
                 {
                     excelTextColumns.Add(new ExcelGridTextColumn(item.Header, item.Path));
                 }
+                if (excelTextColumns.Count.Equals(0))
+                {
+                    excelTextColumns.Add(new ExcelGridTextColumn(Language.Get("Lang.Settler"), "SettlementPerson"));
+                    excelTextColumns.Add(new ExcelGridTextColumn(Language.Get("Lang.CustomerService1"), "CustomerService1"));
+                    excelTextColumns.Add(new ExcelGridTextColumn(Language.Get("Lang.CustomerFeature"), "Feature"));
+                    excelTextColumns.Add(new ExcelGridTextColumn(Language.Get("Lang.ClientMemo"), "Memo"));
+                }
               
                 var columnMapper = new Dictionary<string, string>();
                 foreach(ExcelGridTextColumn column in excelTextColumns)
@@ -178,7 +185,7 @@ namespace WELRINO.Base.ViewModels.CustomerManage
                     {
                         columnMapper.Add("serviceUserName", "CustomerService1");
                     }
-                    if (((ExcelGridColumn)column).ColumnName == Language.Get("Lang.CustomerFeature"))
+                    if (((ExcelGridColumn)column).ColumnName == Language.Get("Lang.CustomerFeature") && this.Data.Columns.Contains("Feature"))
                     {
                         columnMapper.Add("feature", "Feature");
                     }
@@ -324,12 +331,12 @@ namespace WELRINO.Base.ViewModels.CustomerManage
                                 break;
                            
                             Data.Rows[rowindex][currentCol+1] = data[i][j].Trim();
-                            currentCol++;
                         }
                         catch (Exception e) 
                         {
                             MessageBox.Show(e.ToString());
                         }
+                        currentCol++;
                     }
                   
 
