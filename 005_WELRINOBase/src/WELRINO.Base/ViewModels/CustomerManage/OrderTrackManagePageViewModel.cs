@@ -288,7 +288,7 @@ namespace WELRINO.Base.ViewModels.CustomerManage
             set
             {
                 _visible = value;
-                RaisePropertyChanged("visible");
+                RaisePropertyChanged("Visible");
             }
         }
         /// <summary>
@@ -712,7 +712,10 @@ namespace WELRINO.Base.ViewModels.CustomerManage
             StartTime = null;
             EndTime = null;
             HandlePerson = null;
-            SelectTrackStr = null;
+            SelectValue = new List<string>();
+            Status = null;
+            StagnationDay = null;
+            DistributeProvider = null;
 
         }
         /// <summary>
@@ -1099,15 +1102,15 @@ m.TRACKING_NETWORK
                 QuerySql = string.Format(SqlUtils.ConvertSql(string.Format(BaseSql, parameter, BaseSqlOrder), PageArgument.RowsStart, PageArgument.RowsEnd));
                 if (!string.IsNullOrEmpty(QuerySql))
                 {
+                    if (type == "1")
+                    {
+                        DataList?.Clear();
+                    }
                     var backWork = new BackgroundWorker();
                     backWork.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            if (type == "1")
-                            {
-                                DataList?.Clear();
-                            }
                             IsLoading = true;
                             var data = DataRequest.Query(QuerySql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = data;
@@ -1127,7 +1130,11 @@ m.TRACKING_NETWORK
                             {
                                 DataList = dataTable;
                             }
-                            if (type == "2")
+                            if (type == "2" && DataList == null)
+                            {
+                                DataList = dataTable;
+                            }
+                            else if (type == "2")
                             {
                                 foreach (DataRow row in dataTable.Rows)
                                 {
@@ -1187,7 +1194,7 @@ m.TRACKING_NETWORK
                 {
 
                     OrderTrackingWindow w2 = new OrderTrackingWindow();
-                    (w2.DataContext as OrderTrackingViewModel).ParaRow = Row;
+                    (w2.DataContext as OrderTrackingViewModel).ParaRow = DataList.DefaultView.Cast<DataRowView>().First(i => bool.Parse(i["IsSelected"].ToString()));
                     w2.ShowDialog();
 
                 }
@@ -1209,13 +1216,14 @@ m.TRACKING_NETWORK
                         MessageBox.Show(Lang.Get("Lang.OnlyOneCanBeSelected"));
                         return;
                     }
+                    var selectedRow = DataList.DefaultView.Cast<DataRowView>().First(i => bool.Parse(i["IsSelected"].ToString()));
                     OutBoundRecordEditWindow w2 = new OutBoundRecordEditWindow();
 
-                    (w2.DataContext as OutboundRecordEditViewModel).Row = Row;
+                    (w2.DataContext as OutboundRecordEditViewModel).Row = selectedRow;
                     w2.ShowDialog();
                     if (w2.DialogResult == true)
                     {
-                        RefreshRow(Converter.Convert<int?>(Row["ID"]));
+                        RefreshRow(Converter.Convert<int?>(selectedRow["ID"]));
                     }
 
 
