@@ -376,7 +376,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
             RemainAmountText = paySum.ToString();
             foreach (DataRow row in Data.Rows)
             {
-                if (row["PAY_TYPE"] == newRow["PAY_TYPE"])
+                if (object.Equals(row["PAY_TYPE"], newRow["PAY_TYPE"]))
                 {
                     return ;
                 }
