@@ -155,8 +155,9 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
         }
         private void Cancel(Window win)
