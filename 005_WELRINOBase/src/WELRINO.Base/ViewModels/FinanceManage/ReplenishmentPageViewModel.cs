@@ -4,6 +4,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Data;
+    using System.Globalization;
     using System.Linq;
     using System.Text.RegularExpressions;
     using System.Windows;
@@ -403,7 +404,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
 
         private static string GetTimeStamp()
         {
-            return DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+            return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         }
         void Menu(string operType)
         {
@@ -440,7 +441,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                 try
                 {
                     var win = new ReplenishmentAddWindow();
-                    (win.DataContext as ReplenishmentAddWindowViewModel).Row = Row.Row;
+                    (win.DataContext as ReplenishmentAddWindowViewModel).Row = DataList.AsEnumerable().First(i => i["ID"].ToString() == dataRows[0]);
                     (win.DataContext as ReplenishmentAddWindowViewModel).OperType = "Mod";
                     win.ShowDialog();
                     bool? result = win.DialogResult;
@@ -555,7 +556,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                     {
                         try
                         {
-                            DataList?.Clear();
+                            Application.Current.Dispatcher.Invoke(new Action(() => DataList?.Clear()));
 
                             IsLoading = true;
                             var dt = DataRequest.Query(strsql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
@@ -569,8 +570,8 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                     };
                     bg.RunWorkerCompleted += (sender, e) =>
                     {
-                        DataList = e.Result as DataTable;
-                        TotalCount = DataList.Rows.Count;
+                        DataList = e.Result as DataTable ?? DataList;
+                        TotalCount = DataList?.Rows.Count ?? 0;
                         IsLoading = false;
                     };
                     bg.RunWorkerAsync();
@@ -652,17 +653,17 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                     parameters.Add(num);
                     str2 += ",?";
                 }
-                str += string.Format("and t.waybill_num in ({0})", str2.Substring(1));
+                str += string.Format(" and t.waybill_num in ({0})", str2.Substring(1));
             }
             if (BeginDate != null)
             {
-                string sTemP = BeginDate.ToString().Substring(0, BeginDate.ToString().Length - 8).Replace("/", "-").Trim();
+                string sTemP = BeginDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                 parameters.Add(sTemP);
                 str += " and trunc(t .create_date)>=to_date(?,'yyyy-MM-dd')";
             }
             if (EndDate != null)
             {
-                string sTemP = EndDate.ToString().Substring(0, EndDate.ToString().Length - 8).Replace("/", "-").Trim();
+                string sTemP = EndDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                 parameters.Add(sTemP);
                 str += " and trunc(t .create_date)<=to_date(?,'yyyy-MM-dd')";
             }
@@ -689,7 +690,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                     {
                         if (type == "1")
                         {
-                            DataList?.Clear();
+                            Application.Current.Dispatcher.Invoke(new Action(() => DataList?.Clear()));
                         }
                         IsLoading = true;
                         var dt = DataRequest.Query(sql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
@@ -706,11 +707,11 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                     DataTable dt = e.Result as DataTable;
                     if (dt != null)
                     {
-                        if (type == "1")
+                        if (type == "1" || DataList == null)
                         {
                             DataList = dt;
                         }
-                        if (type == "2")
+                        else if (type == "2")
                         {
                             foreach (DataRow row in dt.Rows)
                             {
@@ -718,7 +719,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                             }
                         }
                     }
-                    TotalCount = DataList.Rows.Count;
+                    TotalCount = DataList?.Rows.Count ?? 0;
                     IsLoading = false;
                 };
                 bg.RunWorkerAsync();
