@@ -182,6 +182,14 @@ namespace WELRINO.Base.ViewModels.FinanceManage
         private void CallBackMethod(IAsyncResult ar)
         {
             this.Visible = Visibility.Hidden;
+            try
+            {
+                ((delegateQuery)ar.AsyncState).EndInvoke(ar);
+            }
+            catch (Exception e)
+            {
+                MessageBox.Show(e.Message);
+            }
         }
         private static string EscapeSql(string value)
         {
@@ -212,14 +220,14 @@ namespace WELRINO.Base.ViewModels.FinanceManage
             }
             if (BeginDate.HasValue)
             {
-                sql += string.Format("AND trunc(t.create_date) >= to_date('{0}','YYYY-MM-DD HH24:MI:SS') ", BeginDate.ToString());
+                sql += string.Format("AND trunc(t.create_date) >= to_date('{0}','YYYY-MM-DD HH24:MI:SS') ", BeginDate.Value.ToString("yyyy-MM-dd HH:mm:ss"));
             }
             if (EndDate.HasValue)
             {
                 DateTime dtm = DateTime.Parse(EndDate.ToString());
                 dtm = dtm.AddDays(1);
                 string gettime = dtm.ToString("yyyy-MM-dd HH:mm:ss");
-                sql += string.Format("AND trunc(t.create_date) <= to_date('{0}','YYYY-MM-DD HH24:MI:SS') ", gettime);
+                sql += string.Format("AND trunc(t.create_date) < to_date('{0}','YYYY-MM-DD HH24:MI:SS') ", gettime);
             }
             sql = sql + "  order by t.waybill_num ";
             string querySql = string.Format(@"       
@@ -283,7 +291,7 @@ t.depot_code depot,
         }
         public void CreateBill()
         {
-            var list = DataList.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString()));
+            var list = (DataList ?? new DataTable()).AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString()));
             if (list.Count() > 0)
             {
                 if (MessageBox.Show(Language.Get("Lang.ConfirmCreateBillsSelected", "Lang.WarehousingFee"), Language.Get("Lang.Title.Hint"), MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK)
