@@ -190,7 +190,7 @@ namespace WELRINO.Base.ViewModels.LineChinel
                     MessageBox.Show(Language.Get("Lang.OnlyOneCanBeSelected"));
                     return;
                 }
-                int? id = Converter.Convert<int?>(Row["ID"]);
+                int? id = Converter.Convert<int?>(checkedIds[0]);
                 DestinationEditWindow aWin = new DestinationEditWindow();
                 (aWin.DataContext as DestinationEditViewModel).Id = id;
                 aWin.ShowDialog();
@@ -229,7 +229,7 @@ namespace WELRINO.Base.ViewModels.LineChinel
                          case 
                            when t.alias is not null and tmp.alias is not null then t.alias||' | '||tmp.alias 
                            when t.alias is null then tmp.alias 
-                           else null
+                           else t.alias
                           end
                        ) alias
                   from t_des t
@@ -274,7 +274,7 @@ namespace WELRINO.Base.ViewModels.LineChinel
                          case 
                            when t.alias is not null and tmp.alias is not null then t.alias||' | '||tmp.alias 
                            when t.alias is null then tmp.alias 
-                           else null
+                           else t.alias
                           end
                        ) alias
                   from t_des t
