@@ -192,8 +192,8 @@ namespace WELRINO.Base.ViewModels.MarketingActivityManagement
                 var model = new
                 {
                     name = Name,
-                    amountMin = decimal.Parse(AmountMin),
-                    amountMax = decimal.Parse(AmountMax),
+                    amountMin = ParseAmount(AmountMin),
+                    amountMax = ParseAmount(AmountMax),
                     periodsP = NumberOfPrincipalPeriods,
                     periodsG = NumbeOfBonusPeriods,
                     rate = Rate,
@@ -248,8 +248,8 @@ namespace WELRINO.Base.ViewModels.MarketingActivityManagement
                 {
                     id = this.Id,
                     name = Name,
-                    amountMin = decimal.Parse(AmountMin),
-                    amountMax = decimal.Parse(AmountMax),
+                    amountMin = ParseAmount(AmountMin),
+                    amountMax = ParseAmount(AmountMax),
                     periodsP = NumberOfPrincipalPeriods,
                     periodsG = NumbeOfBonusPeriods,
                     rate = Rate,
@@ -302,6 +302,11 @@ namespace WELRINO.Base.ViewModels.MarketingActivityManagement
         public void Cancel(Window window)
         {
             window.Close();
+        }
+        private static decimal? ParseAmount(string text)
+        {
+            decimal parsed;
+            return decimal.TryParse(text, out parsed) ? parsed : (decimal?)null;
         }
         #endregion
     }
