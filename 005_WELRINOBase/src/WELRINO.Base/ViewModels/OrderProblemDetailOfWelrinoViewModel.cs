@@ -3273,6 +3273,7 @@ namespace WELRINO.Base.ViewModels
 				};
 				bgw.RunWorkerCompleted += (ew, sw) =>
 				{
+					if (sw.Error != null) MessageBox.Show(sw.Error.Message);
 					Pictures = ImageCollection;
 					IsLoadingImage = false;
 				};
@@ -3597,9 +3598,9 @@ namespace WELRINO.Base.ViewModels
 				if (PieceNum != null && PieceNum != 0)
 				{
 					if (DataPiece.AsEnumerable()
-							.Where(i => int.Parse(i["Num"].ToString()) == PieceNum) != null)
+							.Any(i => int.Parse(i["Num"].ToString()) == PieceNum))
 					{
-						DataRow row = DataPiece.Rows[Converter.Convert<int>(PieceNum) - 1];
+						DataRow row = DataPiece.AsEnumerable().First(i => int.Parse(i["Num"].ToString()) == PieceNum);
 						row.BeginEdit();
 						row["Num"] = PieceNum;
 						row["LENGTH"] = LengthP == null ? 0 : LengthP;
@@ -3785,6 +3786,7 @@ namespace WELRINO.Base.ViewModels
 				};
 				bgw.RunWorkerCompleted += (ew, sw) =>
 				{
+					if (sw.Error != null) MessageBox.Show(sw.Error.Message);
 					IsLoadingImage = false;
 				};
 				bgw.RunWorkerAsync();
@@ -3823,6 +3825,7 @@ namespace WELRINO.Base.ViewModels
 				};
 				bgw.RunWorkerCompleted += (ew, sw) =>
 				{
+					if (sw.Error != null) MessageBox.Show(sw.Error.Message);
 					IsLoadingImage = false;
 				};
 				bgw.RunWorkerAsync();
@@ -3983,6 +3986,7 @@ namespace WELRINO.Base.ViewModels
 				};
 				bgw.RunWorkerCompleted += (ew, sw) =>
 				{
+					if (sw.Error != null) MessageBox.Show(sw.Error.Message);
 					Pictures = ImageCollection;
 					IsLoadingImage = false;
 				};
