@@ -393,15 +393,15 @@ namespace WELRINO.Base.ViewModels.Service
                             string strStartTime, strEndTime;
                             if (StartTime != null)
                             {
-                                strStartTime = StartTime.ToString().Substring(0, StartTime.ToString().Length - 8).Replace("/", "-").Trim();
+                                strStartTime = StartTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                                 strStartTime = "TO_DATE('" + strStartTime + "','yyyy-MM-dd')";
                                 StrWhere += string.Format(" AND o .CREATE_DATE>={0}", strStartTime);
                             }
                             if (EndTime != null)
                             {
-                                strEndTime = EndTime.ToString().Substring(0, EndTime.ToString().Length - 8).Replace("/", "-").Trim();
+                                strEndTime = EndTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                                 strEndTime = "TO_DATE('" + strEndTime + "','yyyy-MM-dd')";
-                                StrWhere += string.Format(" AND o.CREATE_DATE<={0}", strEndTime);
+                                StrWhere += string.Format(" AND o.CREATE_DATE<{0}+1", strEndTime);
                             }
                         }
                         break;
@@ -410,15 +410,15 @@ namespace WELRINO.Base.ViewModels.Service
                             string strStartTime, strEndTime;
                             if (StartTime != null)
                             {
-                                strStartTime = StartTime.ToString().Substring(0, StartTime.ToString().Length - 8).Replace("/", "-").Trim();
+                                strStartTime = StartTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                                 strStartTime = "TO_DATE('" + strStartTime + "','yyyy-MM-dd')";
                                 StrWhere += string.Format(" AND o .OUT_DATE>={0}", strStartTime);
                             }
                             if (EndTime != null)
                             {
-                                strEndTime = EndTime.ToString().Substring(0, EndTime.ToString().Length - 8).Replace("/", "-").Trim();
+                                strEndTime = EndTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                                 strEndTime = "TO_DATE('" + strEndTime + "','yyyy-MM-dd')";
-                                StrWhere += string.Format(" AND o .OUT_DATE<={0}", strEndTime);//取得日期
+                                StrWhere += string.Format(" AND o .OUT_DATE<{0}+1", strEndTime);//取得日期
                             }
                         }
                         break;
@@ -426,15 +426,15 @@ namespace WELRINO.Base.ViewModels.Service
                         {
                             if (StartTime != null)
                             {
-                                string strStartTime = StartTime.ToString().Substring(0, StartTime.ToString().Length - 8).Replace("/", "-").Trim();
+                                string strStartTime = StartTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                                 strStartTime = "TO_DATE('" + strStartTime + "','yyyy-MM-dd')";
                                 StrWhere += string.Format(" AND o.SIGN_DATE>={0}", strStartTime);
                             }
                             if (EndTime != null)
                             {
-                                string strEndTime = EndTime.ToString().Substring(0, EndTime.ToString().Length - 8).Replace("/", "-").Trim();
+                                string strEndTime = EndTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                                 strEndTime = "TO_DATE('" + strEndTime + "','yyyy-MM-dd')";
-                                StrWhere += string.Format(" AND o.SIGN_DATE<={0}", strEndTime);
+                                StrWhere += string.Format(" AND o.SIGN_DATE<{0}+1", strEndTime);
                             }
                         }
                         break;
@@ -450,6 +450,7 @@ namespace WELRINO.Base.ViewModels.Service
             }
 
             string sql = string.Format(@"
+                                            SELECT * FROM (
                                             SELECT
 	                                            FLOOR (SYSDATE- A .TIME) DAYS,
                                                 O.ID,
@@ -484,7 +485,8 @@ namespace WELRINO.Base.ViewModels.Service
 		                                            T_TRACKING_ITEM OT
                                             ) A ON O. ID = A .ORDER_ID
                                             AND A .RN = 1
-                                            WHERE ROWNUM<=5000 {0} ORDER BY O.ID DESC
+                                            WHERE 1=1 {0} ORDER BY O.ID DESC
+                                            ) WHERE ROWNUM<=5000
                             ", StrWhere);
             if (!string.IsNullOrEmpty(sql))
             {
