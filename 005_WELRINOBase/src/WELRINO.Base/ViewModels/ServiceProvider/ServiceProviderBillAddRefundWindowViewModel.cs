@@ -176,8 +176,8 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
             Money = 0.0;
             foreach (DataRow dr in DataTable.Rows)
             {
-                RefundAmount = RefundAmount + Converter.Convert<double?>(dr["REFUND_AMOUNT"]);
-                Money = Money + Converter.Convert<double?>(dr["ORDERAMOUNT"]);
+                RefundAmount = RefundAmount + (Converter.Convert<double?>(dr["REFUND_AMOUNT"]) ?? 0.0);
+                Money = Money + (Converter.Convert<double?>(dr["ORDERAMOUNT"]) ?? 0.0);
             }
         }
         /// <summary>
@@ -309,7 +309,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
         private void DownloadTmplt()
         {
             var fileName = Data.Language.Get("Lang.RefundTemplete");
-            var filePath = System.IO.Directory.GetCurrentDirectory() + string.Format("\\{0}{1}", "ExcelTemplate\\", Data.Language.Get("Lang.RefundTemplete"));
+            var filePath = System.AppDomain.CurrentDomain.BaseDirectory + string.Format("{0}{1}", "ExcelTemplate\\", Data.Language.Get("Lang.RefundTemplete"));
             ExportUtils.DownloadTemplate(fileName, filePath);
         }
         /// <summary>
@@ -423,8 +423,6 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                     {
                         try
                         {
-                            DataTable?.Clear();
-                            IsLoading = true;
                             var table = DataRequest.Query(sql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = table;
                         }
@@ -438,6 +436,8 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                         DataTable = (DataTable)e.Result;
                         IsLoading = false;
                     };
+                    DataTable?.Clear();
+                    IsLoading = true;
                     bgw.RunWorkerAsync();
                 }
             }
