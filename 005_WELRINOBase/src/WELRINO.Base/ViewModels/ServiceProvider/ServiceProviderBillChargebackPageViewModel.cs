@@ -121,13 +121,13 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                 string whereStatement = "";
                 if (BeginDate != null)
                 {
-                    var beginDate = this.BeginDate.ToString().Substring(0, this.BeginDate.ToString().Length - 8).Replace("/", "-").Trim();
+                    var beginDate = this.BeginDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(beginDate);
                     whereStatement += " and trunc(spb.payment_date)>=to_date(?,'yyyy-MM-dd')";
                 }
                 if (EndDate != null)
                 {
-                    var endDate = this.EndDate.ToString().Substring(0, this.EndDate.ToString().Length - 8).Replace("/", "-").Trim();
+                    var endDate = this.EndDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(endDate);
                     whereStatement += " and trunc(spb.payment_date)<=to_date(?,'yyyy-MM-dd')";
                 }
@@ -143,6 +143,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                 }
                 whereStatement += " order by spb.id desc";
                 string sql = string.Format(@"
+                                select * from (
                                 select spb.id,
                                        spb.service_provider_id,
                                        sp.name as service_provider_name,
@@ -158,7 +159,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                                        left join t_service_provider sp
                                             on sp.id = spb.service_provider_id
                                        where 1=1
-                                    and rownum<=100 {0}
+                                    {0}) where rownum<=100
                                     ", whereStatement);
                 //检查参数
                 if (!string.IsNullOrEmpty(sql))
@@ -168,7 +169,6 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                     {
                         try
                         {
-                            DataTable?.Clear();
                             IsLoading = true;
                             var table = DataRequest.Query(sql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = table;
@@ -183,6 +183,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                         DataTable = (DataTable)e.Result;
                         IsLoading = false;
                     };
+                    DataTable?.Clear();
                     bgw.RunWorkerAsync();
                 }
             }
