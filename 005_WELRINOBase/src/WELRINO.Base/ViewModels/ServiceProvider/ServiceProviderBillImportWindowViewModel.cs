@@ -436,12 +436,12 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                 string sql = $@"select t.*, t.rowid from T_SERVICE_PROVIDER_BILL_ITEM t where t.bill_id = ?";
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    DataTable?.Clear();
                     BackgroundWorker worker = new BackgroundWorker();
                     worker.DoWork += (object sender, DoWorkEventArgs e) =>
                     {
                         try
                         {
-                            DataTable?.Clear();
                             IsLoading = true;
                             DataTable dt = DataRequest.Query(sql, new object[] { Id }, DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = dt;
@@ -476,6 +476,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                         TotalFee = DataTable.Compute("sum(serviceprovider_cost)", "true").ToString();
                         IsLoading = false;
                     };
+                    DataTable?.Clear();
                     worker.RunWorkerAsync();
                 }
             }
@@ -537,6 +538,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                                         ac = "T.REFER_NO";
                                     }
                                     string bac = "";
+                                    string matchColumn = ac.Substring(2);
                                     if (re.Count > 0)
                                     {
                                         bac += $@"and ({ac} in ({string.Join(",", re.Select(p => "?"))}))";
@@ -550,7 +552,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                                                 bool hasStatus = false;
                                                 foreach (DataRow row in dt.Rows)
                                                 {
-                                                    if (row["WAYBILL_NUM"].ToString() == item.SERVICEPROVIDER_NUMBER)
+                                                    if (row[matchColumn].ToString() == item.SERVICEPROVIDER_NUMBER)
                                                     {
                                                         hasStatus = true;
                                                     }
@@ -564,7 +566,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                                         foreach (DataRow dtItem in dt.Rows)
                                         {
                                             BillData modle = new BillData();
-                                            foreach (var item in status.Where(p => p.SERVICEPROVIDER_NUMBER.ToString() == dtItem["WAYBILL_NUM"].ToString()).ToList())
+                                            foreach (var item in status.Where(p => p.SERVICEPROVIDER_NUMBER.ToString() == dtItem[matchColumn].ToString()).ToList())
                                             {
                                                 modle.IsSelected = false;
                                                 modle.SERVICEPROVIDER_ID = ServiceProviderId;
@@ -595,6 +597,12 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                             };
                             worker.RunWorkerCompleted += (object sender, RunWorkerCompletedEventArgs e) =>
                             {
+                                if (e.Error != null)
+                                {
+                                    MessageBox.Show(e.Error.Message);
+                                    IsLoading = false;
+                                    return;
+                                }
                                 if (!string.IsNullOrEmpty(hinCWMg))
                                 {
                                     TextWindow tip = new TextWindow
@@ -859,7 +867,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                                     lock (DataTable)
                                     {
                                         row["DIFF_AMOUNT"] = Converter.Convert<decimal?>(row["SERVICEPROVIDER_COST"]) - Converter.Convert<decimal?>(row["FORECAST_COST"]) ?? 0;
-                                        if (SettingValue.WeightError > Converter.Convert<decimal?>(row["DIFF_WEIGHT"]) || SettingValue.CostError > Converter.Convert<decimal?>(row["DIFF_AMOUNT"]))
+                                        if (!WithinTolerance(Converter.Convert<decimal?>(row["DIFF_WEIGHT"]), SettingValue.WeightError) || !WithinTolerance(Converter.Convert<decimal?>(row["DIFF_AMOUNT"]), SettingValue.CostError))
                                         {
                                             row["COMPARISON_RESULT"] = (int)ComparisonResultEnum.NotMatch;
                                         }
@@ -891,6 +899,10 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
             {
                 MessageBox.Show(ex.Message);
             }
+        }
+        private static bool WithinTolerance(decimal? diff, decimal? tolerance)
+        {
+            return diff.HasValue && tolerance.HasValue && Math.Abs(diff.Value) <= tolerance.Value;
         }
         #endregion
         public static List<T> DataTableToList<T>(DataTable dt, int rowStart) where T : new()
