@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
@@ -368,14 +369,14 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                 string sqlTemp = "";
                 if (BeginDate != null)
                 {
-                    var d = BeginDate.ToString().Substring(0, BeginDate.ToString().Length - 8).Replace("/", "-").Trim();
+                    var d = BeginDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                     parameters.Add(d);
                     sqlTemp += " and trunc(spb.create_date)>=to_date(?,'yyyy-MM-dd')";
                 }
 
                 if (EndDate != null)
                 {
-                    var d = EndDate.ToString().Substring(0, EndDate.ToString().Length - 8).Replace("/", "-").Trim();
+                    var d = EndDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                     parameters.Add(d);
                     sqlTemp += " and trunc(spb.create_date)<=to_date(?,'yyyy-MM-dd')";
                 }
@@ -460,7 +461,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                         {
                             if (type == "1")
                             {
-                                DataTable?.Clear();
+                                Application.Current.Dispatcher.Invoke(() => DataTable?.Clear());
                             }
                             IsLoading = true;
                             DataTable oTable = DataRequest.Query(sql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse);
@@ -476,11 +477,11 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                         DataTable o = (DataTable)e.Result;
                         if (o != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataTable == null)
                             {
                                 DataTable = o;
                             }
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow dr in o.Rows)
                                 {
