@@ -271,7 +271,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                      where 1 = 1
                        and r.service_provider_id = t.id),
                     0) torefund,
-                nvl((SELECT nvl(m.cc - dd, 0)
+                nvl((SELECT m.cc - nvl(n.dd, 0)
                      FROM (SELECT B.SERVICE_PROVIDER_ID,
                                   SUM(I.SERVICE_PROVIDER_AMOUNT) CC
                              FROM T_SERVICE_PROVIDER_BILL_ITEM I,
@@ -284,7 +284,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                                   T_SERVICE_PROVIDER_PAYMENT  P
                             WHERE J.PAYMENT_ID = P.ID
                             GROUP BY P.SERVICE_PROVIDER_ID) N
-                    WHERE M.SERVICE_PROVIDER_ID = N.SERVICE_PROVIDER_ID
+                    WHERE M.SERVICE_PROVIDER_ID = N.SERVICE_PROVIDER_ID(+)
                       AND M.SERVICE_PROVIDER_ID = t.id),
                     0) topay
            from t_service_provider t) t
@@ -498,6 +498,9 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
         t.memo,
         t.discount,
         t.prechage,
+        t.password,
+        t.website,
+        t.cooperation_Status,
         t.torefund,
         (t.prechage + t.torefund) BALANCE,
         t.topay
@@ -507,6 +510,9 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                 t.contact,
                 t.phone,
                 t.account,
+                t.password,
+                t.website,
+                t.cooperation_Status,
                 t.memo,
                 t.discount,
                 nvl((SELECT sum(AMOUNT)
