@@ -198,13 +198,13 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                 string sqlWhere = "";
                 if (BeginDate != null)
                 {
-                    string BeginDateStr = BeginDate.ToString().Substring(0, BeginDate.ToString().Length - 8).Replace("/", "-").Trim();
+                    string BeginDateStr = BeginDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(BeginDateStr);
                     sqlWhere += " and trunc(payment_date)>=to_date(?,'yyyy-MM-dd')";
                 }
                 if (EndDate != null)
                 {
-                    string EndDateStr = EndDate.ToString().Substring(0, EndDate.ToString().Length - 8).Replace("/", "-").Trim();
+                    string EndDateStr = EndDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(EndDateStr);
                     sqlWhere += " and trunc(payment_date)<=to_date(?,'yyyy-MM-dd')";
                 }
@@ -233,11 +233,11 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                     parameters.Add(ServiceProviderId);
                     sqlWhere += " and t.service_provider_id = ?";
                 }
-                sqlWhere += "   and rownum<=100  order by t.service_provider_id desc";
+                sqlWhere += "   order by t.service_provider_id desc";
 
                 //构造查询SQL
                 var sql = string.Format(@"
-                                select t.id,
+                                select * from (select t.id,
                                 t.service_provider_id,
                                 sp.name provider_name,
                                 t.payment_num,
@@ -256,7 +256,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                            from T_SERVICE_PROVIDER_PAYMENT t
                            left join t_service_provider sp
                              on t.service_provider_id = sp.id
-                            where 1=1  {0}
+                            where 1=1  {0}) where rownum<=100
                                     ", sqlWhere);
 
                 if (!string.IsNullOrEmpty(sql))
@@ -267,7 +267,6 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                     {
                         try
                         {
-                            DataTable?.Clear();
                             IsLoading = true;
                             var result = DataRequest.Query(sql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = result;
@@ -281,6 +280,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                         IsLoading = false;
                     };
                     //开始异步查询
+                    DataTable?.Clear();
                     backgroundWorker.RunWorkerAsync();
                 }
             }
