@@ -13,6 +13,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Data;
+    using System.Globalization;
     using WELRINO.Base.Data;
     using WELRINO.Base.Include;
     using WELRINO.Base.Include.DataAccess;
@@ -201,13 +202,13 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                 string sqlWhere = "";
                 if (BeginDate != null)
                 {
-                    string BeginDateStr = BeginDate.ToString().Substring(0, BeginDate.ToString().Length - 8).Replace("/", "-").Trim();
+                    string BeginDateStr = BeginDate.Value.ToString("yyyy'-'MM'-'dd", CultureInfo.InvariantCulture);
                     parameters.Add(BeginDateStr);
                     sqlWhere += " and trunc(t.modify_date)>=to_date(?,'yyyy-MM-dd')";
                 }
                 if (EndDate != null)
                 {
-                    string EndDateStr = EndDate.ToString().Substring(0, EndDate.ToString().Length - 8).Replace("/", "-").Trim();
+                    string EndDateStr = EndDate.Value.ToString("yyyy'-'MM'-'dd", CultureInfo.InvariantCulture);
                     parameters.Add(EndDateStr);
                     sqlWhere += " and trunc(t.modify_date)<=to_date(?,'yyyy-MM-dd')";
                 }
@@ -262,11 +263,11 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                     parameters.Add(ServiceProviderId);
                     sqlWhere += " and t.service_provider_id = ?";
                 }
-                sqlWhere += "   and rownum<=100  order by t.service_provider_id desc";
+                sqlWhere += "   order by t.service_provider_id desc";
 
                 //构造查询SQL
                 var sql = string.Format(@"
-                       select t.id,
+                       select * from (select t.id,
                        sp.name provider_name,
                        t.service_provider_id,
                        t.batch_num, 
@@ -282,18 +283,18 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                       (t.amount - t.refund_amount) remainamount
                   from T_SERVICE_PROVIDER_REFUND t left join t_service_provider sp
                        on t.service_provider_id = sp.id
-                        where 1=1  {0}  ", sqlWhere);
+                        where 1=1  {0}) where rownum<=100  ", sqlWhere);
 
 
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    DataTable?.Clear();
                     var backgroundWorker = new BackgroundWorker();
                     //执行查询操作
                     backgroundWorker.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            DataTable?.Clear();
                             IsLoading = true;
                             var result = DataRequest.Query(sql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = result;
