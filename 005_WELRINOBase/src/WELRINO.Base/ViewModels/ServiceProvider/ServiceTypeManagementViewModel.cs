@@ -228,7 +228,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
         public void AddCost()
         {
             var window = new AddCostWindow();
-            if (Converter.Convert<int?>(Row["ID"]) == null)
+            if (Row == null || Converter.Convert<int?>(Row["ID"]) == null)
             {
                 MessageBox.Show(Language.Get("Lang.Alert.FirstAdd", "Lang.Enum.OrderEditField.2"));
                 return;
@@ -275,7 +275,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                 }
                 var window = new AddCostWindow();
                 (window.DataContext as AddCostViewModel).ServeTypeId = Converter.Convert<int?>(Row["ID"]);
-                (window.DataContext as AddCostViewModel).CostId = Converter.Convert<int?>(CostRow["ID"]);
+                (window.DataContext as AddCostViewModel).CostId = Converter.Convert<int?>(sListID[0]["ID"]);
                 (window.DataContext as AddCostViewModel).OperType = "Mod";
                 window.ShowDialog();
                 if (window.DialogResult == false)
@@ -360,7 +360,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
 
         private void Run()
         {
-            int? id = Converter.Convert<int?>(Row["ID"]);
+            int? id = Row == null ? null : Converter.Convert<int?>(Row["ID"]);
             if (id == null)
             {
                 MessageBox.Show(Language.Get("Lang.PleaseCheckTheSata"));
@@ -407,7 +407,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
 
         private void Down()
         {
-            int? id = Converter.Convert<int?>(Row["ID"]);
+            int? id = Row == null ? null : Converter.Convert<int?>(Row["ID"]);
             if (id == null)
             {
                 MessageBox.Show(Language.Get("Lang.PleaseCheckTheSata"));
@@ -470,7 +470,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
         }
         private void Upload()
         {
-            int? id = Converter.Convert<int?>(Row["ID"]);
+            int? id = Row == null ? null : Converter.Convert<int?>(Row["ID"]);
             if (id == null)
             {
                 MessageBox.Show(Language.Get("Lang.PleaseCheckTheSata"));
