@@ -639,19 +639,20 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                 foreach (DataRow row in data.Rows)
                 {
                     var priceType = row["PRICE_TYPE"] as string;
+                    int? rowPriceType = null;
                     switch (priceType)
                     {
                         case "速查":
-                            PriceType = 0;
+                            rowPriceType = 0;
                             break;
                         case "总乘":
-                            PriceType = 1;
+                            rowPriceType = 1;
                             break;
                         case "递增":
-                            PriceType = 2;
+                            rowPriceType = 2;
                             break;
                         case "直乘":
-                            PriceType = 3;
+                            rowPriceType = 3;
                             break;
                     }
                     var item = new
@@ -662,7 +663,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                         beginWeight = Converter.Convert<decimal?>(row["BEGIN_WEIGHT"]),
                         endWeight = Converter.Convert<decimal?>(row["END_WEIGHT"]),
                         price = Converter.Convert<decimal?>(row["PRICE"]),
-                        priceType = PriceType,
+                        priceType = rowPriceType,
                         unitWeight = Converter.Convert<decimal?>(row["UNIT_WEIGHT"]),
                         unitPrice = Converter.Convert<decimal?>(row["UNIT_PRICE"]),
                         json = ""
