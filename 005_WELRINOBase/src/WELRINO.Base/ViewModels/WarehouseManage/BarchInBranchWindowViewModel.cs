@@ -812,7 +812,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                     }
                     else
                     {
-                        queryStatus += " and nvl(f.STATUS,'') <> 'SUCCESS'";
+                        queryStatus += " and nvl(f.STATUS,'0') <> 'SUCCESS'";
                     }
                 }
                 
@@ -829,7 +829,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                         }
                     }
 
-                    filter += $"and ({BuildOracleSqlIn(SqlInList, " i.transfer_num ")} or {BuildOracleSqlIn(SqlInList, " i.shipping_num ")} or {BuildOracleSqlIn(SqlInList, " i.transfer_num ")})";
+                    filter += $"and ({BuildOracleSqlIn(SqlInList, " i.transport_num ")} or {BuildOracleSqlIn(SqlInList, " i.shipping_num ")})";
 
                 }
 
@@ -851,6 +851,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                 {
                     filter += $" AND TRUNC(i.CREATE_DATE)>SYSDATE-30 ";
                 }
+                filter += queryStatus;
 
                 switch (type)
                 {
@@ -868,12 +869,12 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
 
                 if (!string.IsNullOrEmpty(QuerySql))
                 {
+                    if (type == "1") { DataList?.Clear(); }
                     BackgroundWorker worker = new BackgroundWorker();
                     worker.DoWork += (object sender, DoWorkEventArgs e) =>
                     {
                         try
                         {
-                            if (type == "1") { DataList?.Clear(); }
                             IsLoading = true;
                             DataTable dataTable = DataRequest.Query(QuerySql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = dataTable;
@@ -890,8 +891,8 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                         var table = e.Result as DataTable;
                         if (table != null)
                         {
-                            if (type == "1") { DataList = table; }
-                            if (type == "2")
+                            if (type == "1" || DataList == null) { DataList = table; }
+                            else if (type == "2")
                             {
                                 foreach (var item in table.Rows)
                                 {
@@ -950,7 +951,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                 List<DataRow> list = DataList?.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
                 if (ValidateSelectData.ValidateOne(list))
                 {
-                    var dosomething = Common.Utils.Converter.Convert<int?>(Row["ID"]);
+                    var dosomething = Common.Utils.Converter.Convert<int?>(list[0]["ID"]);
 
                     var win = new InboundOrderTrackingWindow();
                     (win.DataContext as InboundOrderTrackingViewModel).Id = dosomething;
