@@ -709,7 +709,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                             Process.Start(r.FileName);
                         }
                     }
-                    return;
+                    continue;
                 }
                 else
                 {
@@ -863,7 +863,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                     }
                     else
                     {
-                        addWhere += " and nvl(f.STATUS,'') <> 'SUCCESS'";
+                        addWhere += " and nvl(f.STATUS,'0') <> 'SUCCESS'";
                     }
                 }
                 List<string> OrderList = new List<string>();
@@ -873,7 +873,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                     {
                         if (!item.ToString().Trim().Equals("")) { string t = item.ToString().Trim(); OrderList.Add(t); }
                     }
-                    queryWhere += string.Format("and ({0} or {1} or {2})", BuildInClause(OrderList, " i.transfer_num "), BuildInClause(OrderList, " i.shipping_num "), BuildInClause(OrderList, " i.transfer_num "));
+                    queryWhere += string.Format("and ({0} or {1})", BuildInClause(OrderList, " i.transport_num "), BuildInClause(OrderList, " i.shipping_num "));
                 }
                 if (!string.IsNullOrEmpty(Depot))
                 {
@@ -907,17 +907,17 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                 QuerySql = string.Format(SqlUtils.ConvertSql(string.Format(BaseSql, addWhere, queryWhere, BaseSqlOrder), Common.Model.PageArgument.RowsStart, Common.Model.PageArgument.RowsEnd));
                 if (!string.IsNullOrEmpty(QuerySql))
                 {
+                    if (type == "1")
+                    {
+                        DataList?.Clear();
+                        PreData?.Clear();
+                        ScanData?.Clear();
+                    }
                     BackgroundWorker work = new BackgroundWorker();
                     work.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            if (type == "1")
-                            {
-                                DataList?.Clear();
-                                PreData?.Clear();
-                                ScanData?.Clear();
-                            }
                             IsLoading = true;
                             DataTable QueryData = (DataRequest.Query(QuerySql, parameters.ToArray(), Common.Utils.DataColumnUtils.IsSelectedDefaultFalse, true));
                             e.Result = QueryData;
@@ -929,11 +929,11 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                         DataTable QueryData = (DataTable)e.Result;
                         if (QueryData != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataList == null)
                             {
                                 DataList = QueryData;
                             }
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow item in QueryData.Rows)
                                 {
@@ -1094,7 +1094,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                         try
                         {
                             InBoundDetailWindow win = new InBoundDetailWindow();
-                            (win.DataContext as InBoundDetailViewModel).Row = Row;
+                            (win.DataContext as InBoundDetailViewModel).Row = DataList.DefaultView.Cast<DataRowView>().First(v => bool.Parse(v["IsSelected"].ToString()));
                             win.ShowDialog();
                             if (true == win.DialogResult)
                             {
@@ -1127,7 +1127,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                         try
                         {
                             InBoundPackDetailWindow win = new InBoundPackDetailWindow();
-                            (win.DataContext as InBoundPackDetailWindowViewModel).ParaRow = Row;
+                            (win.DataContext as InBoundPackDetailWindowViewModel).ParaRow = DataList.DefaultView.Cast<DataRowView>().First(v => bool.Parse(v["IsSelected"].ToString()));
                             win.ShowDialog();
                             if (true == win.DialogResult)
                             {
@@ -1237,13 +1237,13 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                             where s.sku = g.sku(+)
                               and pre.goods_id = s.id
                            ", shippingOrderId);
+                PreData?.Clear();
+                ScanData?.Clear();
                 BackgroundWorker work = new BackgroundWorker();
                 work.DoWork += (sender, e) =>
                 {
                     try
                     {
-                        PreData?.Clear();
-                        ScanData?.Clear();
                         IsPreDataLoading = true;
                         IsScanDataLoading = true;
                         DataTable data = DataRequest.Query(sqlA, Common.Utils.DataColumnUtils.IsSelectedDefaultFalse, true);
@@ -1262,6 +1262,8 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                     IsPreDataLoading = false;
                     IsScanDataLoading = false;
                 };
+                PreData?.Clear();
+                ScanData?.Clear();
                 work.RunWorkerAsync();
             }
             catch (Exception) { return; }
