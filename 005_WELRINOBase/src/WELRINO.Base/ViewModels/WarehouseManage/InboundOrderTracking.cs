@@ -471,7 +471,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                 Time = Converter.Convert<DateTime?>(Row["TIME"]);
             }
             Source = Row["SOURCE"] == null ? "" : Row["SOURCE"].ToString();
-            LocalInfo = Row["INFO"] == null ? "" : Row["INFO"].ToString();
+            LocalInfo = Row["POS"] == null ? "" : Row["POS"].ToString();
             Location = Row["PLACE"] == null ? "" : Row["PLACE"].ToString();
             Info = Row["INFO"] == null ? "" : Row["INFO"].ToString();
             Memo = Row["MEMO"] == null ? "" : Row["MEMO"].ToString();
@@ -549,11 +549,12 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
         try
         {
             DataTable detailDt = new DataTable();
-            string baseSql = string.Format(@"select * from t_tracking_log t
-                                                 where rownum=1 and t.result='Success' and t.waybill_num='{0}'
-                                                  order by t.request_time desc", (WaybillNum ?? "").Replace("'", "''"));
+            string baseSql = string.Format(@"select * from (select * from t_tracking_log t
+                                                 where t.result='Success' and t.waybill_num='{0}'
+                                                  order by t.request_time desc) where rownum=1", (WaybillNum ?? "").Replace("'", "''"));
             detailDt = DataRequest.Query(baseSql, DataColumnUtils.IsSelectedDefaultFalse, true);
             if (detailDt == null) { return; }
+            Response = "";
             foreach (DataRow row1 in detailDt.Rows)
             {
                 Response = row1["RESPONSE"] == null ? "" : row1["RESPONSE"].ToString();
@@ -819,11 +820,11 @@ class trackItem
         { string result = "";
             foreach (DataRow row in DetailList.Rows)
             {
-                if (DetailRow != null)
+                if (row != null)
                 {
-                    var postData = JsonConvert.SerializeObject(new {id = Converter.Convert<int>(DetailRow["ID"]),
-                        receiveQty = DetailRow["RECEIVE_QTY"],
-                        memo = DetailRow["MEMO"]});
+                    var postData = JsonConvert.SerializeObject(new {id = Converter.Convert<int>(row["ID"]),
+                        receiveQty = row["RECEIVE_QTY"],
+                        memo = row["MEMO"]});
                     var resultObj = DataRequest.Post<int?>("Primary/sendin/package/detail", postData);
                     if (resultObj.Status != "success")
                     {
