@@ -465,13 +465,12 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
 
                 if (!string.IsNullOrEmpty(QuerySql))
                 {
+                    DataList?.Clear();
                     BackgroundWorker bw = new BackgroundWorker();
                     bw.DoWork += (object sender, DoWorkEventArgs e) =>
                     {
                         try
                         {
-                            DataList?.Clear();
-
                             IsLoading = true;
                             var result =WELRINO.Base.Include.DataAccess.DataRequest.Query(QuerySql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse);
                             e.Result = result;
@@ -554,12 +553,12 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                List<DataRow> lst = DataList.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
                if (lst.Count() > 0  && lst.Count() < 2)
                {
-                    SkuInfo = Row["SKU"].Convert<string>();
-                    PlatformQuantity = Row["PLATFORMQUANTITY"].Convert<Nullable<Int32>>();
-                    WareHousingQuantity = Row["WAREHOUSINGQUANTITY"].Convert<Nullable<Int32>>();
-                    DepotCodeInfo = Row["DEPOTCODE"].Convert<string>();
-                    SyncTiming = Row["SYNCTIME"].Convert<Nullable<DateTime>>();
-                    AvailableQty = Row["AVAILABLEQTY"].Convert<Nullable<Int32>>();
+                    SkuInfo = lst[0]["SKU"].Convert<string>();
+                    PlatformQuantity = lst[0]["PLATFORMQUANTITY"].Convert<Nullable<Int32>>();
+                    WareHousingQuantity = lst[0]["WAREHOUSINGQUANTITY"].Convert<Nullable<Int32>>();
+                    DepotCodeInfo = lst[0]["DEPOTCODE"].Convert<string>();
+                    SyncTiming = lst[0]["SYNCTIME"].Convert<Nullable<DateTime>>();
+                    AvailableQty = lst[0]["AVAILABLEQTY"].Convert<Nullable<Int32>>();
 
                     var stock = new Views.WarehouseManage.InventoryVerificationDiffWindow();
                     (stock.DataContext as InventoryVerificationDiffViewModel).SKU = SkuInfo;
