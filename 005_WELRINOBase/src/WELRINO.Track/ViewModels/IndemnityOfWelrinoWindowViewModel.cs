@@ -119,15 +119,18 @@ namespace WELRINO.Base.ViewModels
                                         Memo = data["Memo"].Convert<string>()
                                     });
                                     var result = DataRequest.Post<string>("/fm/compensation", args);
-                                    if (result.Status == EnumStatus.success.ToString())
+                                    lock (DataTable)
                                     {
-                                        data["RunStatus"] = 3;
-                                        data["RunResult"] = Language.Get("Lang.RunSuccess");
-                                    }
-                                    else
-                                    {
-                                        data["RunStatus"] = 2;
-                                        data["RunResult"] = result.Message;
+                                        if (result.Status == EnumStatus.success.ToString())
+                                        {
+                                            data["RunStatus"] = 3;
+                                            data["RunResult"] = Language.Get("Lang.RunSuccess");
+                                        }
+                                        else
+                                        {
+                                            data["RunStatus"] = 2;
+                                            data["RunResult"] = result.Message;
+                                        }
                                     }
                                 }
                                 catch (Exception ex)
@@ -198,7 +201,7 @@ namespace WELRINO.Base.ViewModels
                     {
                         DataRow dr = DataTable.NewRow();
                         dr["WaybillNumber"] = table.Rows[i]["WaybillNumber"] == null ? "" : table.Rows[i]["WaybillNumber"].ToString();
-                        dr["IndemnityAmount"] = table.Rows[i]["IndemnityAmount"] == null ? "" : table.Rows[i]["IndemnityAmount"].ToString();
+                        dr["IndemnityAmount"] = string.IsNullOrWhiteSpace(Convert.ToString(table.Rows[i]["IndemnityAmount"])) ? (object)DBNull.Value : table.Rows[i]["IndemnityAmount"].ToString();
                         dr["IndemnityType"] = table.Rows[i]["IndemnityType"] == null ? "" : table.Rows[i]["IndemnityType"].ToString();
                         dr["Memo"] = table.Rows[i]["Memo"] == null ? "" : table.Rows[i]["Memo"].ToString();
                         dr["RunStatus"] = 1;
