@@ -263,7 +263,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
         }
         public void Delete()
         {
-            var currentList = DataList.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString()));
+            var currentList = (DataList?.AsEnumerable() ?? Enumerable.Empty<DataRow>()).Where(i => bool.Parse(i["IsSelected"].ToString()));
             if (currentList.Count() > 0)
             {
                 if (MessageBox.Show(Language.Get("Lang.ConfirmDeleteSelected", "Lang.Order"), Language.Get("Lang.Title.Hint"), MessageBoxButton.OKCancel, MessageBoxImage.Question)
