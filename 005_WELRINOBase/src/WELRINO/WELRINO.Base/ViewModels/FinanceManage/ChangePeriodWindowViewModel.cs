@@ -192,6 +192,11 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                     var log = new { id = BillId, type = 1, operate_date = billDate,memo=Memo };
                     var jsonString = JsonConvert.SerializeObject(date);
                     var result = DataRequest.Post<object>("/fm/clientBill/update", jsonString, 300000);
+                    if (result.Status != "success")
+                    {
+                        MessageBox.Show(Language.Get("Lang.UpdateFailed") + ":" + result.Message);
+                        return;
+                    }
                     var result1 = JsonConvert.SerializeObject(log);
                     var  result2 = DataRequest.Post<object>("/fm/clientBill/addBillProcessing", result1, 300000);
 
@@ -216,6 +221,11 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                     }
                     var jsonString = JsonConvert.SerializeObject(date);
                     var result = DataRequest.Post<object>("/fm/clientBill/updateBillDate", jsonString, 300000);
+                    if (result.Status != "success")
+                    {
+                        MessageBox.Show(Language.Get("Lang.UpdateFailed") + ":" + result.Message);
+                        return;
+                    }
                     var result1 = JsonConvert.SerializeObject(log);
                     var result2 = DataRequest.Post<object>("/fm/clientBill/addBillProcessing", result1, 300000);
 
@@ -235,8 +245,9 @@ namespace WELRINO.Base.ViewModels.FinanceManage
 
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(Language.Get("Lang.UpdateFailed") + ":" + ex.Message);
                 return;
 
             }
