@@ -206,7 +206,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
         public  void Delete()
         {
             var tnoList =
-                DataList.AsEnumerable()
+                (DataList?.AsEnumerable() ?? Enumerable.Empty<DataRow>())
                 .Where(i => bool.Parse(i["IsSelected"].ToString()))
                 .Select(i => i["ID"].ToString())
                 .ToList();
@@ -256,7 +256,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
         {
 
             var tnoList =
-                this.DataList.AsEnumerable()
+                (this.DataList?.AsEnumerable() ?? Enumerable.Empty<DataRow>())
                 .Where(i => bool.Parse(i["IsSelected"].ToString()))
                 .Select(i => i["ID"].ToString())
                 .ToList();
