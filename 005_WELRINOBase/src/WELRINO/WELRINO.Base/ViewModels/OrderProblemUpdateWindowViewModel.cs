@@ -120,6 +120,7 @@ namespace WELRINO.Base.ViewModels
         }
         public void Run()
         {
+            List<DataRow> rows = Data.Rows.Cast<DataRow>().ToList();
             BackgroundWorker bw = new BackgroundWorker();
             bw.DoWork += (sender, e) =>
             {
@@ -151,8 +152,10 @@ namespace WELRINO.Base.ViewModels
                         }
 
                         int? IsAllPiecesEntry = 0;
-                        foreach (DataRow row in Data.Rows)
+                        foreach (DataRow row in rows)
                         {
+                            if (row.RowState == DataRowState.Detached)
+                                continue;
                             var IsDeadline = row["DEADLINE"].ToString() != "" ? DateTime.Now.ToString("yyyy-MM-dd").Convert<DateTime>().CompareTo(row["DEADLINE"].Convert<DateTime>().ToString("yyyy-MM-dd").Convert<DateTime>()) : 0;
                             if (string.IsNullOrEmpty(row["WAYBILL_NUM"].ToString()))
                             {
@@ -171,9 +174,23 @@ namespace WELRINO.Base.ViewModels
                             if (IsChecked)
                                 IsAllPiecesEntry = 1;
                             //问题类型
-                            int? typeValue = row["TYPE"].ToString() != "" ? new ProblemType().ProvideValue().Where(p => p.Name == row["TYPE"].ToString()).ToList()[0].Value : null;
+                            var typeMatches = new ProblemType().ProvideValue().Where(p => p.Name == row["TYPE"].ToString()).ToList();
+                            if (row["TYPE"].ToString() != "" && typeMatches.Count == 0)
+                            {
+                                row["RunResult"] = 2;
+                                row["RunResultMsg"] = Language.Get("Lang.Alert.Input", "Lang.TypeOfProblem");
+                                continue;
+                            }
+                            int? typeValue = row["TYPE"].ToString() != "" ? typeMatches[0].Value : null;
                             //状态
-                            int? statusValue = row["STATUS"].ToString() != "" ? new ProblemStatus().ProvideValue().Where(p => p.Name == row["STATUS"].ToString()).ToList()[0].Value : null;
+                            var statusMatches = new ProblemStatus().ProvideValue().Where(p => p.Name == row["STATUS"].ToString()).ToList();
+                            if (row["STATUS"].ToString() != "" && statusMatches.Count == 0)
+                            {
+                                row["RunResult"] = 2;
+                                row["RunResultMsg"] = Language.Get("Lang.Alert.Input", "Lang.ProblemStatus");
+                                continue;
+                            }
+                            int? statusValue = row["STATUS"].ToString() != "" ? statusMatches[0].Value : null;
                             //出现时间
                             var dateTime = row["DEADLINE"] == DBNull.Value ? null : row["DEADLINE"].Convert<DateTime>().ToString("yyyy-MM-dd").Convert<DateTime?>();
                             //填充数据
@@ -317,12 +334,12 @@ namespace WELRINO.Base.ViewModels
                                 break;
                             }
                             Data.Rows[rowIndex][j] = listString[i][k].Trim();
-                            j++;
                         }
                         catch (Exception ex)
                         {
                             MessageBox.Show(ex.ToString());
                         }
+                        j++;
                     }
                     rowIndex++;
                 }
@@ -453,7 +470,7 @@ namespace WELRINO.Base.ViewModels
         public void DownloadTemplate(DataGrid grid)
         {
             string fileName = Language.Get("Lang.QuestionPieceEntryMixedChangeTemplate");
-            string path = Directory.GetCurrentDirectory() + string.Format("\\{0}{1}", "ExcelTemplate\\", fileName);
+            string path = System.AppDomain.CurrentDomain.BaseDirectory + string.Format("{0}{1}", "ExcelTemplate\\", fileName);
             ExportUtils.DownloadTemplate(fileName, path);
         }
     }
