@@ -73,7 +73,7 @@ namespace WELRINO.Base.ViewModels.MarketingActivityManagement
             set
             {
                 _visible = value;
-                this.RaisePropertyChanged("visible");
+                this.RaisePropertyChanged("Visible");
             }
         }
         //SQL查询
@@ -445,15 +445,15 @@ namespace WELRINO.Base.ViewModels.MarketingActivityManagement
                 string sql = string.Format(string.Format(BaseSql, sqlParams, BaseSqlOrder));
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    if (type == "1")
+                    {
+                        DataList?.Clear();
+                    }
                     BackgroundWorker bg = new BackgroundWorker();
                     bg.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            if (type == "1")
-                            {
-                                DataList?.Clear();
-                            }
                             IsLoading = true;
                             DataTable dt = DataRequest.Query(sql, this.parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = dt;
@@ -468,11 +468,11 @@ namespace WELRINO.Base.ViewModels.MarketingActivityManagement
                         DataTable dt = (DataTable)e.Result;
                         if (dt != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataList == null)
                             {
                                 DataList = dt;
                             }
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow pRow in dt.Rows)
                                 {
