@@ -91,12 +91,12 @@ namespace WELRINO.Base.ViewModels.FinanceManage
             }
             string strSQLIn = SqlUtils.getOracleSQLIn(itemList, "o.ID");
             var paramter = string.Format("where ({0})", strSQLIn);
+            this.Data?.Clear();
             var w = new System.ComponentModel.BackgroundWorker();
             w.DoWork += (sender, e)  =>
             {
                 try
                 {
-                    this.Data?.Clear();
                     IsLoading = true; 
                     string query = string.Format(@"
                                                 select o.id,
