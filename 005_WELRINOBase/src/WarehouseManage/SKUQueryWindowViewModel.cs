@@ -293,15 +293,15 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                 QuerySql = string.Format(SqlUtils.ConvertSql(string.Format(BaseSql, Parameter, BaseSqlOrder), PageArgument.RowsStart, PageArgument.RowsEnd));
                 if (!string.IsNullOrEmpty(QuerySql))
                 {
+                    if (type == "1")
+                    {
+                        DataList?.Clear();
+                    }
                     BackgroundWorker worker = new BackgroundWorker();
                     worker.DoWork += (object sender, DoWorkEventArgs e) =>
                     {
                         try
                         {
-                            if (type == "1")
-                            {
-                                DataList?.Clear();
-                            }
                             IsLoading = true;
                             DataTable dt = DataRequest.Query(QuerySql, Parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = dt;
@@ -316,11 +316,11 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                         DataTable dt = (DataTable)e.Result;
                         if (dt != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataList == null)
                             {
                                 DataList = dt;
                             }
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow r in dt.Rows)
                                 {
@@ -358,7 +358,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                     return;
                 }
                 InventoryRecWindow win = new InventoryRecWindow();
-                (win.DataContext as InventoryRecWindowViewModel).SKU = Row["SKU"].ToString();
+                (win.DataContext as InventoryRecWindowViewModel).SKU = DataList.AsEnumerable().First(i => bool.Parse(i["IsSelected"].ToString()))["SKU"].ToString();
                 win.ShowDialog();
             }
             if (aOperType.Equals("Sync"))
