@@ -47,6 +47,7 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
         }
 
         private DataGrid _dataGrid;
+        private bool _saving;
         public DataTable _data;
         public DataTable Data
         {
@@ -141,28 +142,35 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
 
         public void Save()
         {
+            if (_saving)
+            {
+                return;
+            }
+            _saving = true;
+            DataTable snapshot = this.Data.Copy();
+            DataRow[] targets = new DataRow[this.Data.Rows.Count];
+            this.Data.Rows.CopyTo(targets, 0);
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += (object sender, DoWorkEventArgs e) =>
             {
                 try
                 {
-                    foreach (DataRow dr in this.Data.Rows)
+                    for (int i = 0; i < targets.Length; i++)
                     {
+                        DataRow dr = snapshot.Rows[i];
                         string skuName = Common.Utils.Converter.Convert<string>(dr["SKU"]);
                         //验证必输项
 
                         if (skuName == null)
                         {
-                            dr["RunResult"] = "2";
-                            dr["RunResultMsg"] = Language.Get("Lang.Sku") + Language.Get("Lang.IsRequired");
+                            SetResult(targets[i], "2", Language.Get("Lang.Sku") + Language.Get("Lang.IsRequired"));
                         }
                         else
                         {
                             List<object> objects = SelectIdByName(skuName);
                             if (objects == null || objects.Count < 2)
                             {
-                                dr["RunResult"] = "2";
-                                dr["RunResultMsg"] = Language.Get("Lang.Alert.NotExist", "Lang.Sku");
+                                SetResult(targets[i], "2", Language.Get("Lang.Alert.NotExist", "Lang.Sku"));
                             }
                             else
                             {
@@ -201,13 +209,11 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
                                 var result = DataRequest.Post<BatchResult>("/sku", item, 300000);
                                 if (result.Status == "success")
                                 {
-                                    dr["RunResult"] = "1";
-                                    dr["RunResultMsg"] = Language.Get("Lang.RunSuccess");
+                                    SetResult(targets[i], "1", Language.Get("Lang.RunSuccess"));
                                 }
                                 else
                                 {
-                                    dr["RunResult"] = "2";
-                                    dr["RunResultMsg"] = result.Message;
+                                    SetResult(targets[i], "2", result.Message);
                                 }
                             }
                         }
@@ -221,11 +227,25 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
             };
             worker.RunWorkerCompleted += (object sender, RunWorkerCompletedEventArgs e) =>
             {
+                _saving = false;
             };
             worker.RunWorkerAsync();
 
         }
 
+
+        private void SetResult(DataRow row, string result, string msg)
+        {
+            Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                if (row.RowState == DataRowState.Detached || row.RowState == DataRowState.Deleted)
+                {
+                    return;
+                }
+                row["RunResult"] = result;
+                row["RunResultMsg"] = msg;
+            }));
+        }
 
         public List<object> SelectIdByName(String sku)
         {
