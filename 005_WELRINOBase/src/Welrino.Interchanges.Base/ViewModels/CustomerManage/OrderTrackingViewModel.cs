@@ -350,7 +350,7 @@ namespace WELRINO.Base.ViewModels.CustomerManage
         #region 删除
         public void Delete()
         {
-            List<string> ids = Data.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString()))
+            List<string> ids = Data == null ? new List<string>() : Data.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString()))
                 .Select(i => i["ID"].ToString()).ToList();
 
             if (ids.Count > 0)
@@ -411,14 +411,15 @@ namespace WELRINO.Base.ViewModels.CustomerManage
             {
                 DataTable dt = new DataTable();
                 string safeWaybillNum = (this.WaybillNum ?? "").Replace("'", "''");
-                string sqlDt = $@"select * from t_tracking_log t
-                                                 where rownum=1 and t.result='Success' and t.waybill_num='{safeWaybillNum}'
-                                                  order by t.request_time desc";
+                string sqlDt = $@"select * from (select * from t_tracking_log t
+                                                 where t.result='Success' and t.waybill_num='{safeWaybillNum}'
+                                                  order by t.request_time desc) where rownum=1";
                 dt = DataRequest.Query(sqlDt, DataColumnUtils.IsSelectedDefaultFalse, true);
                 if (dt == null)
                 {
                     return;
                 }
+                this.Response = "";
                 foreach (DataRow item in dt.Rows)
                 {
                     this.Response = item["RESPONSE"] == null ? "" : item["RESPONSE"].ToString();
