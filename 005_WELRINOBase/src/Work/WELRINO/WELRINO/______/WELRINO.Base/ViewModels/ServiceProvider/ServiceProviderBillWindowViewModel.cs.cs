@@ -269,7 +269,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
             {
                 if (MessageBox.Show(Language.Get("Lang.Alert.AreYouSure", "Lang.Enum.PaymentType.Deduction"), Language.Get("Lang.Title.Alert"), MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK)
                 {
-                    if (ServiceProviderId == 0)
+                    if (!ServiceProviderId.HasValue || ServiceProviderId == 0)
                     {
                         MessageBox.Show(Language.Get("Lang.ServiceProvider") + Language.Get("Lang.IsRequired"));
                         return;
@@ -311,7 +311,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                         {
                             serviceProviderId = ServiceProviderId,
                             billNum = string.IsNullOrEmpty(BillNum) ? "" : BillNum,
-                            paymentDate = DateTime.Now,
+                            paymentDate = PaymentDate,
                             amount = deductionAmount,
                             description = Description,
                             memo = Memo.Convert<string>()
