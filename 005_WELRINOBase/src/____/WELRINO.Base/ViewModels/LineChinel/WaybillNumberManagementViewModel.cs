@@ -245,25 +245,25 @@ namespace WELRINO.Base.ViewModels.LineChinel
                 }
                 if (this.StartTime != null)
                 {
-                    string start = this.StartTime.ToString().Substring(0, this.StartTime.ToString().Length - 8).Replace("/", "-").Trim();
+                    string start = this.StartTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(start);
                     sqlParameter += " and trunc(T.create_date)>=to_date(?,'yyyy-MM-dd')";
                 }
                 if (this.EndTime != null)
                 {
-                    string End = this.EndTime.ToString().Substring(0, this.EndTime.ToString().Length - 8).Replace("/", "-").Trim();
+                    string End = this.EndTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(End);
                     sqlParameter += " and trunc(T.create_date)<=to_date(?,'yyyy-MM-dd')";
                 }
                 if (this.ExtraStartTime != null)
                 {
-                    string start = this.ExtraStartTime.ToString().Substring(0, this.ExtraStartTime.ToString().Length - 8).Replace("/", "-").Trim();
+                    string start = this.ExtraStartTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(start);
                     sqlParameter += " and trunc(T.modify_date)>=to_date(?,'yyyy-MM-dd')";
                 }
                 if (this.ExtraEndTime != null)
                 {
-                    string End = this.ExtraEndTime.ToString().Substring(0, this.ExtraEndTime.ToString().Length - 8).Replace("/", "-").Trim();
+                    string End = this.ExtraEndTime.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     parameters.Add(End);
                     sqlParameter += " and trunc(T.modify_date)<=to_date(?,'yyyy-MM-dd')";
                 }
@@ -340,7 +340,7 @@ namespace WELRINO.Base.ViewModels.LineChinel
                         {
                             if (type == "1")
                             {
-                                this.DataTable?.Clear();
+                                Application.Current.Dispatcher.Invoke(() => this.DataTable?.Clear());
                             }
                             this.IsLoading = true;
                             DataTable dataTable = DataRequest.Query(QuerySql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
@@ -357,11 +357,11 @@ namespace WELRINO.Base.ViewModels.LineChinel
                         DataTable dataTable = e.Result as DataTable;
                         if (dataTable != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || this.DataTable == null)
                             {
                                 this.DataTable = dataTable;
                             }
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow dr in dataTable.Rows)
                                 {
