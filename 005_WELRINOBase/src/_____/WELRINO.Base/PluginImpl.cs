@@ -109,7 +109,7 @@ namespace WELRINO.Base
                         }
                     });
                 }
-                if (m.ToString() == "CostPriceManagement")//成本价管理
+                if (m.ToString() == "CostPriceManagement" || m.ToString() == "CostPriceListManagement")//成本价管理
                 {
                     menu.Items.Add(new Menu
                     {
