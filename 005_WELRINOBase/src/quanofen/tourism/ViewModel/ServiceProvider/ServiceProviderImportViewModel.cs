@@ -117,8 +117,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                                 dataRow["Name"].ToString().Replace("'", "''")));
                             if (Result != null)
                             {
-                                dataRow["RunStatus"] = 0;
-                                dataRow["RunResult"] = "Failed. Client name is not exsist";
+                                lock (DataList) { dataRow["RunStatus"] = 0; dataRow["RunResult"] = "Failed. Client name is not exsist"; }
                                 handler.Signal();
                                 continue;
                             }
@@ -144,15 +143,18 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                                     }
                                     String postBody = JsonConvert.SerializeObject(postData);
                                     var result = Include.DataAccess.DataRequest.Post<int?>("serviceProvider/add", postBody, 300000);
-                                    if (result.Status == "success")
+                                    lock (DataList)
                                     {
-                                        dataRow["RunStatus"] = 1;
-                                        dataRow["RunResult"] = "Success.";
-                                    }
-                                    else
-                                    {
-                                        dataRow["RunStatus"] = 0;
-                                        dataRow["RunResult"] = "Failed." + result.Message;
+                                        if (result.Status == "success")
+                                        {
+                                            dataRow["RunStatus"] = 1;
+                                            dataRow["RunResult"] = "Success.";
+                                        }
+                                        else
+                                        {
+                                            dataRow["RunStatus"] = 0;
+                                            dataRow["RunResult"] = "Failed." + result.Message;
+                                        }
                                     }
                                 }
                                 catch (Exception ex)
