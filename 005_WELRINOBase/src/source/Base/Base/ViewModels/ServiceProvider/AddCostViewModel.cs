@@ -289,7 +289,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                 {
                     string errorMessage = null;
                     var result = PriceData?.AsEnumerable().Where(i => i["IsSelected"].ToString() == "True").Select(i => i["Id"].ToString());
-                    if (result != null && result.Count() >= 0)
+                    if (result != null && result.Count() > 0)
                     {
                         if (string.IsNullOrEmpty(CostName))
                         {
@@ -331,14 +331,12 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                         var resulr2 = DataRequest.Post<int?>(url: "/cost/addConfig", data: data, timeout: 300000);
                         if (resulr2.Status == "success")
                         {
-                            if (resulr2.Status == "success")
-                            {
-                                MessageBox.Show(Language.Get("Lang.SaveSuccess"));
-                            }
-                            else
-                            {
-                                MessageBox.Show(resulr2.Message.ToString());
-                            }
+                            MessageBox.Show(Language.Get("Lang.SaveSuccess"));
+                            win.Close();
+                        }
+                        else
+                        {
+                            MessageBox.Show(resulr2.Message.ToString());
                         }
                     }
                 }
