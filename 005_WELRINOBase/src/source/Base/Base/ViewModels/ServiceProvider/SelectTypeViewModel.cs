@@ -118,7 +118,7 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
         }
         public void OK(Window window)
         {
-            var dt = DataTable.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString()) == true).ToList();
+            var dt = DataTable == null ? null : DataTable.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString()) == true).ToList();
             if (dt != null && dt.Count > 0)
             {
                 List<string> type = new List<string>();
