@@ -148,16 +148,24 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                             if (row["ClientId"].ToString() == "")
                             {
                                 //获取客户id
-                                Dictionary<string, object> client_result = DataRequest.QueryDictionary(string.Format(@"select * from t_client where name = '{0}'", row["ClientName"].ToString().Replace("'", "''")));
-                                if (client_result == null)
+                                Dictionary<string, object> client_result;
+                                try
                                 {
-                                    row["RunStatus"] = 0;
-                                    row["RunResult"] = "Failed. Client name is not exsist";
+                                    client_result = DataRequest.QueryDictionary(string.Format(@"select * from t_client where name = '{0}'", row["ClientName"].ToString().Replace("'", "''")));
+                                }
+                                catch (Exception ex)
+                                {
+                                    lock (DataList) { row["RunStatus"] = 0; row["RunResult"] = "Exception." + ex.Message; }
                                     handler.Signal();
                                     continue;
                                 }
-                                row["ClientId"] = client_result["ID"];
-                                row["managerName"] = client_result["MANAGER_NAME"];
+                                if (client_result == null)
+                                {
+                                    lock (DataList) { row["RunStatus"] = 0; row["RunResult"] = "Failed. Client name is not exsist"; }
+                                    handler.Signal();
+                                    continue;
+                                }
+                                lock (DataList) { row["ClientId"] = client_result["ID"]; row["managerName"] = client_result["MANAGER_NAME"]; }
                             }
 
                             //发送申请
@@ -177,27 +185,28 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                                     };
                                     if (data.type == null)
                                     {
-                                        row["RunStatus"] = 0;
-                                        row["RunResult"] = "Failed." + Language.Get("Lang.ReplenishmentType") + Language.Get("Lang.IsRequired");
+                                        lock (DataList) { row["RunStatus"] = 0; row["RunResult"] = "Failed." + Language.Get("Lang.ReplenishmentType") + Language.Get("Lang.IsRequired"); }
                                         return;
                                     }
                                     else if (data.amount == null)
                                     {
-                                        row["RunStatus"] = 0;
-                                        row["RunResult"] = "Failed." + Language.Get("Lang.ReplenishmentAmount") + Language.Get("Lang.IsRequired");
+                                        lock (DataList) { row["RunStatus"] = 0; row["RunResult"] = "Failed." + Language.Get("Lang.ReplenishmentAmount") + Language.Get("Lang.IsRequired"); }
                                         return;
                                     }
                                     string post_data = Newtonsoft.Json.JsonConvert.SerializeObject(data);
                                     Common.Result<string> result = DataRequest.Post<string>("/charge/add", post_data, 300000);
-                                    if (result.Status == "success")
+                                    lock (DataList)
                                     {
-                                        row["RunStatus"] = 1;
-                                        row["RunResult"] = "Success.";
-                                    }
-                                    else
-                                    {
-                                        row["RunStatus"] = 0;
-                                        row["RunResult"] = "Failed." + result.Message;
+                                        if (result.Status == "success")
+                                        {
+                                            row["RunStatus"] = 1;
+                                            row["RunResult"] = "Success.";
+                                        }
+                                        else
+                                        {
+                                            row["RunStatus"] = 0;
+                                            row["RunResult"] = "Failed." + result.Message;
+                                        }
                                     }
                                 }
                                 catch (Exception e)
@@ -330,7 +339,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
         public void DownloadTemplate()
         {
             string name = string.Format("{0}", Language.Get("Lang.ReplenishBatchImportTemplate"));
-            string path =Directory.GetCurrentDirectory() + "\\" + string.Format("{0}{1}", "ExcelTemplate\\", Language.Get("Lang.ReplenishBatchImportTemplate"));
+            string path =System.AppDomain.CurrentDomain.BaseDirectory + string.Format("{0}{1}", "ExcelTemplate\\", Language.Get("Lang.ReplenishBatchImportTemplate"));
             ExportUtils.DownloadTemplate(name, path);
         }
     }
