@@ -89,13 +89,12 @@ namespace GalviLor
                              byte[] GetArrayLength = BitConverter.GetBytes(messageArry.Length);
                              clientSocket.Send(messageArry);
                              clientSocket.Send(GetArrayLength);
+                             lock (_socketList) _socketList.Add(clientSocket);
                              //在这个线程中接收客户端的数据  
                              Thread thread = new Thread(() => Receive(clientSocket));
                              thread.Start();
 
                              _receiveThreadList.Add(thread);
-
-                             _socketList.Add(clientSocket);
                          }
                          catch (Exception ex)
                          {
@@ -139,10 +138,16 @@ namespace GalviLor
                     //开始接收数据  
                     byte[] recvBytes = new byte[4];
 
-                    if (socket.Receive(recvBytes) == 0)
+                    int headerRead = 0;
+                    while (headerRead < recvBytes.Length)
                     {
-                        socket.Close();
-                        return;
+                        int n = socket.Receive(recvBytes, headerRead, recvBytes.Length - headerRead, SocketFlags.None);
+                        if (n == 0)
+                        {
+                            socket.Close();
+                            return;
+                        }
+                        headerRead += n;
                     }
 
                     // 转换为整数
@@ -221,6 +226,10 @@ namespace GalviLor
                 {
                 }
             }
+            finally
+            {
+                lock (_socketList) _socketList.Remove(socket);
+            }
 
 
         }
@@ -275,7 +284,7 @@ namespace GalviLor
                 _listenThread = null;
             }
 
-            foreach (var item in _socketList)
+            foreach (var item in _socketList.ToArray())
             {
                 try
                 {
@@ -287,7 +296,7 @@ namespace GalviLor
                 }
             }
 
-            _socketList.Clear();
+            lock (_socketList) _socketList.Clear();
 
 
             foreach (var item in _receiveThreadList)
