@@ -415,6 +415,7 @@ namespace MELNOLIA.Measure.Tools
             Logs.WriteLogs("WARNING", "#############Demo start.##############");
             Logs.WriteLogs("WARNING", "======================================");
             gdata = new AllData();
+            gdata.exit = true;
             gdata.newData = false;
             gdata.newDepth=gdata.newColor =false;
             IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(gdata));
@@ -575,7 +576,7 @@ namespace MELNOLIA.Measure.Tools
                 int triggerMode = 0;
                 bool rgbdRegisterMode = false;
                 if (readInt32Property((int)PROPERTY_INDEX.I_PROPERTY_INT_TRIGGER_MODE, ref triggerMode) == true
-                    && readBoolProperty((int)PROPERTY_INDEX.I_PROPERTY_bool_TRIGGER_MODE, ref rgbdRegisterMode) == true)
+                    && readBoolProperty((int)PROPERTY_INDEX.I_PROPERTY_bool_RGBD_REGISTER, ref rgbdRegisterMode) == true)
                 {
                     if (triggerMode == (int)CAM_TRIGGER_TYPE.TRIGGER_SOFTWARE && rgbdRegisterMode == true)
                     {
@@ -609,6 +610,7 @@ namespace MELNOLIA.Measure.Tools
                 if (0 != res)
                 {
                     Logs.WriteLogs("WARNING", string.Format("TYAppStop error : {0}", res));
+                    mPmEvent.Set();
                     return;
                 }
                 Marshal.FreeHGlobal(ptr);
@@ -622,6 +624,7 @@ namespace MELNOLIA.Measure.Tools
         public static void loadInstall()
         {
             gdata = new AllData();
+            gdata.exit = true;
             gdata.newData = false;
             gdata.newDepth = gdata.newColor = false;
             IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(gdata));
@@ -792,6 +795,7 @@ namespace MELNOLIA.Measure.Tools
                 if (0 != res)
                 {
                     Logs.WriteLogs("WARNING", string.Format("TYAppStop error : {0}", res));
+                    mPmEvent.Set();
                     return;
                 }
                 Marshal.FreeHGlobal(ptr);
@@ -908,7 +912,7 @@ namespace MELNOLIA.Measure.Tools
                 int triggerMode = 0;
                 bool rgbdRegisterMode = false;
                 if (readInt32Property((int)PROPERTY_INDEX.I_PROPERTY_INT_TRIGGER_MODE, ref triggerMode) == true
-                   && readBoolProperty((int)PROPERTY_INDEX.I_PROPERTY_bool_TRIGGER_MODE, ref rgbdRegisterMode) == true)
+                   && readBoolProperty((int)PROPERTY_INDEX.I_PROPERTY_bool_RGBD_REGISTER, ref rgbdRegisterMode) == true)
                 {
                     if (triggerMode == (int)CAM_TRIGGER_TYPE.TRIGGER_SOFTWARE && rgbdRegisterMode == true)
                     {
@@ -1241,7 +1245,8 @@ namespace MELNOLIA.Measure.Tools
         {
             unsafe
             {
-                bool* ptrBool = &propertyValue;
+                int valueTmp = propertyValue ? 1 : 0;
+                int* ptrBool = &valueTmp;
                 IntPtr szKeyValue;
                 if (Environment.Is64BitProcess)
                 {
@@ -1268,8 +1273,8 @@ namespace MELNOLIA.Measure.Tools
         {
             unsafe
             {
-                bool valueTmp = false;
-                bool* ptrbool_value = &valueTmp;
+                int valueTmp = 0;
+                int* ptrbool_value = &valueTmp;
                 int status = 0;
                 int* ptrInt_status = &status;
                 IntPtr szKeyValue = IntPtr.Zero;
@@ -1290,7 +1295,7 @@ namespace MELNOLIA.Measure.Tools
                     Logs.WriteLogs("WARNING", String.Format("TYAppReadProperty {0} error : {1}", propertyID, res));
                     return false;
                 }
-                value = valueTmp;
+                value = valueTmp != 0;
                 return true;
             }
         }
