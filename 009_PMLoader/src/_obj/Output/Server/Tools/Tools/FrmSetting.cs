@@ -657,6 +657,8 @@ namespace MELNOLIA.Measure.Tools
                             Logs.WriteLogs("INFO", string.Format("Write pm never box value = {0}, ret = {1}", false, flag));
                             flag = PMLoader.writeBoolProperty(0x30040123, true);
                             Logs.WriteLogs("INFO", string.Format("Write pm always box value = {0}, ret = {1}", true, flag));
+                            flag = PMLoader.writeBoolProperty(0x3004011A, false);
+                            Logs.WriteLogs("INFO", string.Format("Write pm unblank irregular value = {0}, ret = {1}", false, flag));
                             break;
                         }
                     case 2:
@@ -665,6 +667,8 @@ namespace MELNOLIA.Measure.Tools
                             Logs.WriteLogs("INFO", string.Format("Write pm never box value = {0}, ret = {1}", true, flag));
                             flag = PMLoader.writeBoolProperty(0x30040123, false);
                             Logs.WriteLogs("INFO", string.Format("Write pm always box value = {0}, ret = {1}", false, flag));
+                            flag = PMLoader.writeBoolProperty(0x3004011A, false);
+                            Logs.WriteLogs("INFO", string.Format("Write pm unblank irregular value = {0}, ret = {1}", false, flag));
                             break;
                         }
                     case 3:
@@ -1217,6 +1221,7 @@ namespace MELNOLIA.Measure.Tools
             this.textBoxSaveMaxFilesCount.Name = "textBoxSaveMaxFilesCount";
             this.textBoxSaveMaxFilesCount.Size = new System.Drawing.Size(100, 21);
             this.textBoxSaveMaxFilesCount.TabIndex = 22;
+            this.textBoxSaveMaxFilesCount.TextChanged += new System.EventHandler(this.textBoxSaveMaxFilesCount_TextChanged);
             // 
             // label16
             // 
