@@ -72,12 +72,12 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                 string sql = "select * from t_fund_account t";
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    DataTable?.Clear();
                     BackgroundWorker worker = new BackgroundWorker();
                     worker.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            DataTable?.Clear();
                             IsLoading = true;
                             var table = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = table;
@@ -93,6 +93,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                         DataTable = e.Result as DataTable;
                         IsLoading = false;
                     };
+                    DataTable?.Clear();
                     worker.RunWorkerAsync();
                 }
             }
@@ -110,12 +111,12 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                string sql = string.Format(" select * from t_fund_account t where t.name like '%{0}%'", name?.Replace("'", "''"));
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    DataTable?.Clear();
                     BackgroundWorker worker = new BackgroundWorker();
                     worker.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            DataTable?.Clear();
                             IsLoading = true;
                             var table = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = table;
@@ -131,6 +132,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                         DataTable = e.Result as DataTable;
                         IsLoading = false;
                     };
+                    DataTable?.Clear();
                     worker.RunWorkerAsync();
                 }
             }

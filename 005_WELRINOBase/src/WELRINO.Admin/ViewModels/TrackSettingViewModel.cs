@@ -162,12 +162,12 @@ namespace WELRINO.Base.ViewModels
         public void Query()
         {
 
+            DataTable?.Clear();
             var bgWorker = new BackgroundWorker();
             bgWorker.DoWork += (sender, e) =>
             {
                 try
                 {
-                    DataTable?.Clear();
                     IsLoading = true;
                     var sql = $@" select *
                                       from (select t.id, t.code, t.name, t.alias, t.tracking_status
@@ -186,6 +186,7 @@ namespace WELRINO.Base.ViewModels
             {
                 IsLoading = false;
             };
+            DataTable?.Clear();
             bgWorker.RunWorkerAsync();
         }
 

@@ -260,12 +260,12 @@ namespace WELRINO.Base.ViewModels
                                             ";
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    DataTable?.Clear();
                     BackgroundWorker bw = new BackgroundWorker();
                     bw.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            DataTable?.Clear();
                             IsLoading = true;
                             var dataTable = DataRequest.Query(sql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = dataTable;
@@ -276,6 +276,7 @@ namespace WELRINO.Base.ViewModels
                         }
                     };
                     bw.RunWorkerCompleted += (sender, e) => { DataTable = (DataTable)e.Result; IsLoading = false; };
+                    DataTable?.Clear();
                     bw.RunWorkerAsync();
                 }
             }

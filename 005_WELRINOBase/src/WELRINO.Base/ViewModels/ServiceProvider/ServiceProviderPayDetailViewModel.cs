@@ -120,13 +120,13 @@ to_char(t.transfer_date,'yyyy-mm-dd')transfer_date
 
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    DataList?.Clear();
                     var backgroundWorker = new BackgroundWorker();
                     //执行查询操作
                     backgroundWorker.DoWork += (sender, e) =>
                     {
                         try
                         {
-                            DataList?.Clear();
                             IsLoading = true;
                             var test = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = test;
@@ -140,6 +140,7 @@ to_char(t.transfer_date,'yyyy-mm-dd')transfer_date
                         IsLoading = false;
                     };
                     //开始异步查询
+                    DataList?.Clear();
                     backgroundWorker.RunWorkerAsync();
                 }
             }
