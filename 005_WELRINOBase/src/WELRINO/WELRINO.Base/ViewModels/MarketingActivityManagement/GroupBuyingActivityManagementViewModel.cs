@@ -452,16 +452,16 @@ namespace WELRINO.Base.ViewModels.MarketingActivityManagement
                 if (!String.IsNullOrEmpty(QuerySql))
                 {
                     #region 采用一个新的线程执行查询操作
+                    if (type == "1")
+                    {
+                        DataList?.Clear();
+                    }
                     BackgroundWorker bgWorker = new BackgroundWorker();
                     bgWorker.DoWork += delegate (object sender, DoWorkEventArgs e)
                     {
                         // 后台运行业务
                         try
                         {
-                            if (type == "1")
-                            {
-                                DataList?.Clear();
-                            }
                             IsLoading = true;
                             DataTable dt = DataRequest.Query(QuerySql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                             e.Result = dt;
@@ -478,11 +478,11 @@ namespace WELRINO.Base.ViewModels.MarketingActivityManagement
                         DataTable rData = (DataTable)e.Result;
                         if (rData != null)
                         {
-                            if (type == "1")
+                            if (type == "1" || DataList == null)
                             {
                                 DataList = rData;
                             }
-                            if (type == "2")
+                            else if (type == "2")
                             {
                                 foreach (DataRow dr in rData.Rows)
                                 {
@@ -497,6 +497,10 @@ namespace WELRINO.Base.ViewModels.MarketingActivityManagement
                         }
                         IsLoading = false;
                     };
+                    if (type == "1")
+                    {
+                        DataList?.Clear();
+                    }
                     bgWorker.RunWorkerAsync();
                     #endregion
                 }
