@@ -369,7 +369,7 @@ namespace WELRINO.Base.ViewModels
         public void DownloadTemplate()
         {
             string excelName = Language.Get("Lang.QuestionPieceEntryTemplate");
-            string rootPath = Directory.GetCurrentDirectory() + string.Format("\\{0}{1}", @"ExcelTemplate\", excelName);
+            string rootPath = System.AppDomain.CurrentDomain.BaseDirectory + string.Format("{0}{1}", @"ExcelTemplate\", excelName);
             ExportUtils.DownloadTemplate(excelName, rootPath);
         }
     }
