@@ -94,6 +94,31 @@ namespace Enterprise.Tests.Devices
         }
 
         [Fact]
+        public void AHeaderInPiecesAndAReconnectedMeasurerAreServed()
+        {
+            using (var first = Connect())
+            {
+                // the length prefix comes in two receives
+                byte[] body = Encoding.UTF8.GetBytes("{\"packageNo\":\"SF1\",\"ImageFile\":\"\"}");
+                byte[] header = BitConverter.GetBytes(body.Length);
+                first.Send(header, 0, 2, SocketFlags.None);
+                Thread.Sleep(200);
+                first.Send(header, 2, 2, SocketFlags.None);
+                first.Send(body);
+                Assert.True(received.TryTake(out WeightData data, 5000));
+                Assert.Equal("SF1", data.Barcode);
+            }
+
+            // the measurer reconnects: the reply goes to the live connection
+            using (var second = Connect())
+            {
+                Thread.Sleep(300);
+                plugin.Send("1");
+                Assert.Equal("1", Encoding.UTF8.GetString(Receive(second, 1 + 4), 0, 1));
+            }
+        }
+
+        [Fact]
         public void AFrameWithoutPackageNoIsLoggedAndDropped()
         {
             using (var client = Connect())

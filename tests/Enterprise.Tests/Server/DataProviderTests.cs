@@ -84,6 +84,21 @@ namespace Enterprise.Tests.Server
         }
 
         [Fact]
+        public void CostAreaSearchWidensAgainAfterANarrowerOne()
+        {
+            var added = DataRequest.Post<int?>("/price/add", JsonConvert.SerializeObject(new { name = "Cost " + Guid.NewGuid(), status = 2 }));
+            foreach (string area in new[] { "Berlin", "Bern" })
+                DataRequest.Query("insert into t_area (name, price_id) values (?, ?)", new object[] { area, added.Data });
+            var areas = new WELRINO.Base.ViewModels.ServiceProvider.SupplierCostAreaSettingViewModel { Id = added.Data.Value };
+            areas.Query();
+
+            areas.Search("Berl");
+            areas.Search("Ber");
+
+            Assert.Equal(2, areas.Data.Rows.Count);
+        }
+
+        [Fact]
         public void ProblemOnAnUnknownWaybillIsRefusedByName()
         {
             string waybill = "W" + Guid.NewGuid().ToString("N").Substring(0, 12);
