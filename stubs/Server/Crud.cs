@@ -16,7 +16,7 @@ namespace Server
         {
             Handlers["tracking/add"] = r => Entity(r, TrackTable(r.Body), "add");
             Handlers["tracking/update"] = r => Entity(r, TrackTable(r.Body), "update");
-            // #14 deletes t_order_track rows, #17 t_tracking_item rows, both by id: their ids lie apart (schema.sql)
+            // the inbound tracking page deletes t_order_track rows, the outbound tracking page t_tracking_item rows, both by id: their ids lie apart (schema.sql)
             Handlers["tracking/delete"] = r => Success(Delete(r, "t_tracking_item") + Delete(r, "t_order_track"));
             Handlers["tracking/batchAdd"] = AddTracks;
             Handlers["waybillnumber/addBatch"] = AddWaybillNumbers;
@@ -37,14 +37,14 @@ namespace Server
         }
 
         /// <summary>
-        /// /tracking rows: an inbound order's (#14, sendOrderId) are t_order_track, an outbound order's (#17, orderId) t_tracking_item.
+        /// /tracking rows: an inbound order's (the inbound tracking page, sendOrderId) are t_order_track, an outbound order's (the outbound tracking page, orderId) t_tracking_item.
         /// </summary>
         private static string TrackTable(JToken body) =>
             body is JObject item && item.GetValue("sendOrderId", StringComparison.OrdinalIgnoreCase) != null ? "t_order_track" : "t_tracking_item";
 
         /// <summary>
         /// /tracking/batchAdd: a t_order_track row for each waybill number (lines of waybillNum), on the inbound order whose
-        /// shipping or transfer number it is, as #14's page finds them; when a number names no order, nothing is saved.
+        /// shipping or transfer number it is, as the inbound tracking page finds them; when a number names no order, nothing is saved.
         /// </summary>
         private static object AddTracks(Request request)
         {
@@ -113,9 +113,9 @@ namespace Server
         }
 
         /// <summary>
-        /// /fm/clientBill with charge ids (Ids, #25's bill of charges): a new WELRINO-SEND bill of the client (ClientID) made as the other bills
+        /// /fm/clientBill with charge ids (Ids, the replenishment page's bill of charges): a new WELRINO-SEND bill of the client (ClientID) made as the other bills
         /// are (NewClientBill; billType is the client's billing period, not a fee type), with a type 2 item for each charge carrying
-        /// its amount as other_fee, which #25 lists as the charge's bill and #23 adds up. Answers the bill's id.
+        /// its amount as other_fee, which the replenishment page lists as the charge's bill and the bill page adds up. Answers the bill's id.
         /// </summary>
         private static object BillCharges(Request request)
         {
@@ -166,7 +166,7 @@ namespace Server
         }
 
         /// <summary>
-        /// A body whose id names several bills ("12,13": #23 extends the ticked bills at once) is saved for each of them.
+        /// A body whose id names several bills ("12,13": the bill page extends the ticked bills at once) is saved for each of them.
         /// </summary>
         private static object EachBill(Request request)
         {

@@ -1,5 +1,5 @@
 // Stands in for Oracle's SQL dialect: rewrites the SQL the client posts to /query into SQL that MariaDB (sql_mode=ORACLE) runs
-// with Oracle's meaning: the eight rules of shared/inventory/sql-on-stand-in.md in their order, then date arithmetic in days.
+// with Oracle's meaning: eight rules in their order (--x comments, ?word, (+) joins, xmlagg, listagg, to_char(number), range, full join), then date arithmetic in days.
 // All are general text rules over the SQL code (literals, quoted names and comments masked); none is keyed on a statement.
 using MySqlConnector;
 using System;

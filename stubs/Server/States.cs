@@ -38,7 +38,7 @@ namespace Server
         }
 
         /// <summary>
-        /// {id} (#6) or {priceId,type} (001): a new t_price named after the old one, with its t_area and t_price_item rows; answers the new id.
+        /// {id} (the cost price page) or {priceId,type} (001): a new t_price named after the old one, with its t_area and t_price_item rows; answers the new id.
         /// </summary>
         private static object PriceCopy(Request request)
         {
@@ -146,7 +146,7 @@ namespace Server
 
         /// <summary>
         /// [{id}] of bills (column bill_id) or of a storage bill's fee rows (column id): before they are deleted, the warehousing fees
-        /// they billed are freed (bill_warehousing_fee_id empty, so #21 lists them again) and the fee rows' details removed.
+        /// they billed are freed (bill_warehousing_fee_id empty, so the warehousing-fee page lists them again) and the fee rows' details removed.
         /// </summary>
         private static object FreeWarehousingFees(Request request, string column)
         {

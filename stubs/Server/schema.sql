@@ -1561,7 +1561,7 @@ insert into t_tracking_network (name, website) values ('USPS', 'https://tools.us
 insert into t_tracking_network (name, website) values ('DHL', 'https://www.dhl.com/global-en/home/tracking.html');
 insert into t_tracking_network (name, website) values ('Royal Mail', 'https://www.royalmail.com/track-your-item');
 insert into t_tracking_network (name, website) values ('Australia Post', 'https://auspost.com.au/mypost/track');
--- Reference data no page creates: two line channels (type 2, the express channels #16's picker lists; status 1 in use) and the
+-- Reference data no page creates: two line channels (type 2, the express channels the order problem page's picker lists; status 1 in use) and the
 -- currencies a provider's bill is converted with (exchange_rate: one unit in the local currency, CNY)
 insert into t_express_model (code, name, type, status, position, published, tracking_network, create_user, create_date) values ('UPS-GROUND', 'UPS Ground', 2, 1, 1, 0, 'UPS', 'admin', sysdate);
 insert into t_express_model (code, name, type, status, position, published, tracking_network, create_user, create_date) values ('DHL-EXPRESS', 'DHL Express', 2, 1, 2, 0, 'DHL', 'admin', sysdate);

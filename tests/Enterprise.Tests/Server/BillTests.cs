@@ -9,13 +9,13 @@ using Xunit;
 namespace Enterprise.Tests.Server
 {
     /// <summary>
-    /// Client bills made by the finance pages, read back with the bill page's (#23) and the warehousing-fee page's (#21) SQL.
+    /// Client bills made by the finance pages, read back with the bill page's and the warehousing-fee page's SQL.
     /// </summary>
     [Collection("Server")]
     public class BillTests
     {
         /// <summary>
-        /// #23's bill list: the fee type and number of a bill and the fees of its items or the amounts of its warehousing fees.
+        /// The bill page's list: the fee type and number of a bill and the fees of its items or the amounts of its warehousing fees.
         /// </summary>
         private const string BillListSql = @"select bi.bill_num, bi.bill_type, bit.bill_amount
               from t_client_bill bi
