@@ -378,10 +378,10 @@ namespace WELRINO.Base.ViewModels
         {
             try
             {
-                var ids = DataTable.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).Select(i => i["ID"].ToString()).ToList();
+                var ids = DataTable.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).Select(i => i["CLIENT_ID"].ToString()).ToList();
                 if (ids.Count > 0)
                 {
-                    if (MessageBox.Show(Language.Get("Lang.Alert.ConfirmDeleteSelected", "Lang.User"), Language.Get("Lang.Title.Alert"), MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK)
+                    if (MessageBox.Show(Language.Get("Lang.Alert.ConfirmDeleteSelected", "Lang.Client"), Language.Get("Lang.Title.Alert"), MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK)
                     {
                         var deleteParams = new List<object>();
                         foreach (var id in ids)
@@ -393,7 +393,7 @@ namespace WELRINO.Base.ViewModels
                         try
                         {
                             var postBody = JsonConvert.SerializeObject(deleteParams);
-                            var result = DataRequest.Post<int?>("/user/delete", postBody, 300000);
+                            var result = DataRequest.Post<int?>("/client/delete", postBody, 300000);
                             if (result.Status == "success")
                             {
                                 Toast.Show(Language.Get("Lang.DeleteSuccess"));
