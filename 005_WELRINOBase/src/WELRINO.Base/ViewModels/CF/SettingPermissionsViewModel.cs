@@ -53,26 +53,11 @@ namespace WELRINO.Base.ViewModels.CF
                 {
                     var req = new
                     {
-                        ID = Data["ID"],
-                        ACCOUNT = Data["ACCOUNT"],
-                        NAME = Data["NAME"],
-                        PASSWORD = Data["PASSWORD"],
-                        ORGANIZATION_ID = Data["ORGANIZATION_ID"],
-                        ROLE_ID = Data["ROLE_ID"],
-                        KIND = Data["KIND"],
-                        GENDER = Data["GENDER"],
-                        BIRTHDAY = Data["BIRTHDAY"],
-                        PHONE = Data["PHONE"],
-                        EMAIL = Data["EMAIL"],
-                        DEPARTMANT = Data["DEPARTMANT"],
-                        MEMO = Data["MEMO"],
-                        WECHAT = Data["WECHAT"],
-                        QQ = Data["QQ"],
-                        MSN = Data["MSN"],
-                        SKYPE = Data["SKYPE"]
+                        id = Data["ID"],
+                        permission = Data["PERMISSION"]
                     };
                     var jsonData = JsonConvert.SerializeObject(req);
-                    var result = DataRequest.Post<int?>("/user/update", jsonData, 300000);
+                    var result = DataRequest.Post<int?>("/role/update", jsonData, 300000);
                     if (result.Status == "success")
                     {
                         MessageBox.Show(Language.Get("Lang.UpdateSuccess"));
