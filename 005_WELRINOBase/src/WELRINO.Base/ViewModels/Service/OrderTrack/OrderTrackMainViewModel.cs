@@ -60,7 +60,6 @@ namespace WELRINO.Base.ViewModels.Service
         public void Query()
         {
             string strWhere = "";
-            strWhere += ("and c.name like '%示例客户%'");
             string sql = string.Format(@"
                                 SELECT o.*, c.name
                   FROM (SELECT t.ID TRACK_ID,
