@@ -212,6 +212,14 @@ namespace WELRINO.Base.ViewModels.FinanceManage
             {
                 where += $@"and b.bill_type = '{FeeType}' ";
             }
+            if (BeginDate.HasValue)
+            {
+                where += $"and b.bill_date >= to_date('{BeginDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture)}','yyyy-MM-dd') ";
+            }
+            if (EndDate.HasValue)
+            {
+                where += $"and b.bill_date < to_date('{EndDate.Value.AddDays(1).ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture)}','yyyy-MM-dd') ";
+            }
             where += "  order by b.id desc";
 
            
@@ -232,7 +240,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
                                        c.name,
                                        i.amount
                                   FROM T_CLIENT_BILL b, T_CLIENT_BILL_ITEM i,t_client c
-                                 where b.id = i.id
+                                 where b.id = i.bill_id
                                        and b.client_id = c.id
                                        and 1=1
                                     {where}
