@@ -161,6 +161,18 @@ namespace WELRINO.Base.ViewModels.FinanceManage
         public  void Query()
         {
             var where = "";
+            if (ClientId.HasValue)
+            {
+                where += $"and t.pay_account in (select p.pay_account from t_client_payment p where p.client_id = {ClientId}) ";
+            }
+            if (BeginDate.HasValue)
+            {
+                where += $"and t.create_date >= to_date('{BeginDate.Value.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture)}','yyyy-MM-dd') ";
+            }
+            if (EndDate.HasValue)
+            {
+                where += $"and t.create_date < to_date('{EndDate.Value.AddDays(1).ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture)}','yyyy-MM-dd') ";
+            }
 
             string sql = $@"
                                 select t.id,
