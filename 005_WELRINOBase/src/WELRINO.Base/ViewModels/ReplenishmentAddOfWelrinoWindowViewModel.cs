@@ -283,7 +283,7 @@ namespace WELRINO.Base.ViewModels
    from t_client u
   where u.status = 2
     and u.name is not null
-		and u.id is null
+		and u.id is not null
   order by nlssort(u.name, 'NLS_SORT=SCHINESE_PINYIN_M')";
                 var window = new ClientSelectWindow();
                 (window.DataContext as ClientSelectWindowViewModel).BaseSql = sql;
