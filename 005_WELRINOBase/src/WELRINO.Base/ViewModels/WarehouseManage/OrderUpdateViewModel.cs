@@ -391,16 +391,19 @@ namespace WELRINO.Base.ViewModels.WarehouseManage
 
                             string strJson = JsonConvert.SerializeObject(stockOutStatus);
                             var result = DataRequest.Post<string>("/welrino/sendout/edit", strJson, 60000 * 5);
-                            if (result.Status == "success")
+                            Application.Current.Dispatcher.Invoke(new Action(() =>
                             {
-                                dr["RunResult"] = "1";
-                                dr["RunResulCWMg"] = Language.Get("Lang.RunSuccess");
-                            }
-                            else
-                            {
-                                dr["RunResult"] = "2";
-                                dr["RunResulCWMg"] = EH.Parse(result.Message);
-                            }
+                                if (result.Status == "success")
+                                {
+                                    dr["RunResult"] = "1";
+                                    dr["RunResulCWMg"] = Language.Get("Lang.RunSuccess");
+                                }
+                                else
+                                {
+                                    dr["RunResult"] = "2";
+                                    dr["RunResulCWMg"] = EH.Parse(result.Message);
+                                }
+                            }));
 
                         }
                         if (!string.IsNullOrEmpty(strFail))
