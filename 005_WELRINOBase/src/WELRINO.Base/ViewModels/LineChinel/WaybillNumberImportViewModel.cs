@@ -68,7 +68,7 @@ namespace WELRINO.Base.ViewModels.LineChinel
             int n = 1;
             int nEach = 1000;
             ExcuteType = Language.Get("Lang.Excuting");
-            var orederNumberList = this.OrederNumbers.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            var orederNumberList = (this.OrederNumbers ?? "").Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
             this.TotalNumber = orederNumberList.Length;
             n = (int)Math.Ceiling((double)TotalNumber / nEach);
 
@@ -132,15 +132,10 @@ namespace WELRINO.Base.ViewModels.LineChinel
         {
             List<ExcelGridTextColumn> c1 = new List<ExcelGridTextColumn>()
             {
-                new ExcelGridTextColumn(Language.Get("Lang.ServiceProviderNumber"),"SERVICEPROVIDER_NUMBER"),
-                new ExcelGridTextColumn(Language.Get("Lang.ServiceOrderAmount"),"SERVICEPROVIDER_COST"),
-                new ExcelGridTextColumn(Language.Get("Lang.ServiceProviderWeight"),"SERVICEPROVIDER_WEIGHT"),
-                new ExcelGridTextColumn(Language.Get("Lang.ServiceProviderMemo"),"SERVICEPROVIDER_MEMO"),
-                 new ExcelGridTextColumn(Language.Get("Lang.Memo"),"MEMO"),
+                new ExcelGridTextColumn(Language.Get("Lang.WaybillNumber"),"WAYBILL_NUM"),
 
 
             };
-            ExportUtils.DownloadTemplate(c1, Language.Get("Lang.ServiceProviderBillTemplate"));
             ExportUtils.DownloadTemplate(c1, Language.Get("Lang.NumberTemplate"));
 
         }
