@@ -36,6 +36,7 @@ namespace Common.Price.ViewModels
             set
             {
                 _volumetricMethod = value;
+                if (_row != null) _row["VOLUMETRIC_METHOD"] = (object)value ?? DBNull.Value;
                 this.RaisePropertyChanged("VolumetricMethod");
             }
         }
@@ -252,7 +253,7 @@ namespace Common.Price.ViewModels
                         description = Converter.Convert<string>(row["DESCRIPTION"]),
                         chargedMark = Converter.Convert<string>(row["CHARGED_MARK"]),
                         discount = Converter.Convert<decimal?>(row["DISCOUNT"]),
-                        volumetricMethod = VolumetricMethod
+                        volumetricMethod = Converter.Convert<int?>(row["VOLUMETRIC_METHOD"])
                     };
                     if (string.IsNullOrWhiteSpace(p.name)) message = message + Common.Price.Data.Language.Get("Lang.Alert.Required", "Lang.Des") + "\r\n";
                     if (p.areaId == 0) message = message + Common.Price.Data.Language.Get("Lang.Alert.Required", "Lang.Partition") + "\r\n";
