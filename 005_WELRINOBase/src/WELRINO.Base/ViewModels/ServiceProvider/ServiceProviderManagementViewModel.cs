@@ -526,12 +526,21 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                      where 1 = 1
                        and r.service_provider_id = t.id),
                     0) torefund,
-                nvl((SELECT sum(i.amount - i.PAYMENT_AMOUNT) topay
-                      from T_SERVICE_PROVIDER_PAY_ITEM i,
-                           T_SERVICE_PROVIDER_PAYMENT  p
-                     where 1 = 1
-                       and i.payment_id = p.id
-                       and p.service_provider_id = t.id),
+                nvl((SELECT m.cc - nvl(n.dd, 0)
+                     FROM (SELECT B.SERVICE_PROVIDER_ID,
+                                  SUM(I.SERVICE_PROVIDER_AMOUNT) CC
+                             FROM T_SERVICE_PROVIDER_BILL_ITEM I,
+                                  T_SERVICE_PROVIDER_BILL      B
+                            WHERE I.BILL_ID = B.ID
+                            GROUP BY B.SERVICE_PROVIDER_ID) M,
+                          (SELECT P.SERVICE_PROVIDER_ID,
+                                  SUM(J.PAYMENT_AMOUNT) DD
+                             FROM T_SERVICE_PROVIDER_PAY_ITEM J,
+                                  T_SERVICE_PROVIDER_PAYMENT  P
+                            WHERE J.PAYMENT_ID = P.ID
+                            GROUP BY P.SERVICE_PROVIDER_ID) N
+                    WHERE M.SERVICE_PROVIDER_ID = N.SERVICE_PROVIDER_ID(+)
+                      AND M.SERVICE_PROVIDER_ID = t.id),
                     0) topay
            from t_service_provider t) t {0}";
                 string myCount = string.Format(sql, strwhere);
