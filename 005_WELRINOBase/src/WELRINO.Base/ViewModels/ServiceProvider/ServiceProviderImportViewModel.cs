@@ -134,6 +134,8 @@ namespace WELRINO.Base.ViewModels.ServiceProvider
                                         website = Common.Utils.Converter.Convert<string>(dataRow["WebSite"]),
                                         address = Common.Utils.Converter.Convert<string>(dataRow["Address"]),
                                         cooperation_Status = Common.Utils.Converter.Convert<string>(dataRow["Cooperation_Status"]),
+                                        contact = Common.Utils.Converter.Convert<string>(dataRow["Contact"]),
+                                        phone = Common.Utils.Converter.Convert<string>(dataRow["Phone"]),
                                         memo = Common.Utils.Converter.Convert<string>(dataRow["Memo"])
                                     };
                                     if (String.IsNullOrWhiteSpace(postData.name))
