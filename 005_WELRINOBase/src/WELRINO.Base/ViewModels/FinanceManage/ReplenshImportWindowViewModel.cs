@@ -240,7 +240,7 @@ namespace WELRINO.Base.ViewModels.FinanceManage
             try
             {
                 List<ExcelGridTextColumn> column = new List<ExcelGridTextColumn>() { new ExcelGridTextColumn(Language.Get("Lang.WaybillNumber"), "WaybillNumber"), new ExcelGridTextColumn(Language.Get("Lang.ReplenishmentAmount"), "Amount"), new ExcelGridTextColumn(Language.Get("Lang.ReplenishmentType"), "Type"), new ExcelGridTextColumn(Language.Get("Lang.Instructions"), "Instructions") };
-                ExportUtils.DownloadTemplate(column, Language.Get("Lang.ReplenishBatchImportTemplate"));
+                ExportUtils.ToExcel(DataList, column, Language.Get("Lang.ExportData"));
             }
             catch (Exception exception)
             {
