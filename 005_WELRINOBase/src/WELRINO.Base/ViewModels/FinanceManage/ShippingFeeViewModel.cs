@@ -301,7 +301,13 @@ t.depot_code depot,
                     foreach (DataRow row in list)
                     {
                         waybillNums += row["WAYBILL_NUM"].ToString()+",";
-                        clientId = long.Parse(row["CLIENT_ID"].ToString());
+                        long rowClientId = long.Parse(row["CLIENT_ID"].ToString());
+                        if (clientId != null && clientId != rowClientId)
+                        {
+                            MessageBox.Show(Language.Get("Lang.PleaseCheckTheOneUser"));
+                            return;
+                        }
+                        clientId = rowClientId;
                     }
                     var request = new
                     {
